@@ -1,0 +1,9 @@
+using Microsoft.Xna.Framework;
+
+namespace ProjectOne
+{
+    enum DecayMode
+    {
+        Linear, Exponential, Bubble, Cosine
+    }
+}

@@ -1,0 +1,9 @@
+namespace SkydriveSupport
+{
+    class ProgressBar
+    {
+        public float Value;
+        public bool IsIndeterminate;
+        public bool visible;
+    }
+}

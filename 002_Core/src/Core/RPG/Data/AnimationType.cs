@@ -1,0 +1,17 @@
+using RPG;
+
+namespace RPG
+{
+    public enum AnimationType
+    {
+        Spell = 0,
+        Attack,
+        Throw,
+        Ranged,
+        Contact,
+        Launch,
+        Custom,
+        Summon,
+        Guard
+    }
+}

@@ -1,0 +1,11 @@
+using RPG;
+
+namespace RPG
+{
+    public enum EventState
+    {
+        Idle = 0,
+        Running,
+        Terminated,
+    }
+}

@@ -1,0 +1,14 @@
+using RPG;
+
+namespace RPG
+{
+    public enum RelativeTo
+    {
+        Absolute = 0,
+        Hero,
+        Target,
+        Party,
+        TargetParty,
+        EveryBody
+    }
+}

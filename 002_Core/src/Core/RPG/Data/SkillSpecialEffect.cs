@@ -1,0 +1,11 @@
+using RPG;
+
+namespace RPG
+{
+    public enum SkillSpecialEffect
+    {
+        None = 0,
+        Hide,
+        Hunt,
+    }
+}
