@@ -1,5 +1,4 @@
 using System.IO;
-using Enterbrain;
 
 namespace RPG {
     [Preserve(AllMembers = true)]

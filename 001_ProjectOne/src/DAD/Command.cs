@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using CP.Data;
 using Microsoft.Xna.Framework.Input;
 
 namespace ProjectOne

@@ -5,7 +5,6 @@ using SimpleJson;
 using System.IO;
 using System.ComponentModel;
 using System.Threading;
-using steam;
 
 namespace ProjectOne
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using RPG;
-using TurnEngine;
 using ProjectOne;
 
 namespace ProjectOne

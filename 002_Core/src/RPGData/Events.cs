@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using AltseedCore;
 
 namespace RPG
 {

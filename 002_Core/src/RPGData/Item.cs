@@ -1,4 +1,3 @@
-using AltseedCore;
 using System;
 using System.IO;
 using System.Linq;

@@ -160,7 +160,7 @@ namespace RPG
             restore_btn_controls();
 
             if (instance._user_id == null)
-                instance._user_id = System.Guid.NewGuid().ToString();
+                instance._user_id = global::System.Guid.NewGuid().ToString();
         }
 
         public static bool run = false;

@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
-using MyExtensions;
 using ProjectOne;
 namespace ProjectOne
 {

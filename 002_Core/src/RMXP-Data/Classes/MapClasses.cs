@@ -136,7 +136,7 @@ namespace RPG
         /// </summary>
         public int map_id;
 
-        [System.Xml.Serialization.XmlIgnore]
+        [global::System.Xml.Serialization.XmlIgnore]
         public SDictionary<int, Event> events = new SDictionary<int, Event>();
 
         public Map() { }

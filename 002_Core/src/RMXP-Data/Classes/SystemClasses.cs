@@ -1,7 +1,7 @@
 using System.IO;
 using RPG;
 
-namespace ProjectOne.RPG
+namespace RPG
 {
     [Preserve(AllMembers=true)]
     public class System : IBinarizable

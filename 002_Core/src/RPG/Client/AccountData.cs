@@ -1,5 +1,5 @@
 namespace RPG {
-    using System.IO;
+    using global::System.IO;
     
     public class AccountData:IBinarizable {
         public string username;

@@ -1,7 +1,7 @@
 namespace RPG {
-    using System;
-    using System.Collections.Generic;
-    using System.IO;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.IO;
     using Microsoft.Xna.Framework.Input;
     
     public class AccountPreferences:IBinarizable {

@@ -149,7 +149,7 @@ namespace RPG
 
         #region IBinarizable Membri di
 
-        public void binary_write(System.IO.BinaryWriter bw)
+        public void binary_write(global::System.IO.BinaryWriter bw)
         {
             bw.Write(name);
             bw.Write((int)type);
@@ -172,7 +172,7 @@ namespace RPG
             bw.Write(zoom[1]);
 
         }
-        public void binary_read(System.IO.BinaryReader br)
+        public void binary_read(global::System.IO.BinaryReader br)
         {
             name = br.ReadString();
             type = (EventType)br.ReadInt32();

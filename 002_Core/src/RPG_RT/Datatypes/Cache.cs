@@ -365,7 +365,7 @@ namespace RPG
             intex.GetData(data);
             for (int i = 0; i < data.Length; i++)
             {
-                if (data[i].A > 100) data[i] = new Color(255, 255, 255, data[i].A);
+                if (data[i].A > 100) data[i] = new Color(255, 255, 255, (int)data[i].A);
             }
             outtex.SetData(data);
             return outtex;
@@ -449,9 +449,9 @@ namespace RPG
         #region Try Load
         public static Texture2D TryLoadTexture(string path, out bool found)
         {
-            if (File.Exists("Content\\" + path + ".png"))
+            if (File.Exists("Content/" + path + ".png"))
             {
-                using (FileStream fileStream = File.OpenRead("Content\\" + path + ".png"))
+                using (FileStream fileStream = File.OpenRead("Content/" + path + ".png"))
                 {
                     found = true;
                     return Texture2D.FromStream(Device, fileStream);
@@ -460,7 +460,7 @@ namespace RPG
             else
             {
 
-                if (File.Exists("Content\\" + path + ".xnb"))
+                if (File.Exists("Content/" + path + ".xnb"))
                 {
                     found = true;
                     return Content.Load<Texture2D>(path);
@@ -471,7 +471,7 @@ namespace RPG
         }
         private static T TryLoad<T>(string path)
         {
-            if (File.Exists("Content\\" + path + ".xnb"))
+            if (File.Exists("Content/" + path + ".xnb"))
             {
                 return (T)Content.Load<T>(path);
             }
@@ -487,21 +487,21 @@ namespace RPG
         private static SoundEffect TryLoadSound(string path)
         {
             string missingPath;
-            if (File.Exists("Content\\" + path + ".wav"))
+            if (File.Exists("Content/" + path + ".wav"))
             {
-                using (FileStream fileStream = File.OpenRead("Content\\" + path + ".wav"))
+                using (FileStream fileStream = File.OpenRead("Content/" + path + ".wav"))
                 {
                     return SoundEffect.FromStream(fileStream);
                 }
             }
-            else if (File.Exists("Content\\" + path + ".xnb"))
+            else if (File.Exists("Content/" + path + ".xnb"))
             {
                 return Content.Load<SoundEffect>(path);
             }
             else
             {
                 missingPath = Path.Combine(Path.GetDirectoryName(path), "missing");
-                if (File.Exists("Content\\" + missingPath + ".xnb"))
+                if (File.Exists("Content/" + missingPath + ".xnb"))
                     return Content.Load<SoundEffect>(missingPath);
                 else
                     return null;
@@ -510,15 +510,15 @@ namespace RPG
         }
         private static Song TryLoadSong(string path)
         {
-            if (File.Exists("Content\\" + path + ".xnb"))
+            if (File.Exists("Content/" + path + ".xnb"))
             {
                 return Content.Load<Song>(path);
             }
             else
             {
-                if (File.Exists("Content\\" + path + ".mp3"))
+                if (File.Exists("Content/" + path + ".mp3"))
                 {
-                 return Song.FromUri("Test", new Uri("Content\\" + path + ".mp3"));
+                 return Song.FromUri("Test", new Uri("Content/" + path + ".mp3"));
                 } 
             }
             return null;

@@ -12,6 +12,9 @@ namespace RPG
         Launch,
         Custom,
         Summon,
-        Guard
+        Guard,
+        Standard,
+        Item,
+        None
     }
 }

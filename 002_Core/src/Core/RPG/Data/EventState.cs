@@ -7,5 +7,8 @@ namespace RPG
         Idle = 0,
         Running,
         Terminated,
+        Start,
+        Nothing,
+        Stop,
     }
 }

@@ -23,6 +23,24 @@ namespace RPG
         AnimationExplosion,
         StartEvade,
         Trailing,
-        RecPosition
+        RecPosition,
+        StartAnimation,
+        WeaponAnimation,
+        WeaponAnimationWave,
+        WeaponAnimationExpansion,
+        Change_Balloon,
+        Change_Mirror,
+        Change_Duration,
+        Change_Blowup_Position,
+        Whirlwind,
+        ExplosionWave,
+        Ready,
+        StartShake,
+        Summon,
+        Trail,
+        Mirror,
+        Face,
+        Damage,
+        Wait
     }
 }

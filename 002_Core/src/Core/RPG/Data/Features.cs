@@ -13,6 +13,9 @@ namespace RPG
         FrameBufferScaling = 0x02,
         Lighting = 0x04,
         MaxiTiles = 0x08,
-        All = MenuBack | FrameBufferScaling | Lighting | MaxiTiles
+        All = MenuBack | FrameBufferScaling | Lighting | MaxiTiles,
+        HaveImages = MenuBack,
+        LIGHT_EFFECTS = Lighting,
+        MAXITILES_FBO = MaxiTiles
     }
 }

@@ -9,6 +9,11 @@ namespace RPG
         Target,
         Party,
         TargetParty,
-        EveryBody
+        EveryBody,
+        Not,
+        Trg,
+        TargetGroup,
+        OpponentsUnit,
+        FriendsUnit
     }
 }

@@ -7,5 +7,7 @@ namespace RPG
         None = 0,
         Hide,
         Hunt,
+        Hiding = Hide,
+        Hunting = Hunt,
     }
 }
