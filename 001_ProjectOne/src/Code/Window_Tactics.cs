@@ -171,7 +171,7 @@ namespace ProjectOne
         this.draw_actor_name(playerCharacter, x, num1);
         this.draw_actor_level(playerCharacter, x, num1 + WLH);
         this.draw_actor_class(playerCharacter, x, num1 + 2 * WLH);
-        this.draw_actor_face_to_rect((RPGData.Actor)playerCharacter.actor, new Rectangle(x + rectangle.X + 108, num1 + rectangle.Y, 80, 80));
+        this.draw_actor_face_to_rect((RPG.Actor)playerCharacter.actor, new Rectangle(x + rectangle.X + 108, num1 + rectangle.Y, 80, 80));
       }
 
       if (this.tacticsBack == null)
@@ -188,7 +188,7 @@ namespace ProjectOne
         this.draw_actor_name(playerCharacter, x, num1);
         this.draw_actor_level(playerCharacter, x, num1 + WLH);
         this.draw_actor_class(playerCharacter, x, num1 + 2 * WLH);
-        this.draw_actor_face_to_rect((RPGData.Actor)playerCharacter.actor, new Rectangle(x + rectangle.X + 108, num1 + rectangle.Y, 80, 80));
+        this.draw_actor_face_to_rect((RPG.Actor)playerCharacter.actor, new Rectangle(x + rectangle.X + 108, num1 + rectangle.Y, 80, 80));
         this.contents_x = 224;
         Globals.SpriteBatch.Draw(index == 0 ? this.leaderBack : this.tacticsBack, new Vector2((float) (this.rectangle.X + this.contents_x + 38), (float) (this.rectangle.Y + num1 + 30)), new Rectangle?(), Color.White, 0.0f, Vector2.Zero, 1f, SpriteEffects.None, this.layer_content);
         if (index == 0)

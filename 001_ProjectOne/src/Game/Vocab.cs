@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RPG;
-using RPGData;
 
 namespace ProjectOne
 {

@@ -1,6 +1,5 @@
 using System;
 using ProjectOne;
-using ProjectOne.RPG;
 using RPG;
 
 namespace ProjectOne

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Content;
 using ProjectOne;
 using RPG;
 using Microsoft.Xna.Framework;
-using ProjectOne.RPG;
 using Microsoft.Xna.Framework.Graphics;
 
 
@@ -22,13 +21,13 @@ namespace ProjectOne
         }
     }
 
-    class CustomSystem : ContentTypeReader<ProjectOne.RPG.System>
+    class CustomSystem : ContentTypeReader<global::RPG.System>
     {
-        protected override ProjectOne.RPG.System Read(ContentReader input, ProjectOne.RPG.System existingInstance)
+        protected override global::RPG.System Read(ContentReader input, global::RPG.System existingInstance)
         {
             if (existingInstance == null)
             {
-                existingInstance = new ProjectOne.RPG.System(input);
+                existingInstance = new global::RPG.System(input);
             }
 
             return existingInstance;

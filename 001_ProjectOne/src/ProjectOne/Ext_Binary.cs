@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using System.IO.Compression;
 using RPG;
+using ProjectOne;
 
 public static class Ext_Binary
 {

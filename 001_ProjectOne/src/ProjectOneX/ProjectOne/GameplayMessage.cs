@@ -2,7 +2,6 @@ namespace ProjectOne
 {
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using ProjectOne.Scenes.Play;
     using System;
 
     internal class GameplayMessage
