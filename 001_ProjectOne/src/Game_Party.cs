@@ -463,7 +463,7 @@ namespace ProjectOne
 		}
 		
 		// object use decision method
-		public bool item_can_use(BaseItem item)
+		public override bool item_can_use(BaseItem item)
 		{
 			if(item == null)
 				return false;

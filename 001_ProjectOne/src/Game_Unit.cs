@@ -20,6 +20,8 @@ namespace ProjectOne
         public abstract Side side { get; }
         public abstract Game_Battler member(int index);
         public abstract int max_level { get; }
+        public virtual bool item_can_use(BaseItem item)
+        { return false; }
         public virtual List<Game_Battler> members()
         { return new List<Game_Battler>(); }
         internal virtual List<Sprite_BattleCharacter> sprite_members()

@@ -1,5 +1,6 @@
 #region Using Statements
 using System;
+using RPG;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -16,7 +17,7 @@ namespace ProjectOne
     class Scene_File : Scene_Base
     {
         #region Variables
-        const int MAX_SAVEFILES = 4;
+        internal const int MAX_SAVEFILES = 4;
 
         public bool saving;
         private int index;

@@ -25,7 +25,7 @@ namespace ProjectOne
 
     public delegate void InputHandler(string str);
 
-    enum MessageBehaviour { ExitTop, StayFade, ThrowBounceLeft, ThrowBounceRight, Stay }
+    enum MessageBehaviour { ExitTop, StayFade, ThrowBounceLeft, ThrowBounceRight, Stay, Up }
 
     enum MovementType { Uniform, Curves }
 

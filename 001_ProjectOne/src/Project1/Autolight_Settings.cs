@@ -27,7 +27,7 @@ namespace ProjectOne
             this._enabled = enabled;
             this.character = character;
             this.obstacles = obstacles;
-            lightColor = new Color(Color.Black.R, Color.Black.G, Color.Black.B, 0);
+            lightColor = new Color(Color.Black.R, Color.Black.G, Color.Black.B, (byte)0);
             darknessColor = new Color(0, 0, 0, 256);
             specialEffect = SpecialEffect.NONE;
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using RPG;
+using ProjectOne;
 
 public static class Ext_Enumerable
 {

@@ -992,7 +992,7 @@ namespace ProjectOne
             return false;
         }
 
-        internal bool skill_can_acquire(RPG.Skill skill_)
+        internal override bool skill_can_acquire(RPG.Skill skill_)
         {
             if (skill_acquired(skill_.id))
                 return false;

@@ -32,7 +32,7 @@ namespace ProjectOne
             }
         }
 
-        public Window_MultiSkill(int x, int y, int width, int height, int actorFilter)
+        public Window_MultiSkill(int x, int y, int width, int height, int actorFilter = -1)
         {
             party = Globals.game_party;
             actors = new List<Game_Actor>();

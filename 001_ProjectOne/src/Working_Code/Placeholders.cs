@@ -374,7 +374,7 @@ namespace ProjectOne
 
         }
 
-        public Window_Command(int width, string[] commands, int column_max, int row_max, int spacing)
+        public Window_Command(int width, string[] commands, int column_max, int row_max, int spacing = 32)
             : base()
         {
             initialize(width, commands, column_max, row_max, spacing);
@@ -547,6 +547,10 @@ namespace ProjectOne
         public System.Action[] actions;
         string[] helps;
         public bool suppress_sound = false;
+
+        public Window_Action()
+        {
+        }
 
         public Window_Action(int stdw, string[] commands, System.Action[] actions, int cmax, int rmax, int spacing)
             : base(stdw, commands, cmax, rmax, spacing)

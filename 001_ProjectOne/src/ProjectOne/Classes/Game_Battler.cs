@@ -107,7 +107,7 @@ namespace ProjectOne
                 return false;
             }
         }
-        public void decide_random_target(RPG.Enemy.Action action)
+        public void decide_random_target(RPG.Enemy.Action action = null)
         {
             if (for_friend) { target = friends_unit.random_target; }
             else if (for_dead_friend) { target = friends_unit.random_dead_target; }

@@ -892,7 +892,11 @@ namespace ProjectOne
 			_states.Sort(Comparers.stateComparer);
 		}
 
-		public void add_state(int state_id, Game_Battler user)
+		internal virtual bool skill_can_acquire(RPG.Skill skill_)
+		{
+			return false;
+		}
+		public void add_state(int state_id, Game_Battler user = null)
 		{
 			Globals.game_party.unlocks.states[state_id - 1] += 1;
 			State data_state = Globals.data_states[state_id - 1];
@@ -947,7 +951,7 @@ namespace ProjectOne
 			mp = (int)(Globals.data_states[state_id - 1].mp_rate / 100.0 * this.mp);
 		}
 
-		public void remove_state(int state_id, Game_Battler user)
+		public void remove_state(int state_id, Game_Battler user = null)
 		{
 			if (!state(state_id))
 			{

@@ -747,11 +747,11 @@ namespace ProjectOne
             if (Globals.game_map.need_refresh)
             {
                 refresh();
-                update_scroll();
-                update_events();
-                update_vehicles();
-                update_parallax();
             }
+            update_scroll();
+            update_events();
+            update_vehicles();
+            update_parallax();
             screen.update();
         }
 

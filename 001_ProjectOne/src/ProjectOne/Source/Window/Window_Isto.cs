@@ -1,4 +1,5 @@
 using System;
+using RPG;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

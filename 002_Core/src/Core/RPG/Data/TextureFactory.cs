@@ -63,7 +63,7 @@ namespace RPG
             return v;
         }
 
-        public static RenderTarget2D MakeRenderTarget(GraphicsDevice graphicsDevice, int width, int height, bool mipMap, SurfaceFormat preferredFormat, DepthFormat preferredDepthFormat, int preferredMultiSampleCount, RenderTargetUsage usage, string from)
+        public static RenderTarget2D MakeRenderTarget(this GraphicsDevice graphicsDevice, int width, int height, bool mipMap, SurfaceFormat preferredFormat, DepthFormat preferredDepthFormat, int preferredMultiSampleCount, RenderTargetUsage usage, string from)
         {
             if (preferredFormat == SurfaceFormat.Dxt5)
             {

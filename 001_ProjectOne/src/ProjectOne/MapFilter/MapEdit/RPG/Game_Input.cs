@@ -708,6 +708,30 @@ Buttons.LeftThumbstickRight
             return this.click(Command.BACK);
         }
 
+        /// <summary>The command a script names (LEFT, ACCEPT, BACK ...).</summary>
+        internal static Command CommandFromString(string name)
+        {
+            switch (name.ToUpperInvariant())
+            {
+                case "LEFT": return Command.LEFT;
+                case "RIGHT": return Command.RIGHT;
+                case "UP": return Command.UP;
+                case "DOWN": return Command.DOWN;
+                case "RUN": return Command.RUN;
+                case "BACK": return Command.BACK;
+                case "ACCEPT": return Command.ACCEPT;
+                case "HELP": return Command.HELP;
+                case "PAUSE": return Command.PAUSE;
+                case "CTRL": return Command.CTRL;
+                case "SPACE": return Command.SPACE;
+                case "PAGELEFT": return Command.PAGELEFT;
+                case "PAGERIGHT": return Command.PAGERIGHT;
+                case "ADD": return Command.ADD;
+                case "SUBTRACT": return Command.SUBTRACT;
+                default: throw new ArgumentException("Unknown command " + name);
+            }
+        }
+
         internal static void Sleep(int frames)// Input(being in one above the scene priority list)
         {
             _sleeping = frames;
