@@ -331,6 +331,9 @@ namespace RPG
             battler_name = br.ReadString();
             battler_hue = br.ReadInt32();
             edit_map_id = br.ReadInt32();
+            passages = new ShortTable[br.ReadInt32()];
+            for (int i = 0; i < passages.Length; i++)
+                passages[i] = new ShortTable(br);
         }
 
         public void binary_write(BinaryWriter bw)
@@ -375,6 +378,9 @@ namespace RPG
             bw.Write(battler_name);
             bw.Write(battler_hue);
             bw.Write(edit_map_id);
+            bw.Write(passages.Length);
+            for (int i = 0; i < passages.Length; i++)
+                passages[i].binary_write(bw);
         }
     }
 }
