@@ -99,6 +99,12 @@ namespace ProjectOne
         public override void Update()
         {
             base.Update();
+            if (trial)
+            {
+                trial = false;
+                Globals.scene_stack_push(new Scene_Adv(Globals.AdProvider.isPromoTime));
+                return;
+            }
             command_window.Update();
             if (!(Globals.Input.click(Command.ACCEPT) || Globals.Input.delayedAccept))
                 return;

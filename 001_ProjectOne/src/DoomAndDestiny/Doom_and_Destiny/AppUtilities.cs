@@ -49,7 +49,7 @@ namespace ProjectOne
 
         internal static void open_buy_screen()
         {
-            Process.Start("http://www.desura.com/games/doom-and-destiny");
+            start_browser("http://www.desura.com/games/doom-and-destiny");
         }
 
         internal static void open_rate_screen()
@@ -77,7 +77,20 @@ namespace ProjectOne
                 return;
             }
 
-            Process.Start(http);
+            start_browser(http);
+        }
+
+        /// <summary>Hands the address to the system's browser opener; says so where there is none.</summary>
+        private static void start_browser(string address)
+        {
+            try
+            {
+                Process.Start(new ProcessStartInfo(address) { UseShellExecute = true });
+            }
+            catch (Exception e)
+            {
+                System.Windows.Forms.MessageBox.Show(string.Format("Could not open {0}: {1}", address, e.Message));
+            }
         }
 
         internal static void ExitGame()
