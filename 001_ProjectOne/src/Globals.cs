@@ -247,6 +247,7 @@ namespace ProjectOne
             GraphicHelper = new GraphicHelper();
             Input = new InputHelper();
             Sound = new SoundManager();
+            AudioFile.Sound = Sound;
             Scene_Base.pauseMenuOverlay = new Texture2D(Device, 1, 1);
 
             data_system = Content.Load<RPG.System>("Data/System");
@@ -261,16 +262,18 @@ namespace ProjectOne
             data_troops = Content.Load<Troop[]>("Data/Troops");
             data_animations = Content.Load<Animation[]>("Data/Animations");
             data_common_events = Content.Load<CommonEvent[]>("Data/CommonEvents");
+            foreach (CommonEvent common_event in data_common_events)
+                common_event.DigestParameters();
+            foreach (Troop troop in data_troops)
+                troop.DigestParameters();
             data_mapinfo = Content.Load<MapInfos[]>("Data/MapInfos");
             data_areas = Content.Load<Area[]>("Data/Areas");
             data_world_encounters = Cache.Map(444);
             data_tags = data_enemies.Where(e => e != null).SelectMany(e => e.tags).Distinct().ToList();
             itemNamesEng = ItemNames(data_items, data_weapons, data_armors);
-            LoadDictionaries();
-            LoadFont();
         }
 
-        /// <summary>The dictionaries of the chosen language: words, event texts, item names.</summary>
+        /// <summary>The dictionaries of the chosen language (Vocab.lang): words, event texts, item names.</summary>
         internal static void LoadDictionaries()
         {
             Vocab.vocab_dictionary = Cache.LoadDictionary(string.Format("Data/Vocab_{0}", Vocab.lang));

@@ -7,7 +7,7 @@ namespace ProjectOne
 {
     /// <summary>
     /// Loads what depends on the chosen language (the dictionaries and the font) once per start
-    /// or restart, then opens the title; on the first start (no preferences saved yet) the language is chosen first.
+    /// or restart, then opens the title; while no language is chosen yet (the first start) the language is chosen first.
     /// </summary>
     class Scene_Loading : Scene_Base
     {
@@ -27,7 +27,7 @@ namespace ProjectOne
 
         public override void Update()
         {
-            if (!FileTools.FileExists("Options.rvdata"))
+            if (Preferences.instance.favored_language == 0)
             {
                 Globals.scene_stack_push(new Scene_Language(true));
                 return;
