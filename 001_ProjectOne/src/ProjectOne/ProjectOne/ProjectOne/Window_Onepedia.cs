@@ -405,7 +405,7 @@ namespace ProjectOne
                 y += vertical_spacing;
 
                 draw_text_now(x, y, width, WLH, string.Format("EXP: {0}", enemy.exp), Alignment.left);
-                draw_text_now(x, y, width, WLH, string.Format("{0}: {1}", Vocab.gold, enemy.def), Alignment.right);
+                draw_text_now(x, y, width, WLH, string.Format("{0}: {1}", Vocab.gold, enemy.gold), Alignment.right);
                 y += vertical_spacing;
 
                 string drops = string.Format(Vocab.drops, (enemy.gold > 0 ? string.Format("{0} {1}", enemy.gold, Vocab.gold) : ""));
