@@ -35,7 +35,7 @@ namespace SkydriveSupport
                         prefix = filename;
                         prefix = ZipEntry.CleanName(folder_name + "\\" + prefix);
                         entry = new ZipEntry(prefix);
-                        entry.DateTime = FileTools.GetLastWriteTime(filename).LocalDateTime;
+                        entry.DateTime = FileTools.GetLastWriteTime(prefix).LocalDateTime;
 
                         zipStream.UseZip64 = UseZip64.Off; // Disables ZIP64 support, which is not needed here
                         zipStream.PutNextEntry(entry);

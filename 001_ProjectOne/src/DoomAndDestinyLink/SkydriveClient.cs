@@ -54,6 +54,9 @@ namespace ProjectOne
 
         public const string PingURI = "www.live.net";
         public const string BaseURI = "https://apis.live.net/v5.0/";
+        // a setting: SKYDRIVE_API_URL / SKYDRIVE_AUTH_URL point the client at a replacement of the service (stubs/SkydriveService)
+        static string ApiURI { get { return Environment.GetEnvironmentVariable("SKYDRIVE_API_URL") ?? BaseURI; } }
+        static string AuthURI(string own) { return Environment.GetEnvironmentVariable("SKYDRIVE_AUTH_URL") ?? own; }
 
         System.Net.WebClient Client = new WebClient();
         string ROOT = "me/skydrive";
@@ -74,7 +77,7 @@ namespace ProjectOne
             {
                 ApplicationUtilities.Resumed += new Action(ApplicationUtilities_Resumed);
             }
-            ApplicationUtilities.open_http(string.Format("https://login.live.com/oauth20_authorize.srf?client_id={0}&scope={1}&response_type=code&redirect_uri={2}",
+            ApplicationUtilities.open_http(string.Format(AuthURI("https://login.live.com/") + "oauth20_authorize.srf?client_id={0}&scope={1}&response_type=code&redirect_uri={2}",
                 "YOUR_CLIENT_ID", "wl.signin,wl.skydrive,wl.skydrive_update", SkydriveConstants.redirect));
 
         }
@@ -94,7 +97,7 @@ namespace ProjectOne
         {
             login_timeout_timer = new Timer(on_timed_out, null, 20000, Timeout.Infinite);
             GetCompleted += onCodeReceived;
-            GetLogin(string.Format("http://www.game-site.example/apps/get_request_code.php?uniq={0}", SkydriveConstants.uniq));
+            GetLogin(string.Format(AuthURI("http://www.game-site.example/apps/") + "get_request_code.php?uniq={0}", SkydriveConstants.uniq));
         }
 
         void onCodeReceived(object o, GetCompletedResult result)
@@ -117,7 +120,7 @@ namespace ProjectOne
             if (result.Result.TryGetValue("code", out code))
             {
                 SkydriveConstants.access_code = (string)code;
-                string uri = "https://login.live.com/oauth20_token.srf";
+                string uri = AuthURI("https://login.live.com/") + "oauth20_token.srf";
                 string parameters = string.Format("client_id={0}&redirect_uri={1}&client_secret={2}&code={3}&grant_type=authorization_code",
                               "YOUR_CLIENT_ID",
                               SkydriveConstants.redirect,
@@ -185,7 +188,7 @@ namespace ProjectOne
         {
 
 
-            string uri = string.Format("https://apis.live.net/v5.0/{0}?access_token={1}", p1, Uri.EscapeUriString(SkydriveConstants.access_token));
+            string uri = string.Format(ApiURI + "{0}?access_token={1}", p1, Uri.EscapeUriString(SkydriveConstants.access_token));
             if (!Client.IsBusy)
             {
                 Client.Headers = new WebHeaderCollection();
@@ -313,7 +316,7 @@ namespace ProjectOne
         internal void UploadAsync(string currentFolder, string filename, Stream input, OverwriteOption overwriteOption, object user_state)
         {
             // https://apis.live.net/v5.0/folder_id/files/filename
-            string uri = string.Format("https://apis.live.net/v5.0/{0}/files/{1}?access_token={2}", currentFolder, filename, Uri.EscapeUriString(SkydriveConstants.access_token));
+            string uri = string.Format(ApiURI + "{0}/files/{1}?access_token={2}", currentFolder, filename, Uri.EscapeUriString(SkydriveConstants.access_token));
 
             Client.Headers = new WebHeaderCollection();
             Client.OpenWriteCompleted += new OpenWriteCompletedEventHandler(Client_OpenWriteCompleted);
@@ -366,7 +369,7 @@ namespace ProjectOne
         {
 
 
-            string uri = string.Format("https://apis.live.net/v5.0/{0}/content?download=true&access_token={1}", p1, Uri.EscapeUriString(SkydriveConstants.access_token));
+            string uri = string.Format(ApiURI + "{0}/content?download=true&access_token={1}", p1, Uri.EscapeUriString(SkydriveConstants.access_token));
 
             Client.Headers = new WebHeaderCollection();
             Client.OpenReadCompleted += new OpenReadCompletedEventHandler(SkydriveClient_DownloadCompleted);
@@ -507,7 +510,7 @@ namespace ProjectOne
 
         private void createFolder(string folder_name_to_create, AutoResetEvent ar_event)
         {
-            string uri = string.Format("https://apis.live.net/v5.0/{0}", currentFolderInfo["id"]);
+            string uri = string.Format(ApiURI + "{0}", currentFolderInfo["id"]);
             var data = new Dictionary<string, object>()
             {
                 { "name", folder_name_to_create},

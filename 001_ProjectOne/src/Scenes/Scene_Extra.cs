@@ -1,3 +1,5 @@
+// Scene_Extra: the extras of the title: the credits, the language, the achievements (the service's own screen)
+// and the cloud file management.
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -10,12 +12,68 @@ namespace ProjectOne
     /// </summary>
     class Scene_Extra : Scene_Base
     {
+        private Window_Command command_window;
+
         public override Screen_Type screen_type { get { return Screen_Type.MenuScreen; } }
         public override Scene_Type scene_type { get { return Scene_Type.Menu; } }
 
+        public Scene_Extra()
+        {
+            start();
+        }
+
+        public override void start()
+        {
+            string[] commands = { Vocab.credits, Vocab.language, Vocab.show_achievements, Vocab.could_file_management };
+            command_window = new Window_Command(256, commands);
+            command_window.center();
+            command_window.openness = 0;
+            post_start();
+        }
+
+        public override void post_start() { command_window.open(); }
+        public override void pre_terminate() { command_window.close(); }
+
+        public override void terminate()
+        {
+            command_window.Dispose();
+            base.terminate();
+        }
+
         protected override void returnScene()
         {
-            Globals.scene_stack_pop_last();
+            returnToBackGroundScene(true);
+        }
+
+        public override void Update()
+        {
+            command_window.enabledChoices[2] = Globals.AchiProvider.can_show_achievements && Globals.AchiProvider.Connected;
+            command_window.Update();
+            update_return_scene();
+            if (!(Globals.Input.click(Command.ACCEPT) || Globals.Input.delayedAccept))
+                return;
+            Globals.Input.delayedAccept = false;
+            if (!command_window.enabledChoices[command_window.index])
+            {
+                Globals.Sound.play_buzzer();
+                return;
+            }
+            Globals.Sound.play_decision();
+            switch (command_window.index)
+            {
+                case 0:
+                    call_scene(new Scene_Credits());
+                    break;
+                case 1:
+                    call_scene(new Scene_Language(false));
+                    break;
+                case 2:
+                    Globals.AchiProvider.show_achievements();
+                    break;
+                case 3:
+                    call_scene(new Scene_PickFile());
+                    break;
+            }
         }
     }
 }

@@ -820,7 +820,7 @@ namespace ProjectOne
         string infoTextBlockText;
         string titleBarText;
         Dictionary<string, object> currentFolderInfo;
-        string intent;
+        internal string intent;
         public bool is_working;
 
         private void initialize(List<string> titems, List<System.Action> tactions)

@@ -73,7 +73,8 @@ namespace RPG
                 }
             }
             MC.preRegister();
-            var v = new RenderTarget2D(graphicsDevice, width, height, mipMap, preferredFormat, preferredDepthFormat, preferredMultiSampleCount, usage);
+            // MonoGame's OpenGL targets with multisampling come out empty here (Mesa): no multisampling
+            var v = new RenderTarget2D(graphicsDevice, width, height, mipMap, preferredFormat, preferredDepthFormat, 0, usage);
             MC.register(v, from);
             return v;
 

@@ -1,0 +1,199 @@
+// MapTests: the map (Scene_Map) of a new game, run in the real Game1 under Xvfb over the built content:
+// the new game from the title and the difficulty, a step, and the interpreter rules the map's events rest on.
+using System;
+using System.IO;
+using System.Linq;
+using RPG;
+using Xunit;
+
+namespace ProjectOne.Tests
+{
+    public class MapTests : IClassFixture<MapTests.GameWindow>
+    {
+        /// <summary>One Game1 for the class: its device, its content, and a save folder of its own.</summary>
+        public class GameWindow : IDisposable
+        {
+            public Game1 game;
+
+            public GameWindow()
+            {
+                Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+                FileTools.Init("ProjectOne.Tests-" + Guid.NewGuid());
+                Preferences.Load();
+                game = new Game1();
+                game.RunOneFrame();
+                // the dictionaries and the font of the language, as Scene_Loading loads them
+                Vocab.lang = Preferences.active_language_string;
+                Globals.LoadDictionaries();
+                Globals.LoadFont(true);
+            }
+
+            public void Dispose()
+            {
+                Globals.clear_stack();
+                game.Dispose();
+            }
+        }
+
+        private readonly Game1 game;
+
+        public MapTests(GameWindow window)
+        {
+            game = window.game;
+        }
+
+        private static EventCommand Command(int code, int indent, params object[] parameters)
+        {
+            return new EventCommand() { code = code, indent = indent, parameters = parameters };
+        }
+
+        private static void Accept()
+        {
+            Globals.Input.delayedAccept = true;
+            Globals.scene.Update();
+            Globals.Input.delayedAccept = false;
+        }
+
+        private void Frames(int n)
+        {
+            for (int i = 0; i < n; i++)
+                game.RunOneFrame();
+        }
+
+        /// <summary>New Game on the title, the difficulty accepted: the map of the new game, its wait over.</summary>
+        private Scene_Map NewGame()
+        {
+            Globals.clear_stack();
+            Globals.scene_stack_push(new Scene_Title(false, false));
+            Accept();
+            Assert.IsType<Scene_Difficulty>(Globals.scene);
+            Accept();
+            Scene_Map map = Assert.IsType<Scene_Map>(Globals.scene);
+            while (Globals.Graphics.waiting)
+                Frames(1);
+            return map;
+        }
+
+        private void RunUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
+                Frames(1);
+            Assert.True(done());
+        }
+
+        private void Run(params EventCommand[] list)
+        {
+            Globals.game_map.interpreter.setup(list.Concat(new[] { Command(0, 0) }).ToArray());
+            RunUntil(() => !Globals.game_map.interpreter.running());
+        }
+
+        [Fact]
+        public void NewGameStandsOnTheStartAndStepsOneTileWherePassableButNotIntoAWall()
+        {
+            NewGame();
+            Game_Player player = Globals.game_player;
+            Assert.Equal(Globals.data_system.start_map_id, Globals.game_map.map_id);
+            Assert.Equal(Globals.data_system.start_x, player.x);
+            Assert.Equal(Globals.data_system.start_y, player.y);
+
+            player.move_down();
+            Assert.Equal(Globals.data_system.start_y + 1, player.y);
+            RunUntil(() => !player.moving);
+            Assert.Equal(Globals.data_system.start_y + 1, player.y);
+
+            int y = Enumerable.Range(0, Globals.game_map.height).First(j => Globals.game_map.passable(1, j));
+            Assert.False(Globals.game_map.passable(0, y));
+            player.moveto(1, y);
+            player.move_left();
+            Frames(10);
+            Assert.Equal(1, player.x);
+            Assert.Equal(y, player.y);
+        }
+
+        [Fact]
+        public void MessageWithAChoiceRunsTheBranchOfTheChoiceMade()
+        {
+            NewGame();
+            Globals.game_map.interpreter.setup(new[]
+            {
+                Command(101, 0, "", 0, 0, 2),
+                Command(401, 0, "Do you like it here?"),
+                Command(102, 0, new[] { "Yes", "No" }, 2),
+                Command(402, 0, 0, "Yes"),
+                Command(121, 1, 11, 11, 0),
+                Command(0, 1),
+                Command(402, 0, 1, "No"),
+                Command(121, 1, 12, 12, 0),
+                Command(0, 1),
+                Command(404, 0),
+                Command(0, 0),
+            });
+            Window_Message window = Globals.scene.all_windows.OfType<Window_Message>().Single();
+            RunUntil(() => window.active && window.wait_count == 0);
+            Assert.True(Globals.game_message.visible);
+            window.index = 1;
+            Accept();
+            RunUntil(() => !Globals.game_map.interpreter.running());
+
+            Assert.False(Globals.game_switches[11]);
+            Assert.True(Globals.game_switches[12]);
+        }
+
+        [Fact]
+        public void ItemAndGoldAreGivenOnTheMap()
+        {
+            NewGame();
+            Item potion = Globals.data_items[0];
+            int gold = Globals.game_party.gold;
+            int potions = Globals.game_party.item_number(potion);
+
+            Run(Command(126, 0, potion.id, 0, 0, 2), Command(125, 0, 0, 0, 100));
+            Frames(5);
+
+            Assert.Equal(potions + 2, Globals.game_party.item_number(potion));
+            Assert.Equal(gold + 100, Globals.game_party.gold);
+        }
+
+        [Fact]
+        public void SelfSwitchSetByTheEventTurnsItToItsNextPage()
+        {
+            NewGame();
+            Event.Page first = new Event.Page() { list = new[] { Command(123, 0, "A", 0), Command(0, 0) } };
+            Event.Page second = new Event.Page() { list = new[] { Command(0, 0) } };
+            second.condition.self_switch_valid = true;
+            second.condition.self_switch_ch = 'A';
+            Event eve = new Event() { id = 99, name = "Chest", x = 1, y = 1, pages = new[] { first, second } };
+            Game_Event chest = new Game_Event(Globals.game_map.map_id, eve);
+            Globals.game_map.events[eve.id] = chest;
+            Assert.Same(first.list, chest.list);
+
+            chest.start();
+            RunUntil(() => !Globals.game_map.interpreter.running());
+            Frames(1);
+
+            Assert.True(chest.selfSwitches['A' - 'A' + 4]);
+            Assert.Same(second.list, chest.list);
+        }
+
+        [Fact]
+        public void TransferTakesThePlayerToTheOtherMapAndBack()
+        {
+            NewGame();
+            int start = Globals.game_map.map_id;
+            int other = start == 1 ? 2 : 1;
+
+            Run(Command(201, 0, 0, other, 3, 4, 2));
+            RunUntil(() => !Globals.game_player.transfer);
+            Assert.Equal(other, Globals.game_map.map_id);
+            Assert.Equal(3, Globals.game_player.x);
+            Assert.Equal(4, Globals.game_player.y);
+
+            Run(Command(201, 0, 0, start, 5, 6, 8));
+            RunUntil(() => !Globals.game_player.transfer);
+            Assert.Equal(start, Globals.game_map.map_id);
+            Assert.Equal(5, Globals.game_player.x);
+            Assert.Equal(6, Globals.game_player.y);
+            Assert.IsType<Scene_Map>(Globals.scene);
+        }
+    }
+}
