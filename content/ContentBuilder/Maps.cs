@@ -1,4 +1,4 @@
-// Maps: Map001 (the start map, a walled village with NPC events) and Map002 (a field with encounters),
+// Maps: Map001 (the start map, a walled village with NPC events), Map002 (a field with encounters) and Map428 (the battle ground),
 // with their events as RPG Maker VX event commands whose parameters are what Game_Interpreter's command_XXX read.
 using System;
 using System.Collections.Generic;
@@ -19,6 +19,7 @@ namespace ContentBuilder
         {
             yield return Map001();
             yield return Map002();
+            yield return Map428();
         }
 
         #region commands
@@ -185,6 +186,7 @@ namespace ContentBuilder
             {
                 Cmd(355, 0, "#XNA log_add_quest(Q_LostRing,2,1)"),
                 Cmd(355, 0, "#XNA log_end_quest(Q_LostRing)"),
+                Cmd(355, 0, "#XNA achievement_unlock 31"),   // achievement 31: a sidequest completed
                 Cmd(125, 0, 0, 0, 50),
                 Cmd(123, 0, "A", 0),
             }));
@@ -196,7 +198,7 @@ namespace ContentBuilder
             map.events[7] = Event(7, "Quest giver", 11, 8, ask, thank, done);
 
             // 8: transfer to map 2 (player touch).
-            map.events[8] = Event(8, "To the field", 10, 13, Page("", 0, 1, new[] { Cmd(201, 0, 0, 2, 10, 11, 8) }));
+            map.events[8] = Event(8, "To the field", 10, 13, Page("", 0, 1, new[] { Cmd(355, 0, "#XNA achievement_unlock 1"), Cmd(201, 0, 0, 2, 10, 11, 8) }));   // achievement 1: a place reached
             return map;
         }
 
@@ -208,6 +210,12 @@ namespace ContentBuilder
             map.events[1] = Event(1, "To the village", 10, 13, Page("", 0, 1, new[] { Cmd(201, 0, 0, 1, 10, 11, 8) }));
             map.events[2] = Event(2, "Wanderer", 6, 6, Page("People1", 5, 0, Text(0, "Monsters roam this field.")));
             return map;
+        }
+
+        /// <summary>Map428: the ground the battles are fought on (Spriteset_Battle's battle map where no tile names another).</summary>
+        static Map Map428()
+        {
+            return NewMap(428);
         }
 
         #endregion

@@ -7,6 +7,7 @@ namespace ProjectOne
     {
         Game1 game1;
         private AppId_t appId;
+        private Callback<UserStatsReceived_t> userStatsReceived;
 
         // https://partner.steamgames.com/doc/features/achievements/ach_html5#id_coding
         Dictionary<int, string> apiNames = new Dictionary<int, string>()
@@ -70,6 +71,7 @@ namespace ProjectOne
         {
             this.game1 = game1;
             appId = SteamUtils.GetAppID();
+            userStatsReceived = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
             getSteamStats();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ProjectOne;
 using System.Threading.Tasks;
@@ -9,6 +10,8 @@ namespace ProjectOne
     public abstract class AchievementProviderBase
     {
         int _syncronizing_id;
+        /// <summary>The achievements earned and not yet shown by the popup, oldest first.</summary>
+        Queue<int> earned_to_show = new Queue<int>();
 
         public abstract bool Connected { get; }
         public abstract void Connect();
@@ -213,8 +216,27 @@ namespace ProjectOne
                 Globals.game_achieves[achi_id].steps = steps;
 
                 publish_steps(achi_id, steps, max_steps);
+                if (steps == max_steps && old_steps < max_steps)
+                {
+                    earned_to_show.Enqueue(achi_id);
+                }
             }
         }
+
+        /// <summary>
+        /// Updates the map's popup: when it is free, it shows the next achievement earned.
+        /// </summary>
+        internal void update_popup(Window_AchiMessage window)
+        {
+            if (window.timeTemp == 0 && earned_to_show.Count > 0)
+            {
+                int achi_id = earned_to_show.Dequeue();
+                // one line that the window draws whole (no longer than Window_Help draws without scrolling)
+                window.set_text(string.Format("{0}: {1}", Vocab.achi_earned, Vocab.achi[achi_id - 1]));
+            }
+            window.Update();
+        }
+
         public virtual void reset_achievements()
         {
             foreach (var achi in Globals.game_achieves.Values)
