@@ -11,31 +11,11 @@ using Xunit;
 
 namespace ProjectOne.Tests
 {
-    public class AchievementTests : IClassFixture<AchievementTests.GameWindow>
+    [Collection("Game")]
+    public class AchievementTests
     {
-        /// <summary>One Game1 for the class: its device, its content, and a save folder of its own.</summary>
-        public class GameWindow : IDisposable
+        public AchievementTests(GameHost host)
         {
-            public Game1 game;
-
-            public GameWindow()
-            {
-                Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-                FileTools.Init("ProjectOne.Tests-" + Guid.NewGuid());
-                Preferences.Load();
-                Globals.clear_stack();           // nothing left over from the tests before
-                game = new Game1();
-                game.RunOneFrame();
-                Vocab.lang = Preferences.active_language_string;
-                Globals.LoadDictionaries();
-                Globals.LoadFont(true);
-            }
-
-            public void Dispose()
-            {
-                Globals.clear_stack();
-                game.Dispose();
-            }
         }
 
         [Fact]
@@ -44,12 +24,8 @@ namespace ProjectOne.Tests
             Globals.AchiProvider = new AchievementProvider();
             Globals.clear_stack();
             Globals.scene_stack_push(new Scene_Title(false, false));
-            for (int accept = 0; accept < 2; accept++)   // New Game, then the difficulty
-            {
-                Globals.Input.delayedAccept = true;
-                Globals.scene.Update();
-                Globals.Input.delayedAccept = false;
-            }
+            GameHost.Accept();   // New Game
+            GameHost.Accept();   // the difficulty
             Scene_Map map = Assert.IsType<Scene_Map>(Globals.scene);
             Window_AchiMessage popup = map.all_windows.OfType<Window_AchiMessage>().Single();
             SteamUserStats.Achievements.Clear();

@@ -16,6 +16,7 @@ using Xunit;
 
 namespace ProjectOne.Tests
 {
+    [Collection("Game")]
     public class CloudTests : IDisposable
     {
         private readonly string temp = Path.Combine(Path.GetTempPath(), "cloudtests-" + Guid.NewGuid().ToString("N"));
@@ -24,7 +25,7 @@ namespace ProjectOne.Tests
         private readonly SkydriveService.Service service;
         private readonly string oldRoot = FileTools.root;
 
-        public CloudTests()
+        public CloudTests(GameHost host)
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -48,25 +49,6 @@ namespace ProjectOne.Tests
             Environment.SetEnvironmentVariable("SKYDRIVE_API_URL", null);
             Environment.SetEnvironmentVariable("SKYDRIVE_AUTH_URL", null);
             Directory.Delete(temp, true);
-        }
-
-        /// <summary>A graphics device for the windows' cache (run under Xvfb), unless another test made one.</summary>
-        private sealed class DeviceHost : Game
-        {
-            public DeviceHost() { new GraphicsDeviceManager(this); }
-
-            protected override void LoadContent()
-            {
-                SpriteBatch batch = new SpriteBatch(GraphicsDevice);
-                try
-                {
-                    Cache.initialize(new GameServices() { GraphicsDevice = GraphicsDevice, spriteBatch = batch, contentManager = new MyContentManager(Services, "Content") }, batch);
-                }
-                catch (Microsoft.Xna.Framework.Content.ContentLoadException)
-                {
-                    // no Content folder beside the tests: the windowskin is the cache's missing texture
-                }
-            }
         }
 
         private static SortedDictionary<string, string> FilesUnder(string folder)
@@ -118,8 +100,6 @@ namespace ProjectOne.Tests
             File.WriteAllText(Path.Combine(drive, "notes.txt"), "notes");
             File.WriteAllText(Path.Combine(drive, "DeD_saves.zip"), "zip");
 
-            if (Cache.Device == null)
-                new DeviceHost().RunOneFrame();
             Window_PickFile picker = new Window_PickFile();
             picker.help_window = new Window_Help();
             picker.progressBar = new ProgressBar();

@@ -15,11 +15,13 @@ namespace ProjectOne.Tests
         public Game1 game;
         /// <summary>The first title that the start reached.</summary>
         internal Scene_Title title;
+        private string root;
 
         public GameHost()
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             FileTools.Init("ProjectOne.Tests-" + Guid.NewGuid());
+            root = FileTools.root;
             Preferences.Load();
             Preferences.instance.favored_language = 1;
             game = new Game1();
@@ -64,7 +66,8 @@ namespace ProjectOne.Tests
         {
             Globals.clear_stack();
             game.Dispose();
-            Directory.Delete(FileTools.root, true);
+            if (Directory.Exists(root))
+                Directory.Delete(root, true);
         }
     }
 

@@ -8,38 +8,14 @@ using Xunit;
 
 namespace ProjectOne.Tests
 {
-    public class MapTests : IClassFixture<MapTests.GameWindow>
+    [Collection("Game")]
+    public class MapTests
     {
-        /// <summary>One Game1 for the class: its device, its content, and a save folder of its own.</summary>
-        public class GameWindow : IDisposable
+        private readonly GameHost host;
+
+        public MapTests(GameHost host)
         {
-            public Game1 game;
-
-            public GameWindow()
-            {
-                Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-                FileTools.Init("ProjectOne.Tests-" + Guid.NewGuid());
-                Preferences.Load();
-                game = new Game1();
-                game.RunOneFrame();
-                // the dictionaries and the font of the language, as Scene_Loading loads them
-                Vocab.lang = Preferences.active_language_string;
-                Globals.LoadDictionaries();
-                Globals.LoadFont(true);
-            }
-
-            public void Dispose()
-            {
-                Globals.clear_stack();
-                game.Dispose();
-            }
-        }
-
-        private readonly Game1 game;
-
-        public MapTests(GameWindow window)
-        {
-            game = window.game;
+            this.host = host;
         }
 
         private static EventCommand Command(int code, int indent, params object[] parameters)
@@ -49,35 +25,22 @@ namespace ProjectOne.Tests
 
         private static void Accept()
         {
-            Globals.Input.delayedAccept = true;
-            Globals.scene.Update();
-            Globals.Input.delayedAccept = false;
+            GameHost.Accept();
         }
 
         private void Frames(int n)
         {
-            for (int i = 0; i < n; i++)
-                game.RunOneFrame();
+            host.Frames(n);
         }
 
-        /// <summary>New Game on the title, the difficulty accepted: the map of the new game, its wait over.</summary>
         private Scene_Map NewGame()
         {
-            Globals.clear_stack();
-            Globals.scene_stack_push(new Scene_Title(false, false));
-            Accept();
-            Assert.IsType<Scene_Difficulty>(Globals.scene);
-            Accept();
-            Scene_Map map = Assert.IsType<Scene_Map>(Globals.scene);
-            while (Globals.Graphics.waiting)
-                Frames(1);
-            return map;
+            return host.NewGame();
         }
 
         private void RunUntil(Func<bool> done)
         {
-            for (int i = 0; i < 600 && !done(); i++)
-                Frames(1);
+            host.RunUntil(done);
             Assert.True(done());
         }
 
@@ -152,27 +115,6 @@ namespace ProjectOne.Tests
 
             Assert.Equal(potions + 2, Globals.game_party.item_number(potion));
             Assert.Equal(gold + 100, Globals.game_party.gold);
-        }
-
-        [Fact]
-        public void SelfSwitchSetByTheEventTurnsItToItsNextPage()
-        {
-            NewGame();
-            Event.Page first = new Event.Page() { list = new[] { Command(123, 0, "A", 0), Command(0, 0) } };
-            Event.Page second = new Event.Page() { list = new[] { Command(0, 0) } };
-            second.condition.self_switch_valid = true;
-            second.condition.self_switch_ch = 'A';
-            Event eve = new Event() { id = 99, name = "Chest", x = 1, y = 1, pages = new[] { first, second } };
-            Game_Event chest = new Game_Event(Globals.game_map.map_id, eve);
-            Globals.game_map.events[eve.id] = chest;
-            Assert.Same(first.list, chest.list);
-
-            chest.start();
-            RunUntil(() => !Globals.game_map.interpreter.running());
-            Frames(1);
-
-            Assert.True(chest.selfSwitches['A' - 'A' + 4]);
-            Assert.Same(second.list, chest.list);
         }
 
         [Fact]

@@ -9,51 +9,37 @@ using Xunit;
 
 namespace ProjectOne.Tests
 {
+    [Collection("Game")]
     public class OptionsTests
     {
-        private static void Accept()
+        public OptionsTests(GameHost host)
         {
-            Globals.Input.delayedAccept = true;
-            Globals.scene.Update();
-            Globals.Input.delayedAccept = false;
         }
 
         [Fact]
         public void SoundTurnedOffInTheOptionsOfTheTitleIsKeptInThePreferencesFile()
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-            FileTools.Init("ProjectOne.Tests-" + Guid.NewGuid());
-            Preferences.Load();
-            Preferences.instance.favored_language = 1;
-            Steamworks.SteamApps.Subscribed = true;
-            // a Game1 starts locked until its first frames (a Game1 of another test may have unlocked it)
-            ApplicationUtilities.LockGame = true;
             try
             {
-                using (Game1 game = new Game1())
-                {
-                    for (int frame = 0; frame < 200 && !(Globals.scene is Scene_Title); frame++)
-                        game.RunOneFrame();
-                    Globals.scene.all_windows.OfType<Window_Command>().First(w => w.commands.Contains(Vocab.options)).index = 2;
-                    Accept();
-                    Assert.IsType<Scene_Options>(Globals.scene);
+                Globals.clear_stack();
+                Globals.scene_stack_push(new Scene_Title(false, false));
+                Globals.scene.all_windows.OfType<Window_Command>().First(w => w.commands.Contains(Vocab.options)).index = 2;
+                GameHost.Accept();
+                Assert.IsType<Scene_Options>(Globals.scene);
 
-                    Assert.False(Preferences.IsMuted);
-                    Globals.scene.all_windows.OfType<Window_Command>().Single(w => w.commands == Vocab.options_names).index = Scene_Options.SOUND;
-                    Accept();
+                Assert.False(Preferences.IsMuted);
+                Globals.scene.all_windows.OfType<Window_Command>().Single(w => w.commands == Vocab.options_names).index = Scene_Options.SOUND;
+                GameHost.Accept();
 
-                    Assert.True(FileTools.FileExists("Options.rvdata"));
-                    Preferences.instance = null;
-                    Assert.True(Preferences.Load());
-                    Assert.True(Preferences.IsMuted);
-                    Globals.clear_stack();
-                }
+                Assert.True(FileTools.FileExists("Options.rvdata"));
+                Preferences.instance = null;
+                Assert.True(Preferences.Load());
+                Assert.True(Preferences.IsMuted);
             }
             finally
             {
-                Steamworks.SteamApps.Subscribed = false;
                 Preferences.IsMuted = false;
-                Directory.Delete(FileTools.root, true);
+                Globals.clear_stack();
             }
         }
 

@@ -8,35 +8,24 @@ namespace ProjectOne.Tests
 {
     /// <summary>
     /// The start of the game: Program's path through Game1 to the title, and the shipped dictionaries.
-    /// Runs the real Game1 (under Xvfb: see README).
+    /// The start is GameHost's: the real Game1 from Program's path (under Xvfb: see README).
     /// </summary>
+    [Collection("Game")]
     public class StartupTests
     {
+        private readonly GameHost host;
+
+        public StartupTests(GameHost host)
+        {
+            this.host = host;
+        }
+
         [Fact]
         public void GameStartsThroughLoadingToTheTitleWithItsCommands()
         {
-            FileTools.Init("ProjectOne.Tests-" + Guid.NewGuid());
-            Preferences.Load();
-            Preferences.instance.favored_language = 1;
-            Steamworks.SteamApps.Subscribed = true;
-            try
-            {
-                using (Game1 game = new Game1())
-                {
-                    for (int frame = 0; frame < 200 && !(Globals.scene is Scene_Title); frame++)
-                        game.RunOneFrame();
-                    game.RunOneFrame();
-
-                    Assert.IsType<Scene_Title>(Globals.scene);
-                    Window_Command commands = Globals.scene.all_windows.OfType<Window_Command>().Single();
-                    Assert.Equal(new[] { Vocab.new_game, Vocab.continue_, Vocab.options, Vocab.extra, Vocab.shutdown }, commands.commands);
-                    Assert.Equal("New game", Vocab.new_game);
-                }
-            }
-            finally
-            {
-                Steamworks.SteamApps.Subscribed = false;
-            }
+            Assert.NotNull(host.title);
+            Window_Command commands = host.title.all_windows.OfType<Window_Command>().Single();
+            Assert.Equal(new[] { "New game", "Continue", "Options", "Extra", "Quit game" }, commands.commands);
         }
 
         [Fact]
