@@ -198,6 +198,13 @@ namespace ContentBuilder
             map.events[7] = Event(7, "Quest giver", 11, 8, ask, thank, done);
 
             // 8: transfer to map 2 (player touch).
+            // 9: a skill teacher (355 + 655: the powers it teaches, by name).
+            map.events[9] = Event(9, "Teacher", 14, 8, Page("People1", 6, 0, Text(0, "I can teach you powers.").Concat(new[]
+            {
+                Cmd(355, 0, "#XNA SkillShop Processing"),
+                Cmd(655, 0, "[Fire] [Heal] [Guard Up] [Poison Sting] [Sleep]"),
+            })));
+
             map.events[8] = Event(8, "To the field", 10, 13, Page("", 0, 1, new[] { Cmd(355, 0, "#XNA achievement_unlock 1"), Cmd(201, 0, 0, 2, 10, 11, 8) }));   // achievement 1: a place reached
             return map;
         }

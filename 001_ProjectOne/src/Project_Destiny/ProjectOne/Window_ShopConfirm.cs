@@ -45,6 +45,7 @@ namespace ProjectOne
         {
             this.item = item;
             this.price = price;
+            this.mode = mode;
         }
 
         public override void Draw()

@@ -37,6 +37,7 @@ namespace ProjectOne
             this.max = max;
             this.price = price;
             this.number = 1;
+            this.mode = mode;
         }
 
         public override void Draw()
