@@ -394,6 +394,7 @@ namespace ProjectOne
             BGS.fade( 800 );
             ME.fade( 800 );
             Globals.data_map = null;
+            Globals.screenTex = null;
             Globals.clear_stack();
             Globals.scene_stack_push( new Scene_Title( false, false ) );
             Globals.Initialize( false );
@@ -440,6 +441,9 @@ namespace ProjectOne
                 {
                     updatePauseMenu();
                 }
+            } else if( can_pause && Globals.Graphics.can_pause && Globals.Input.click( Command.PAUSE ) )
+            {
+                paused = true;
             }
         }
 

@@ -56,14 +56,10 @@ namespace ProjectOne
 
         public override void Update()
         {
+            bool was_paused = paused;   // the key that closed the pause menu is not the map's
             base.Update();
-            if (paused || Globals.Graphics.waiting)
+            if (was_paused || paused || Globals.Graphics.waiting)
             {
-                return;
-            }
-            if (can_pause && Globals.Input.click(Command.PAUSE))
-            {
-                paused = true;
                 return;
             }
             if (spriteset == null)
