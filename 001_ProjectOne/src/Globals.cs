@@ -249,6 +249,7 @@ namespace ProjectOne
             Sound = new SoundManager();
             AudioFile.Sound = Sound;
             Scene_Base.pauseMenuOverlay = new Texture2D(Device, 1, 1);
+            Scene_Base.pauseMenuOverlay.SetData(new[] { Color.Black.preMultiplied(164) });
 
             data_system = Content.Load<RPG.System>("Data/System");
             data_actors = Content.Load<Actor[]>("Data/Actors");

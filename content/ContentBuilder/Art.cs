@@ -58,10 +58,12 @@ namespace ContentBuilder
             foreach (string name in new[] { "Actor1", "People1", "Missing", "ni", "na", "mi", "jj" })
                 Png(gfx, "Faces/" + name, 384, 192, 240, 200, 170);
 
-            // Battlers: enemies as 3x4 frames of 32x32 (a name ending in 96x128); the party as character sheets.
+            // Battlers: 3 frames a row, a row a character (Sprite_BattleCharacter: a third of the width, a quarter of the
+            // height), 32x32; the party's sheet holds its four heroes by character index. Shadow: under each battler.
             foreach (string name in new[] { "Slime96x128", "Bat96x128", "Orc96x128" })
                 Png(gfx, "Battlers/" + name, 96, 128, 120, 200, 120);
-            Png(gfx, "Battlers/Actor1", 384, 256, 220, 180, 140);
+            Png(gfx, "Battlers/Actor1", 96, 128, 220, 180, 140);
+            Png(gfx, "System/Shadow", 32, 8, 0, 0, 0, 96);
 
             // Animations: 5 cells of 192x192 a row.
             foreach (string name in new[] { "Hit", "Poison", "Fire", "Heal" })

@@ -67,7 +67,14 @@ namespace ProjectOne
             create_actors();   // 味方スプライトの作成
             create_pictures(); // ピクチャスプライトの作成
             create_pointer();
-            deathEffect = Globals.Content.Load<Effect>("FX\\Death");
+            try
+            {
+                deathEffect = Globals.Content.Load<Effect>("FX\\Death");
+            }
+            catch (ContentLoadException)
+            {
+                // no effect where shaders cannot be built (Linux): the collapse only fades
+            }
             update(null, null);
         }
         //--------------------------------------------------------------------------
@@ -370,8 +377,11 @@ namespace ProjectOne
             {
                 for (int i = 0; i < collapsing_sprites.Count; i++)
                 {
-                    deathEffect.Parameters["t"].SetValue((collapseDuration -collapsing_timers[i]) * 4);
-                    deathEffect.CurrentTechnique.Passes[0].Apply();
+                    if (deathEffect != null)
+                    {
+                        deathEffect.Parameters["t"].SetValue((collapseDuration -collapsing_timers[i]) * 4);
+                        deathEffect.CurrentTechnique.Passes[0].Apply();
+                    }
                     collapsing_sprites[i].opacity = (byte)Math.Min(Math.Max((int)(collapsing_timers[i] / collapseDuration * 255), 0), 255);
                     collapsing_sprites[i].Draw((int)Globals.game_battle.screen.shake);
                 }

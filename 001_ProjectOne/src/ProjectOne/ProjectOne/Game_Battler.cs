@@ -66,7 +66,7 @@ namespace ProjectOne
 		public List<int> _remained_states;
 		public int screen_x;
 		public int screen_y;
-		public static int[] tred;
+		public static int[] tred = { 0 };   // turn reduction by initiative: nothing fills the table, so no reduction
 		public bool extra_turn;
 		internal int cached_maxhp;
 		internal int cached_maxmp;

@@ -1,0 +1,153 @@
+// BattleTests: the battle (Scene_Battle) in the real Game1 over the built content, started as the map starts it and
+// fought to victory with the accept key, lost, and refused an escape; then the rules it rests on (BattleRuleTests):
+// the guard, and a state a power adds and a hit takes off.
+using System;
+using RPG;
+using Xunit;
+
+namespace ProjectOne.Tests
+{
+    [Collection("Game")]
+    public class BattleTests
+    {
+        private readonly GameHost host;
+
+        public BattleTests(GameHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>On the map of a new game, troop 1 (two slimes) set up as the map's encounter does; the battle it calls.</summary>
+        private Scene_Battle Encounter(bool can_escape, bool can_lose)
+        {
+            host.NewGame();
+            Globals.game_troop.setup(1);
+            Globals.game_troop.can_escape = can_escape;
+            Globals.game_troop.can_lose = can_lose;
+            Globals.game_temp.next_scene = "battle";
+            host.RunUntil(() => Globals.scene is Scene_Battle);
+            return Assert.IsType<Scene_Battle>(Globals.scene);
+        }
+
+        /// <summary>Frames with the accept key pressed every other frame, while the battle is the scene.</summary>
+        private void Play(Scene_Battle battle, int frames)
+        {
+            for (int i = 0; i < frames && Globals.scene == battle; i++)
+            {
+                Globals.Input.delayedAccept = i % 2 == 0;
+                host.Frames(1);
+            }
+            Globals.Input.delayedAccept = false;
+        }
+
+        [Fact]
+        public void AWeakTroopAttackedUntilItFallsIsWonWithItsExperienceAndGold()
+        {
+            Scene_Battle battle = Encounter(true, false);
+            int gold = Globals.game_party.gold;
+            int exp = 0;
+            foreach (Game_Actor actor in Globals.game_party.members())
+                exp += actor.exp;
+            int troop_gold = 0;
+            foreach (Game_Enemy enemy in Globals.game_troop.members())
+                troop_gold += enemy.gold;
+
+            Play(battle, 20000);
+
+            Assert.IsType<Scene_Map>(Globals.scene);
+            Assert.False(Globals.game_temp.in_battle);
+            Assert.Same(Globals.game_map, Globals.game_set);
+            Assert.Equal(gold + troop_gold, Globals.game_party.gold);
+            int gained = -exp;
+            foreach (Game_Actor actor in Globals.game_party.members())
+                gained += actor.exp;
+            Assert.True(gained > 0);
+        }
+
+        [Fact]
+        public void TheWholePartyKnockedOutLosesAnEventBattleThatMayBeLost()
+        {
+            int result = -1;
+            Scene_Battle battle = Encounter(true, true);
+            Globals.game_temp.battle_proc = delegate(int n) { result = n; };
+            foreach (Game_Battler actor in Globals.game_party.members())
+                actor.hp = 0;
+
+            host.RunUntil(() => Globals.scene != battle);
+
+            Assert.Equal(2, result);
+            Assert.IsType<Scene_Map>(Globals.scene);
+            foreach (Game_Battler actor in Globals.game_party.members())
+                Assert.Equal(1, actor.hp);
+        }
+
+        [Fact]
+        public void AnEventBattleThatForbidsEscapeRefusesIt()
+        {
+            Scene_Battle battle = Encounter(false, false);
+            host.RunUntil(() => battle.active_battler is Game_Actor);
+            Assert.IsType<Game_Actor>(battle.active_battler);
+
+            Assert.False(battle.command_escape());
+
+            host.Frames(60);
+            Assert.Same(battle, Globals.scene);
+            Assert.True(Globals.game_temp.in_battle);
+        }
+    }
+
+    public class BattleRuleTests
+    {
+        public BattleRuleTests()
+        {
+            TestWorld.NewGame();
+            Globals.data_states = new[]
+            {
+                new State() { id = 1, name = "Dead", restriction = 4, state_set = new int[0], element_set = new int[0] },
+                new State() { id = 2, name = "Sleep", restriction = 4, release_by_damage = true, hold_turn = 3, state_set = new int[0], element_set = new int[0] },
+            };
+            Enemy slime = new Enemy() { id = 1, name = "Slime", maxhp = 999, atk = 50, eva = 0,
+                element_ranks = new Table(5), state_ranks = new Table(3) };
+            for (int i = 0; i < slime.element_ranks.data.Length; i++)
+                slime.element_ranks.data[i] = 3;   // every element strikes in full
+            slime.state_ranks.data[2] = 1;   // sleep always takes
+            Globals.data_enemies = new[] { slime };
+            Globals.data_skills = new[] { new Skill() { id = 1, name = "Sleep", scope = 1, occasion = 1, plus_state_set = new[] { 2 }, minus_state_set = new int[0], element_set = new int[0] } };
+        }
+
+        [Fact]
+        public void AGuardedHitIsHalved()
+        {
+            Game_Enemy slime = new Game_Enemy(0, 1);
+            Game_Actor hero = Globals.game_party.actor(0);
+            Globals.rangen = new Random(3);
+            hero.make_attack_damage_value(slime);
+            int open = hero.hp_damage;
+            hero.guarding = true;
+            Globals.rangen = new Random(3);
+            hero.make_attack_damage_value(slime);
+
+            Assert.True(open > 1);
+            Assert.Equal(open / 2, hero.hp_damage);
+        }
+
+        [Fact]
+        public void SleepFromAPowerTakesAndADamagingHitWakes()
+        {
+            Game_Enemy slime = new Game_Enemy(0, 1);
+            Game_Actor hero = Globals.game_party.actor(0);
+            Skill sleep = Globals.data_skills[0];
+
+            slime.skill_effect_part1(hero, sleep);
+            slime.skill_effect_part2(hero, sleep);
+            Assert.True(slime.state(2));
+            Assert.False(slime.movable);
+
+            slime.attack_effect_part1(hero);
+            slime.attack_effect_part2(hero);
+            Assert.True(slime.hp_damage > 0);
+            Assert.False(slime.state(2));
+            Assert.Contains(2, slime._removed_states);
+        }
+    }
+}
