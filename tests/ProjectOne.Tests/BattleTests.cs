@@ -82,6 +82,18 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void TheWholePartyKnockedOutInABattleThatCannotBeLostIsGameOver()
+        {
+            Scene_Battle battle = Encounter(true, false);
+            foreach (Game_Battler actor in Globals.game_party.members())
+                actor.hp = 0;
+
+            host.RunUntil(() => Globals.scene != battle);
+
+            Assert.IsType<Scene_Gameover>(Globals.scene);
+        }
+
+        [Fact]
         public void AnEventBattleThatForbidsEscapeRefusesIt()
         {
             Scene_Battle battle = Encounter(false, false);
