@@ -1,0 +1,108 @@
+// MenuTests: the main menu (Scene_Menu) opened from the map of a new game in the real Game1 under Xvfb, its
+// items screen healing an actor; then the rules the menu's screens rest on, over the small TestWorld database.
+using System;
+using System.IO;
+using RPG;
+using Xunit;
+
+namespace ProjectOne.Tests
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        private readonly GameHost host;
+
+        public MenuTests(GameHost host)
+        {
+            this.host = host;
+        }
+
+        private void RunUntil(Func<bool> done)
+        {
+            host.RunUntil(done);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void MenuOpenedOnTheMapReachesTheItemsWhereAPotionHealsAndIsUsedUp()
+        {
+            host.NewGame();
+            Game_Actor hero = Globals.game_party.actor(0);
+            Item potion = Globals.data_items[0];
+            Globals.game_party.gain_item(potion, 2);
+            int potions = Globals.game_party.item_number(potion);
+            hero.hp = 10;
+
+            // the interpreter's "menu" (command 351), as an event or the menu key asks it of the map
+            Globals.game_map.interpreter.setup(new[] { new EventCommand() { code = 351, parameters = new object[0] }, new EventCommand() });
+            RunUntil(() => Globals.scene is Scene_Menu && !Globals.scene.transitioning);
+            GameHost.Accept();                                    // Items
+            RunUntil(() => Globals.scene is Scene_Item && !Globals.scene.transitioning);
+            GameHost.Accept();                                    // the items' page
+            GameHost.Accept();                                    // the potion
+            GameHost.Accept();                                    // on the first actor
+
+            Assert.Equal(10 + potion.hp_recovery, hero.hp);
+            Assert.Equal(potions - 1, Globals.game_party.item_number(potion));
+        }
+    }
+
+    /// <summary>
+    /// The rules the menu's screens rest on: who may wear what, what a power costs, what an item may be used on.
+    /// </summary>
+    public class MenuRulesTests
+    {
+        public MenuRulesTests()
+        {
+            TestWorld.NewGame();
+        }
+
+        [Fact]
+        public void OnlyTheClassesThatMayWearAWeaponEquipIt()
+        {
+            Game_Actor fighter = Globals.game_party.actor(0);
+            Game_Actor mage = Globals.game_party.actor(1);
+            Weapon sword = Globals.data_weapons[0];
+            Armor shield = Globals.data_armors[0];
+
+            Assert.True(fighter.equippable(sword));
+            Assert.False(mage.equippable(sword));
+            Assert.True(mage.equippable(shield));
+
+            Globals.game_party.gain_item(sword, 1);
+            fighter.change_equip(0, sword);
+            Assert.Equal(sword.id, fighter.weapon_id);
+            Assert.Equal(0, Globals.game_party.item_number(sword));
+            fighter.change_equip(0, null);
+            Assert.Equal(0, fighter.weapon_id);
+            Assert.Equal(1, Globals.game_party.item_number(sword));
+        }
+
+        [Fact]
+        public void APowerIsCastFromTheMenuOnlyWithTheMpItCosts()
+        {
+            Game_Actor mage = Globals.game_party.actor(1);
+            Skill heal = Globals.data_skills[0];
+
+            mage.mp = heal.mp_cost;
+            Assert.True(mage.skill_can_use_menu(heal));
+            mage.mp = heal.mp_cost - 1;
+            Assert.False(mage.skill_can_use_menu(heal));
+        }
+
+        [Fact]
+        public void AHealingItemUsedOnADeadActorIsRefused()
+        {
+            Game_Actor fighter = Globals.game_party.actor(0);
+            Item potion = Globals.data_items[0];
+            fighter._hp = 0;                             // knocked out, as a battle leaves him
+            fighter.add_state(1);
+            Assert.True(fighter.dead);
+
+            fighter.item_effect(fighter, potion);
+
+            Assert.True(fighter.skipped);
+            Assert.Equal(0, fighter.hp);
+        }
+    }
+}
