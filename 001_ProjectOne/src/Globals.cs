@@ -282,6 +282,22 @@ namespace ProjectOne
             item_dictionary = Cache.LoadDictionary(Paths.item);
             item_dictionary_en = Cache.LoadDictionary(Paths.item_en);
             itemNames = ItemNames(data_items, data_weapons, data_armors);
+            game_sidequests = LoadSidequests();
+        }
+
+        /// <summary>The sidequests of the chosen language: each entry of its dictionary is a chain of levels.</summary>
+        private static List<Game_Sidequest> LoadSidequests()
+        {
+            List<Game_Sidequest> sidequests = new List<Game_Sidequest>();
+            LocalDictionary dictionary = Cache.LoadDictionary(Paths.Sidequests);
+            foreach (string name in dictionary.Keys)
+            {
+                Game_Sidequest[] levels = Sidequest_Factory.Create(name, dictionary[name]);
+                for (int i = 1; i < levels.Length; i++)
+                    levels[0].Chain(levels[i]);
+                sidequests.AddRange(levels);
+            }
+            return sidequests;
         }
 
         private static Dictionary<string, int[]> ItemNames(Item[] items, Weapon[] weapons, Armor[] armors)

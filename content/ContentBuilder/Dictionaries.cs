@@ -1,5 +1,5 @@
 // Dictionaries: the LocalDictionary .xnb files (reader ProjectOne.CustomLocalDictionary): Data/Vocab_<lang> from
-// content/Vocab/Vocab_<lang>.txt, and Data/Event_Dictionary_<lang>, Item_Dictionary_<lang>, QuestLog_<lang>
+// content/Vocab/Vocab_<lang>.txt, and Data/Event_Dictionary_<lang>, Item_Dictionary_<lang>, QuestLog_<lang>, Scripts/Sidequests_<LANG>
 // from Texts.cs. Payload: Int32 count, then for each entry the key, Int32 count of words and the words.
 using System;
 using System.Collections.Generic;
@@ -22,6 +22,8 @@ namespace ContentBuilder
                 WriteDictionary(Path.Combine(data, "Event_Dictionary_" + lang + ".xnb"), Texts.Of(Texts.Events, l));
                 WriteDictionary(Path.Combine(data, "Item_Dictionary_" + lang + ".xnb"), Texts.Of(Texts.ItemNames, l));
                 WriteDictionary(Path.Combine(data, "QuestLog_" + lang + ".xnb"), Texts.Of(Texts.Quests, l));
+                Directory.CreateDirectory(Path.Combine(data, "..", "Scripts"));
+                WriteDictionary(Path.Combine(data, "..", "Scripts", "Sidequests_" + lang.ToUpperInvariant() + ".xnb"), Texts.Of(Texts.Sidequests, l));
             }
         }
 

@@ -60,6 +60,19 @@ namespace ContentBuilder
                 "丢失的戒指\n一位老妇人丢失了她的戒指。\n戒指回到了主人手中。" },
         };
 
+        // Sidequests: the key (its English name), then its description and its levels as Sidequest_Factory reads
+        // them ("kill <count> <enemy or tag> to gain: <count> gold|<item>"), the levels in English in every language.
+        public static readonly string[][] Sidequests =
+        {
+            new[] { "Slime hunt",
+                "Slimes plague the field.\nkill 2 slime to gain: 30 gold\nkill 4 slime to gain: 1 potion",
+                "Gli slime infestano il campo.\nkill 2 slime to gain: 30 gold\nkill 4 slime to gain: 1 potion",
+                "Слизни заполонили поле.\nkill 2 slime to gain: 30 gold\nkill 4 slime to gain: 1 potion",
+                "Los slimes plagan el campo.\nkill 2 slime to gain: 30 gold\nkill 4 slime to gain: 1 potion",
+                "Schleime plagen das Feld.\nkill 2 slime to gain: 30 gold\nkill 4 slime to gain: 1 potion",
+                "史莱姆在田野里肆虐。\nkill 2 slime to gain: 30 gold\nkill 4 slime to gain: 1 potion" },
+        };
+
         /// <summary>The entries of a table in language number l.</summary>
         public static List<KeyValuePair<string, string[]>> Of(string[][] table, int l)
         {
@@ -72,7 +85,7 @@ namespace ContentBuilder
         /// <summary>Every text of language number l (for the font's characters).</summary>
         public static IEnumerable<string> All(int l)
         {
-            foreach (string[][] table in new[] { Events, ItemNames, Quests })
+            foreach (string[][] table in new[] { Events, ItemNames, Quests, Sidequests })
                 foreach (string[] row in table)
                     yield return row[1 + l];
         }

@@ -2,6 +2,7 @@
 // fought to victory with the accept key, lost, and refused an escape; then the rules it rests on (BattleRuleTests):
 // the guard, and a state a power adds and a hit takes off.
 using System;
+using System.Linq;
 using RPG;
 using Xunit;
 
@@ -41,7 +42,7 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
-        public void AWeakTroopAttackedUntilItFallsIsWonWithItsExperienceAndGold()
+        public void AWeakTroopAttackedUntilItFallsIsWonWithItsExperienceGoldAndSidequest()
         {
             Scene_Battle battle = Encounter(true, false);
             int gold = Globals.game_party.gold;
@@ -57,7 +58,10 @@ namespace ProjectOne.Tests
             Assert.IsType<Scene_Map>(Globals.scene);
             Assert.False(Globals.game_temp.in_battle);
             Assert.Same(Globals.game_map, Globals.game_set);
-            Assert.Equal(gold + troop_gold, Globals.game_party.gold);
+            Game_Sidequest hunt = Globals.game_sidequests[0];   // its two slimes are the slime hunt's first level
+            Assert.True(hunt.completed);
+            int reward = hunt.rewards.Where(r => r.type == Sidequest_Reward.RewardType.gold).Sum(r => r.count);
+            Assert.Equal(gold + troop_gold + reward, Globals.game_party.gold);
             int gained = -exp;
             foreach (Game_Actor actor in Globals.game_party.members())
                 gained += actor.exp;

@@ -118,6 +118,25 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void SidequestOfItsDictionaryIsDoneByItsKillsAndOpensItsNextLevel()
+        {
+            NewGame();
+            Game_Sidequest hunt = Globals.game_sidequests[0];
+            Game_Sidequest next = Globals.game_sidequests[1];
+            Assert.True(hunt.isEnabled);
+            Assert.False(next.isEnabled);
+
+            Globals.game_party.unlocks.add_kills("Slime");
+            Assert.Equal(0.5f, hunt.getCompletion());
+            Globals.game_party.unlocks.add_kills("Slime");
+            Assert.Equal(1f, hunt.getCompletion());
+
+            Globals.game_party.unlocks.complete_quest_level(hunt);
+            Assert.True(next.isEnabled);
+            Assert.Equal(1, Globals.completed_sidequests);
+        }
+
+        [Fact]
         public void TransferTakesThePlayerToTheOtherMapAndBack()
         {
             NewGame();

@@ -76,6 +76,8 @@ namespace ProjectOne
             Globals.game_options = new Game_Options();
             Globals.game_achieves = new Game_Achievements();
             Globals.AutolightSettings = new Autolight_Settings();
+            foreach (Game_Sidequest sidequest in Globals.game_sidequests)
+                sidequest.completed = false;
         }
 
         private void create_command_window()
