@@ -283,6 +283,29 @@ namespace ProjectOne
             item_dictionary_en = Cache.LoadDictionary(Paths.item_en);
             itemNames = ItemNames(data_items, data_weapons, data_armors);
             game_sidequests = LoadSidequests();
+            LoadHelpPages();
+        }
+
+        /// <summary>
+        /// The help pages of the chosen language (Paths.HelpPages): blocks parted by a blank line,
+        /// each its name, then its text.
+        /// </summary>
+        private static void LoadHelpPages()
+        {
+            string text;
+            using (System.IO.StreamReader reader = new System.IO.StreamReader(TitleContainer.OpenStream(Paths.HelpPages)))
+                text = reader.ReadToEnd().Replace("\r", "");
+            string[] pages = text.Split(new[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Vocab.HelpPagesNames = new string[pages.Length];
+            Vocab.HelpPages = new string[pages.Length];
+            Vocab.HelpPagesCompiled = new string[pages.Length];
+            for (int i = 0; i < pages.Length; i++)
+            {
+                int end = pages[i].IndexOf('\n');
+                Vocab.HelpPagesNames[i] = pages[i].Substring(0, end);
+                Vocab.HelpPages[i] = pages[i].Substring(end + 1).TrimEnd();
+                Vocab.HelpPagesCompiled[i] = Vocab.Compile(Vocab.HelpPages[i]);
+            }
         }
 
         /// <summary>The sidequests of the chosen language: each entry of its dictionary is a chain of levels.</summary>

@@ -36,6 +36,9 @@ namespace ContentBuilder
                             foreach (var entry in Dictionaries.ReadVocab(vocab))
                                 foreach (string word in entry.Value)
                                     used.UnionWith(word);
+                        foreach (string folder in new[] { "Credits", "Help" })
+                            foreach (string file in Directory.GetFiles(Path.Combine(repo, "content", folder), "*_" + Program.Languages[l].ToUpperInvariant() + ".txt"))
+                                used.UnionWith(File.ReadAllText(file));
                     }
                     string template = File.ReadAllText(Path.Combine(repo, "content", "Fonts", font + ".spritefont"));
                     File.WriteAllText(Path.Combine(work, font + ".spritefont"), WithCharacters(template, used));

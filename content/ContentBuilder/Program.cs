@@ -1,6 +1,6 @@
 // ContentBuilder: the content build step of the game. It writes <output folder>/Content/...: the database and the
 // maps (Data/*.xnb, read by the project's own ContentTypeReaders), the dictionaries (LocalDictionary .xnb) from
-// content/Vocab and Texts.cs, the credits (content/Credits), the fonts (SpriteFont .xnb, built by the MonoGame content builder dotnet-mgcb) and
+// content/Vocab and Texts.cs, the credits and help pages (content/Credits, content/Help), the fonts (SpriteFont .xnb, built by the MonoGame content builder dotnet-mgcb) and
 // flat-colour placeholder art (PNG) of the sizes the game cuts them by.
 // Usage: dotnet run --project content/ContentBuilder -- <output folder>
 using System;
@@ -27,8 +27,9 @@ namespace ContentBuilder
 
             Database.Write(Path.Combine(content, "Data"));
             Dictionaries.Write(Path.Combine(content, "Data"), Path.Combine(repo, "content", "Vocab"));
-            foreach (string credits in Directory.GetFiles(Path.Combine(repo, "content", "Credits")))
-                File.Copy(credits, Path.Combine(content, "Data", Path.GetFileName(credits)), true);
+            foreach (string folder in new[] { "Credits", "Help" })
+                foreach (string text in Directory.GetFiles(Path.Combine(repo, "content", folder)))
+                    File.Copy(text, Path.Combine(content, "Data", Path.GetFileName(text)), true);
             Art.Write(content);
             Fonts.Build(repo, Path.Combine(content, "Graphics", "Font"), Path.Combine(repo, "content", "Vocab"));
             Console.WriteLine("Content written to " + content);

@@ -29,6 +29,17 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void HelpPagesOfTheLanguageNameTheKeysTheyTellOf()
+        {
+            Vocab.lang = "eng";
+            Globals.LoadDictionaries();
+
+            Assert.Equal(new[] { "Moving", "Battles" }, Vocab.HelpPagesNames);
+            Assert.DoesNotContain("<Move>", Vocab.HelpPagesCompiled[0]);
+            Assert.Contains(Vocab.press_a, Vocab.HelpPagesCompiled[0]);
+        }
+
+        [Fact]
         public void EveryShippedDictionaryHoldsEveryWordVocabReads()
         {
             Microsoft.Xna.Framework.GameServiceContainer services = new Microsoft.Xna.Framework.GameServiceContainer();
