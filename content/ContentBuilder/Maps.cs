@@ -216,6 +216,10 @@ namespace ContentBuilder
             map.encounter_step = 30;
             map.events[1] = Event(1, "To the village", 10, 13, Page("", 0, 1, new[] { Cmd(201, 0, 0, 1, 10, 11, 8) }));
             map.events[2] = Event(2, "Wanderer", 6, 6, Page("People1", 5, 0, Text(0, "Monsters roam this field.")));
+            // 3: a message and a number input (103: variable 2, 2 digits).
+            map.events[3] = Event(3, "Counter", 12, 6, Page("People1", 7, 0, Text(0, "How many slimes did you see?")
+                .Concat(new[] { Cmd(103, 0, 2, 2) })
+                .Concat(Text(0, "\\V[2] slimes? I'll remember that."))));
             return map;
         }
 

@@ -103,6 +103,31 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void NumberInputStoresTheNumberEnteredInItsVariable()
+        {
+            NewGame();
+            Globals.game_variables[5] = 3;
+            Globals.game_map.interpreter.setup(new[]
+            {
+                Command(101, 0, "", 0, 0, 2),
+                Command(401, 0, "How many?"),
+                Command(103, 0, 5, 2),
+                Command(0, 0),
+            });
+            Window_Message window = Globals.scene.all_windows.OfType<Window_Message>().Single();
+            Window_NumberInput number = Globals.scene.all_windows.OfType<Window_NumberInput>().Single();
+            RunUntil(() => number.active && window.wait_count == 0);
+            Assert.True(number.visible);
+            Assert.Equal(3, number.number);
+            number.number = 42;
+            Accept();
+            RunUntil(() => !Globals.game_map.interpreter.running());
+
+            Assert.Equal(42, Globals.game_variables[5]);
+            Assert.False(number.visible);
+        }
+
+        [Fact]
         public void ItemAndGoldAreGivenOnTheMap()
         {
             NewGame();

@@ -244,6 +244,7 @@ namespace ProjectOne
         private Rectangle small_arrow_rectangle = new Rectangle(97, 65, 14, 14);
         private bool nextLine;
         private bool p;
+        private Window_NumberInput number_input_window;
 
         public Window_Message() { initialize(true); }
         public Window_Message(bool has_gold_window) { initialize(has_gold_window); }
@@ -303,6 +304,10 @@ namespace ProjectOne
                 {
                     input_choice();
                 }
+                else if (number_input_window.active)
+                {
+                    input_number();
+                }
                 else if (text != null)
                 {
                     update_message();
@@ -332,7 +337,8 @@ namespace ProjectOne
 
         public void create_number_input_window()
         {
-
+            number_input_window = new Window_NumberInput();
+            number_input_window.visible = false;
         }
 
         public void create_back_sprite()
@@ -347,7 +353,7 @@ namespace ProjectOne
 
         public void dispose_number_input_window()
         {
-
+            number_input_window.Dispose();
         }
 
         public void dispose_back_sprite()
@@ -362,7 +368,7 @@ namespace ProjectOne
 
         public void update_number_input_window()
         {
-
+            number_input_window.Update();
         }
 
         public void update_back_sprite()
@@ -818,7 +824,18 @@ namespace ProjectOne
 
         public void start_number_input()
         {
-
+            number_input_window.digits_max = Globals.game_message.num_input_digits_max;
+            number_input_window.number = Globals.game_variables[Globals.game_message.num_input_variable_id];
+            if (Globals.game_message.face_name == "")
+            {
+                number_input_window.setXY(rectangle.X, rectangle.Y + line_count * WLH);
+            }
+            else
+            {
+                number_input_window.setXY(rectangle.X + 112, rectangle.Y + line_count * WLH);
+            }
+            number_input_window.active = true;
+            number_input_window.visible = true;
         }
 
         public override void update_cursor()
@@ -890,7 +907,15 @@ namespace ProjectOne
 
         public void input_number()
         {
-            Globals.Sound.play_decision();
+            if (Globals.Input.click(Command.ACCEPT) || Globals.Input.delayedAccept)
+            {
+                Globals.Sound.play_decision();
+                Globals.game_variables[Globals.game_message.num_input_variable_id] = number_input_window.number;
+                Globals.game_map.need_refresh = true;
+                number_input_window.active = false;
+                number_input_window.visible = false;
+                terminate_message();
+            }
         }
 
         public override void Draw()
