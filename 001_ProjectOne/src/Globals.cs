@@ -366,7 +366,7 @@ namespace ProjectOne
                 scene.Update();
         }
 
-        /// <summary>Draws the top scene into the frame, then the frame onto the back buffer.</summary>
+        /// <summary>Draws the top scene into the frame, then the frame onto the back buffer, as bright as the fade leaves it.</summary>
         public static void Draw()
         {
             Scene_Base top = scene;
@@ -382,7 +382,8 @@ namespace ProjectOne
             Graphics.SetRenderTarget(null);
             Device.Clear(Color.Black);
             SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullNone);
-            SpriteBatch.Draw(BufferToTarget, bufferToRTViewport.Bounds, Color.White);
+            byte brightness = Graphics.fadeAmount;   // the screen's fade out and in
+            SpriteBatch.Draw(BufferToTarget, bufferToRTViewport.Bounds, new Color(brightness, brightness, brightness));
             SpriteBatch.End();
         }
 
