@@ -37,7 +37,7 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
-        public void DamageLowersHpWithinItsBoundsAndStatesComeAndGo()
+        public void DamageLowersHpWithinItsBoundsStatesComeAndGoAndNoHpKnocksOut()
         {
             Game_Actor hero = Globals.game_party.actor(0);
             int maxhp = hero.maxhp;
@@ -54,6 +54,12 @@ namespace ProjectOne.Tests
             hero.remove_state(2);
             Assert.False(hero.state(2));
             Assert.False(hero.dead);
+
+            hero.hp_damage = maxhp * 2;
+            hero.execute_damage(null);
+            Assert.Equal(0, hero.hp);
+            Assert.True(hero.dead);
+            Assert.True(hero.state(1));
         }
 
         [Fact]

@@ -704,7 +704,7 @@ namespace ProjectOne
 				{
 					add_state(1, null);
 					_added_states.Add(1);
-					sprite.cleanup();
+					sprite?.cleanup();   // no battle sprite before the first battle
 					if (Globals.scene is Scene_Battle)
 					{
 						(Globals.scene as Scene_Battle).on_battler_death(this);
