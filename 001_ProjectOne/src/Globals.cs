@@ -154,7 +154,8 @@ namespace ProjectOne
         /// <summary>Centres the 544x416 menus in the frame.</summary>
         public static Matrix menuTranslateMatrix = Matrix.Identity;
         public static Color tintColor = Color.White;
-        public static List<object> AdditiveBlendingSpriteList = new List<object>();
+        /// <summary>The sprites of additive blending (blend_type 1) the frame's draw left for one additive batch.</summary>
+        public static List<Sprite> AdditiveBlendingSpriteList = new List<Sprite>();
         private static DrawContext currentContext;
 
         public static Point getMapSize()
@@ -377,6 +378,13 @@ namespace ProjectOne
             {
                 top.pre_draw();
                 top.draw();
+                if (AdditiveBlendingSpriteList.Count > 0)
+                {
+                    SpriteBatchBegin(DrawContext.Map, SpriteSortMode.FrontToBack, BlendState.Additive);
+                    foreach (Sprite sprite in AdditiveBlendingSpriteList)
+                        sprite.DrawAdditive(0);
+                    SpriteBatch.End();
+                }
                 top.post_draw();
             }
             Graphics.SetRenderTarget(null);
