@@ -63,7 +63,7 @@ namespace ProjectOne.Tests
 
             Globals.scene.command_to_title();
             Assert.Equal(0, Globals.game_party.gold);
-            Assert.Equal(1, Globals.scene.all_windows.OfType<Window_Command>().First(w => !(w is Window_Action)).index);
+            Assert.Equal(1, Globals.scene.all_windows.OfType<Window_Command>().First(w => w != Scene_Base.window_pausemenu).index);
             GameHost.Accept();
             Assert.IsType<Scene_File>(Globals.scene);
             GameHost.Accept();

@@ -12,7 +12,7 @@ namespace ProjectOne
     /// </summary>
     class Scene_Extra : Scene_Base
     {
-        private Window_Command command_window;
+        private Window_Action command_window;
 
         public override Screen_Type screen_type { get { return Screen_Type.MenuScreen; } }
         public override Scene_Type scene_type { get { return Scene_Type.Menu; } }
@@ -25,7 +25,14 @@ namespace ProjectOne
         public override void start()
         {
             string[] commands = { Vocab.credits, Vocab.language, Vocab.show_achievements, Vocab.could_file_management };
-            command_window = new Window_Command(256, commands);
+            Action[] actions =
+            {
+                delegate { call_scene(new Scene_Credits()); },
+                delegate { call_scene(new Scene_Language(false)); },
+                delegate { Globals.AchiProvider.show_achievements(); },
+                delegate { call_scene(new Scene_PickFile()); },
+            };
+            command_window = new Window_Action(256, commands, actions, 1, commands.Length, 32);
             command_window.center();
             command_window.openness = 0;
             post_start();
@@ -50,30 +57,6 @@ namespace ProjectOne
             command_window.enabledChoices[2] = Globals.AchiProvider.can_show_achievements && Globals.AchiProvider.Connected;
             command_window.Update();
             update_return_scene();
-            if (!(Globals.Input.click(Command.ACCEPT) || Globals.Input.delayedAccept))
-                return;
-            Globals.Input.delayedAccept = false;
-            if (!command_window.enabledChoices[command_window.index])
-            {
-                Globals.Sound.play_buzzer();
-                return;
-            }
-            Globals.Sound.play_decision();
-            switch (command_window.index)
-            {
-                case 0:
-                    call_scene(new Scene_Credits());
-                    break;
-                case 1:
-                    call_scene(new Scene_Language(false));
-                    break;
-                case 2:
-                    Globals.AchiProvider.show_achievements();
-                    break;
-                case 3:
-                    call_scene(new Scene_PickFile());
-                    break;
-            }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace ProjectOne
     /// </summary>
     class Scene_Title : Scene_Base
     {
-        private Window_Command command_window;
+        private Window_Action command_window;
         private bool from_loading;
         private bool trial;
 
@@ -83,7 +83,15 @@ namespace ProjectOne
         private void create_command_window()
         {
             string[] commands = { Vocab.new_game, Vocab.continue_, Vocab.options, Vocab.extra, Vocab.shutdown };
-            command_window = new Window_Command(172, commands);
+            Action[] actions =
+            {
+                command_new_game,
+                delegate { call_scene(new Scene_File(false, FromScene.Title)); },
+                delegate { call_scene(new Scene_Options(true)); },
+                delegate { call_scene(new Scene_Extra()); },
+                command_shutdown,
+            };
+            command_window = new Window_Action(172, commands, actions, 1, commands.Length, 32);
             command_window.setXY((544 - command_window.rectangle.Width) / 2, 416 - command_window.rectangle.Height - 32);
             command_window.enabledChoices[1] = any_save_exists();
             command_window.index = command_window.enabledChoices[1] ? 1 : 0;
@@ -108,33 +116,6 @@ namespace ProjectOne
                 return;
             }
             command_window.Update();
-            if (!(Globals.Input.click(Command.ACCEPT) || Globals.Input.delayedAccept))
-                return;
-            Globals.Input.delayedAccept = false;
-            if (!command_window.enabledChoices[command_window.index])
-            {
-                Globals.Sound.play_buzzer();
-                return;
-            }
-            Globals.Sound.play_decision();
-            switch (command_window.index)
-            {
-                case 0:
-                    command_new_game();
-                    break;
-                case 1:
-                    call_scene(new Scene_File(false, FromScene.Title));
-                    break;
-                case 2:
-                    call_scene(new Scene_Options(true));
-                    break;
-                case 3:
-                    call_scene(new Scene_Extra());
-                    break;
-                case 4:
-                    command_shutdown();
-                    break;
-            }
         }
 
         /// <summary>The party and the player on the start map, then the difficulty.</summary>
