@@ -1,7 +1,9 @@
 // MenuTests: the main menu (Scene_Menu) opened from the map of a new game in the real Game1 under Xvfb, its
-// items screen healing an actor; then the rules the menu's screens rest on, over the small TestWorld database.
+// items screen healing an actor, its quest log showing a quest in the words of its dictionary; then the rules the
+// menu's screens rest on, over the small TestWorld database.
 using System;
 using System.IO;
+using System.Linq;
 using RPG;
 using Xunit;
 
@@ -44,6 +46,28 @@ namespace ProjectOne.Tests
 
             Assert.Equal(10 + potion.hp_recovery, hero.hp);
             Assert.Equal(potions - 1, Globals.game_party.item_number(potion));
+        }
+
+        [Fact]
+        public void AQuestStartedAndCompletedByEventsShowsItsTitleAndStepsFromTheQuestDictionary()
+        {
+            host.NewGame();
+            Globals.game_map.interpreter.setup(new[]
+            {
+                new EventCommand() { code = 355, parameters = new object[] { "#XNA log_start_quest(Q_LostRing,1,1)" } },
+                new EventCommand() { code = 355, parameters = new object[] { "#XNA log_add_quest(Q_LostRing,2,1)" } },
+                new EventCommand() { code = 355, parameters = new object[] { "#XNA log_end_quest(Q_LostRing)" } },
+                new EventCommand() { code = 351, parameters = new object[0] },
+                new EventCommand(),
+            });
+            RunUntil(() => Globals.scene is Scene_Menu && !Globals.scene.transitioning);
+            Globals.scene.all_windows.OfType<Window_Command>().First(w => w.commands.Contains(Vocab.questlog)).index = 5;
+            GameHost.Accept();                                    // Quest log
+
+            Window_Command list = Globals.scene.all_windows.OfType<Window_Command>().Single(w => w.commands.Contains(Vocab.quest_overall));
+            Assert.Equal("The lost ring", list.commands[1]);
+            Assert.Equal(new[] { "An old woman lost her ring.", "The ring is back with its owner." },
+                         Globals.game_party.quest_logs.Single().steps.Select(step => step.description));
         }
     }
 

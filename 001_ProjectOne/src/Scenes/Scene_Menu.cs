@@ -237,7 +237,8 @@ namespace ProjectOne
 
         /// <summary>
         /// The list holds the overall completion, the quests of the story and the sidequests started;
-        /// the completed ones are dimmed. The quest log window shows the one under the cursor.
+        /// the completed ones are dimmed. The quest log window shows the one under the cursor. The story's quests take
+        /// their title and step texts from the quest dictionary of the current language.
         /// </summary>
         public void start_questlog()
         {
@@ -247,9 +248,15 @@ namespace ProjectOne
             names.Add(Vocab.quest_overall);
             enabled.Add(true);
             entries.Add(new int[] { 2, 0 });
+            LocalDictionary quests = Cache.LoadDictionary(Paths.quests);
             for (int i = 0; i < Globals.game_party.quest_logs.Count; i++)
             {
-                names.Add(Globals.game_party.quest_logs[i].title);
+                // a log's title is its key in the quest dictionary: its first line is the title, the others its steps
+                string[] texts;
+                if (quests.TryGetValue(Globals.game_party.quest_logs[i].title, out texts))
+                    foreach (Quest_Step step in Globals.game_party.quest_logs[i].steps)
+                        step.setDescription(texts[step.priority]);
+                names.Add(texts != null ? texts[0] : Globals.game_party.quest_logs[i].title);
                 enabled.Add(!Globals.game_party.quest_logs[i].isCompleted);
                 entries.Add(new int[] { 0, i });
             }
