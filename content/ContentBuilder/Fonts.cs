@@ -1,6 +1,8 @@
 // Fonts: Graphics/Font/Font.xnb and Font_cn.xnb (SpriteFont), built by the MonoGame content builder
 // (dotnet-mgcb 3.8.3, a local tool of the repository) from content/Fonts/*.spritefont, to which the builder first
-// adds a character region for every character the texts of those languages use beyond the listed regions.
+// adds a character region for every character the texts of those languages use beyond the listed regions;
+// Graphics/Font/Numbers.xnb (the battle's damage numbers, GameplayMessage.numbers), built by the same tool from a strip
+// of ten placeholder digits (FontTextureProcessor, FirstCharacter ' ': GameplayMessage draws '0' to '9' as ' ' to ')').
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -42,14 +44,37 @@ namespace ContentBuilder
                     }
                     string template = File.ReadAllText(Path.Combine(repo, "content", "Fonts", font + ".spritefont"));
                     File.WriteAllText(Path.Combine(work, font + ".spritefont"), WithCharacters(template, used));
-                    sources.Add(font + ".spritefont");
+                    sources.Add("/build:" + font + ".spritefont");
                 }
+                NumberStrip(Path.Combine(work, "Numbers.png"));
+                sources.AddRange(new[] { "/importer:TextureImporter", "/processor:FontTextureProcessor",
+                    "/processorParam:FirstCharacter= ", "/build:Numbers.png" });
                 Mgcb(repo, work, outputDir, sources);
             }
             finally
             {
                 Directory.Delete(work, true);
             }
+        }
+
+        /// <summary>The digits 0 to 9, each a 3x5 pattern scaled by 3, white on transparent, between magenta separators.</summary>
+        static void NumberStrip(string path)
+        {
+            string[] digits = { "111101101101111", "010110010010111", "111001111100111", "111001111001111", "101101111001001",
+                "111100111001111", "111100111101111", "111001001001001", "111101111101111", "111101111001111" };
+            int cell = 3 * 3 + 2, width = 10 * (cell + 1) + 1, height = 5 * 3 + 2;
+            byte[] rgba = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    int i = (y * width + x) * 4, cx = x % (cell + 1) - 1, d = x / (cell + 1);
+                    bool separator = cx < 0 || y == 0 || y == height - 1 || d == 10;
+                    bool ink = !separator && cx >= 1 && cx < cell - 1 && digits[d][(y - 1) / 3 * 3 + (cx - 1) / 3] == '1';
+                    rgba[i] = rgba[i + 2] = (byte)(separator || ink ? 255 : 0);
+                    rgba[i + 1] = (byte)(ink ? 255 : 0);
+                    rgba[i + 3] = (byte)(separator || ink ? 255 : 0);
+                }
+            Art.WritePng(path, width, height, rgba);
         }
 
         /// <summary>The template with one more region for each run of used characters outside its regions.</summary>
@@ -79,7 +104,7 @@ namespace ContentBuilder
                 "/intermediateDir:" + Path.Combine(work, "obj"), "/workingDir:" + work })
                 psi.ArgumentList.Add(a);
             foreach (string s in sources)
-                psi.ArgumentList.Add("/build:" + s);
+                psi.ArgumentList.Add(s);
             using (Process p = Process.Start(psi))
             {
                 p.WaitForExit();

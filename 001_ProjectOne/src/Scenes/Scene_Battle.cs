@@ -80,8 +80,8 @@ namespace ProjectOne
             }
             if (GameplayMessage.numbers == null)
             {
-                // the damage numbers are drawn with the font of their kind (Spriteset_Battle: 0 to 8)
-                GameplayMessage.numbers = Enumerable.Repeat(Globals.Fonts[0], 9).ToArray();
+                // the damage numbers' font, the same for each kind (Spriteset_Battle: 0 to 8)
+                GameplayMessage.numbers = Enumerable.Repeat(Cache.Font("Numbers"), 9).ToArray();
             }
             Globals.game_battlelog.Clear();
             Globals.game_party.clear_actions();
