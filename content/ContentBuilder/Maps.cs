@@ -206,6 +206,20 @@ namespace ContentBuilder
             })));
 
             map.events[8] = Event(8, "To the field", 10, 13, Page("", 0, 1, new[] { Cmd(355, 0, "#XNA achievement_unlock 1"), Cmd(201, 0, 0, 2, 10, 11, 8) }));   // achievement 1: a place reached
+
+            // 10: words by the difficulty (111: variable 66, Game_Variables.difficulty, equal to 1: Hard; else Easy or Normal).
+            map.events[10] = Event(10, "Veteran", 5, 11, Page("People1", 5, 0, new[] { Cmd(111, 0, 1, 66, 0, 1, 0) }
+                .Concat(Text(1, "The monsters will show you no mercy. Take care!"))
+                .Concat(new[] { End(1), Cmd(411, 0) })
+                .Concat(Text(1, "The monsters here are no match for you."))
+                .Concat(new[] { End(1), Cmd(412, 0) })));
+
+            // 11: by the transfer, words by the trial (111: switch 400, Game_Switches.is_trial, on): in the trial it offers the full game.
+            map.events[11] = Event(11, "Road guard", 9, 12, Page("People1", 0, 0, new[] { Cmd(111, 0, 0, 400, 0) }
+                .Concat(Text(1, "The way on is for the full game."))
+                .Concat(new[] { Cmd(355, 1, "#XNA BuyGame"), End(1), Cmd(411, 0) })
+                .Concat(Text(1, "The road is open. Safe travels!"))
+                .Concat(new[] { End(1), Cmd(412, 0) })));
             return map;
         }
 

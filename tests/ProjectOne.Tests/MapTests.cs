@@ -50,6 +50,19 @@ namespace ProjectOne.Tests
             RunUntil(() => !Globals.game_map.interpreter.running());
         }
 
+        /// <summary>Runs the event of the map with that name up to its message: the message's lines, then closes it.</summary>
+        private string Says(string name)
+        {
+            Game_Event ev = Globals.game_map.events.Values.Single(e => e.eve.name == name);
+            Globals.game_map.interpreter.setup(ev.list, ev.id);
+            Window_Message window = Globals.scene.all_windows.OfType<Window_Message>().Single();
+            RunUntil(() => window.pause && window.wait_count == 0);
+            string said = string.Join(" ", Globals.game_message.texts).Trim();
+            Accept();
+            RunUntil(() => !Globals.game_map.interpreter.running());
+            return said;
+        }
+
         [Fact]
         public void NewGameStandsOnTheStartAndStepsOneTileWherePassableButNotIntoAWall()
         {
@@ -159,6 +172,17 @@ namespace ProjectOne.Tests
             Globals.game_party.unlocks.complete_quest_level(hunt);
             Assert.True(next.isEnabled);
             Assert.Equal(1, Globals.completed_sidequests);
+        }
+
+        [Fact]
+        public void VillageEventsTakeTheHardBranchWhenVariable66IsOneAndTheTrialBranchWhenSwitch400IsOn()
+        {
+            NewGame();
+            Globals.game_variables[66] = 1;
+            Globals.game_switches[400] = true;
+
+            Assert.Equal("The monsters will show you no mercy. Take care!", Says("Veteran"));
+            Assert.Equal("The way on is for the full game.", Says("Road guard"));
         }
 
         [Fact]
