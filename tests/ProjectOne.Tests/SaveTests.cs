@@ -130,5 +130,28 @@ namespace ProjectOne.Tests
             Globals.scene.call_scene(new Scene_File(false, FromScene.Title));
             Assert.Equal(1, ((Scene_File)Globals.scene).selected_window_index);
         }
+
+        [Fact]
+        public void SaveThatAppearsWhileExtraIsOpenIsOfferedByContinueWhenTheTitleIsBack()
+        {
+            Globals.clear_stack();
+            Globals.scene_stack_push(new Scene_Title(false, false));
+            Window_Command commands = Globals.scene.all_windows.OfType<Window_Command>().First(w => w != Scene_Base.window_pausemenu);
+            Assert.False(commands.enabledChoices[1]);
+            commands.index = 3;
+            GameHost.Accept();
+            Assert.IsType<Scene_Extra>(Globals.scene);
+
+            FileTools.writeToFile(Scene_File.make_filename(0) + "base.bin", new SaveDataBase()
+            {
+                names = new List<string>(), indxs = new List<int>(), lvls = new List<int>(), ticks = 300,
+            });
+            Globals.scene_stack_pop_last();   // back from Extra
+            Assert.IsType<Scene_Title>(Globals.scene);
+            commands.index = 1;
+            GameHost.Accept();
+
+            Assert.IsType<Scene_File>(Globals.scene);
+        }
     }
 }

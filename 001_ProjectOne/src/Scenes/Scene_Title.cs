@@ -115,6 +115,7 @@ namespace ProjectOne
                 Globals.scene_stack_push(new Scene_Adv(Globals.AdProvider.isPromoTime));
                 return;
             }
+            command_window.enabledChoices[1] = any_save_exists();
             command_window.Update();
         }
 
@@ -134,6 +135,10 @@ namespace ProjectOne
             Globals.SpriteBatchBegin(DrawContext.Menu, SpriteSortMode.Deferred);
             Globals.SpriteBatch.Draw(image, new Rectangle(0, 0, 544, 416), Color.White);
             Globals.SpriteBatch.End();
+        }
+
+        protected override void DrawBackTex()
+        {
         }
     }
 }
