@@ -45,6 +45,8 @@ namespace ContentBuilder
             Png(gfx, "System/ExperienceBarFull", 128, 8, 0, 200, 255);
             Png(gfx, "System/HelpIcon", 24, 24, 255, 255, 255);
             Png(gfx, "System/Promo/BuyFull", 544, 416, 0, 0, 80);
+            for (int i = 1; i <= 31; i++)
+                Png(gfx, "System/Promo/Promo " + i, 544, 416, 0, 0, 80);
             foreach (string locale in new[] { "en", "it", "ru", "es", "de", "cn" })
                 Png(gfx, "System/Flags/" + locale, 64, 64, 200, 200, 200);
             foreach (string input in new[] { "Keyboard", "Gamepad", "Touch" })

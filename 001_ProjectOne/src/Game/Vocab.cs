@@ -661,6 +661,7 @@ namespace ProjectOne
             silent_mode = Word(dic, "silent_mode");
             key_configuration = Word(dic, "key_configuration");
             could_file_management = Word(dic, "could_file_management");
+            gallery = Word(dic, "gallery");
             performances = Word(dic, "performances");
             advanced_settings = Word(dic, "advanced_settings");
             downloading_saves_to_device = Word(dic, "downloading_saves_to_device");
@@ -889,6 +890,8 @@ namespace ProjectOne
         public static string key_configuration;
 
         public static string could_file_management;
+
+        public static string gallery;
 
         public static string performances;
 

@@ -24,13 +24,14 @@ namespace ProjectOne
 
         public override void start()
         {
-            string[] commands = { Vocab.credits, Vocab.language, Vocab.show_achievements, Vocab.could_file_management };
+            string[] commands = { Vocab.credits, Vocab.language, Vocab.show_achievements, Vocab.could_file_management, Vocab.gallery };
             Action[] actions =
             {
                 delegate { call_scene(new Scene_Credits()); },
                 delegate { call_scene(new Scene_Language(false)); },
                 delegate { Globals.AchiProvider.show_achievements(); },
                 delegate { call_scene(new Scene_PickFile()); },
+                delegate { call_scene(new Scene_Promo()); },
             };
             command_window = new Window_Action(256, commands, actions, 1, commands.Length, 32);
             command_window.center();
