@@ -134,6 +134,7 @@ namespace ProjectOne
         public void add_hate(int index, int amount)
         {
             hate[index] += amount;
+            Globals.game_party.actor(index).stats.hate_generated += amount;
         }
 
         /// <summary>Damage that a party member deals makes the enemy hate him, unless his action makes no hate.</summary>

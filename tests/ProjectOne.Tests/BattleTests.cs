@@ -1,8 +1,12 @@
 // BattleTests: the battle (Scene_Battle) in the real Game1 over the built content, started as the map starts it and
-// fought to victory with the accept key, lost, and refused an escape; then the rules it rests on (BattleRuleTests):
+// fought to victory with the accept key, lost, and refused an escape, its level up raising the stat chosen, a hero's
+// actions counted in the stats; then the rules it rests on (BattleRuleTests):
 // the guard, and a state a power adds and a hit takes off.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
 using RPG;
 using Xunit;
 
@@ -66,6 +70,93 @@ namespace ProjectOne.Tests
             foreach (Game_Actor actor in Globals.game_party.members())
                 gained += actor.exp;
             Assert.True(gained > 0);
+        }
+
+        /// <summary>A key held for one frame, as SDL hands it to MonoGame's keyboard.</summary>
+        private void Press(Keys key)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            keys.Add(key);
+            host.Frames(1);
+            keys.Remove(key);
+            host.Frames(1);
+        }
+
+        [Fact]
+        public void AtTheLevelUpAfterAVictoryDownMovesTheCursorToSpiritAndAcceptRaisesIt()
+        {
+            Scene_Battle battle = Encounter(true, false);
+            Game_Actor hero = Globals.game_party.actor(0);
+            hero.change_exp(hero.exp_list[hero.level + 1] - 1, false);   // the battle's experience levels him up
+            Window_Victory victory = battle.all_windows.OfType<Window_Victory>().Single();
+            for (int i = 0; i < 20000 && !victory.active; i++)
+            {
+                Globals.Input.delayedAccept = i % 2 == 0 && victory.battle_state < 2;
+                host.Frames(1);
+            }
+            Globals.Input.delayedAccept = false;
+            Assert.Equal(3, hero.levelup_points);
+            int atk = hero.atk;
+            int spi = hero.spi;
+
+            Press(Keys.Down);
+            GameHost.Accept();
+
+            Assert.Equal(1, victory.index);
+            Assert.Equal(atk, hero.atk);
+            Assert.Equal(spi + 1, hero.spi);
+            Assert.Equal(2, hero.levelup_points);
+        }
+
+        [Fact]
+        public void AHerosAttackGuardItemAndPowerInBattleAndAPurchaseAtTheShopAreCountedInTheStats()
+        {
+            Scene_Battle battle = Encounter(true, false);
+            Game_Actor hero = Globals.game_party.actor(0);
+            foreach (Game_Battler actor in Globals.game_party.members())
+                if (actor != hero)
+                    actor.hp = 0;                                    // the hero acts alone
+            Item potion = Globals.data_items[0];
+            Globals.game_party.gain_item(potion, 1);
+            Skill guard_up = Globals.data_skills.First(s => s != null && s.name == "Guard Up");
+            hero.learn_skill(guard_up.id);
+            Window_ActorCommand commands = battle.all_windows.OfType<Window_ActorCommand>().Single();
+            Window_Item items = battle.all_windows.OfType<Window_Item>().Single();
+
+            foreach (int command in new[] { 2, 3, 1, 0 })                // Guard, Items, the powers, Attack
+            {
+                for (int i = 0; i < 5000 && !commands.active; i++)
+                    host.Frames(1);                                  // the hero's turn
+                commands.index = command;
+                GameHost.Accept();
+                if (command == 3)
+                {
+                    items.index = items.item_max - 1;
+                    while (items.item != potion)
+                        items.index--;
+                    GameHost.Accept();                               // the potion
+                }
+                GameHost.Accept();                                   // the guard's turns, the hero, Guard Up, the first slime
+            }
+            host.RunUntil(() => battle.active_battler != hero);
+
+            Assert.Equal(1, hero.stats.attacks_performed);
+            Assert.Equal(1, hero.stats.guards_performed);
+            Assert.Equal(1, hero.stats.items_used);
+            Assert.Equal(1, hero.stats.skills_used);
+            Assert.Equal(hero.calc_mp_cost(guard_up), hero.stats.mp_spent);
+
+            foreach (Game_Battler enemy in Globals.game_troop.members())
+                enemy.hp = 0;
+            Play(battle, 20000);
+            Globals.game_party.gold = 1000;
+            int spent = Globals.game_party.stats.gold_spent;
+            Globals.game_map.interpreter.setup(new[] { new EventCommand() { code = 302, parameters = new object[] { 0, potion.id, false } }, new EventCommand() });
+            host.RunUntil(() => Globals.scene is Scene_Shop && !Globals.scene.transitioning);
+            GameHost.Accept();                                       // Buy
+            GameHost.Accept();                                       // the potion
+            GameHost.Accept();                                       // one
+            Assert.Equal(spent + potion.price, Globals.game_party.stats.gold_spent);
         }
 
         [Fact]

@@ -180,6 +180,7 @@ namespace ProjectOne
         public override void Update()
         {
             base.Update();
+            Globals.game_party.stats.time_spent_in_battle += (long)Globals.ElapsedGameTime.TotalMilliseconds;
             update_basic();
             if (wait_count > 0)
             {
@@ -228,7 +229,7 @@ namespace ProjectOne
             Globals.game_troop.update();
             Globals.game_party.Update();
             Globals.game_troop.Update();
-            if (phase != Phase.Input)
+            if (phase != Phase.Input && log_window.visible)
             {
                 log_window.Update();
             }
@@ -789,6 +790,10 @@ namespace ProjectOne
             Game_BattleAction action = active_battler.action;
             List<Game_Battler> targets = action.make_targets();
             spriteset.display_targeting_message(active_battler, null);
+            if (active_battler is Game_Actor)
+            {
+                ((Game_Actor)active_battler).stats.attacks_performed++;
+            }
             AnimationType type = AnimationType.Attack;
             Weapon weapon = active_battler is Game_Actor ? ((Game_Actor)active_battler).weapons[0] : ((Game_Enemy)active_battler).weapon;
             if (weapon != null)
@@ -804,6 +809,10 @@ namespace ProjectOne
         {
             Globals.game_battlelog.AddLine(string.Format(Vocab.DoGuard, active_battler.loc_name));
             active_battler.guarding = true;
+            if (active_battler is Game_Actor)
+            {
+                ((Game_Actor)active_battler).stats.guards_performed++;
+            }
             spriteset.display_animation(new List<Game_Battler>(), 0, AnimationType.Guard);
             wait(20);
         }
@@ -813,7 +822,13 @@ namespace ProjectOne
             Skill skill = active_battler.action.skill;
             List<Game_Battler> targets = active_battler.action.make_targets();
             spriteset.display_targeting_message(active_battler, skill);
-            active_battler.mp -= active_battler.calc_mp_cost(skill);
+            int mp_cost = active_battler.calc_mp_cost(skill);
+            active_battler.mp -= mp_cost;
+            if (active_battler is Game_Actor)
+            {
+                ((Game_Actor)active_battler).stats.skills_used++;
+                ((Game_Actor)active_battler).stats.mp_spent += mp_cost;
+            }
             Globals.Sound.play_use_skill();
             set_action_effects(targets, skill);
             spriteset.display_animation(targets, skill.animation_id, skill.icon_index, animation_type(skill.animation_type));
@@ -830,6 +845,10 @@ namespace ProjectOne
             List<Game_Battler> targets = active_battler.action.make_targets();
             Globals.game_battlelog.AddLine(string.Format(Vocab.UseItem, active_battler.loc_name, item.loc_name));
             Globals.game_party.consume_item(item);
+            if (active_battler is Game_Actor)
+            {
+                ((Game_Actor)active_battler).stats.items_used++;
+            }
             Globals.Sound.play_use_item();
             set_action_effects(targets, item);
             spriteset.display_animation(targets, item.animation_id, item.icon_index, animation_type(item.animation_type));

@@ -58,6 +58,7 @@ namespace ProjectOne
         {
             bool was_paused = paused;   // the key that closed the pause menu is not the map's
             base.Update();
+            Globals.game_party.stats.time_spent_in_map += (long)Globals.ElapsedGameTime.TotalMilliseconds;
             if (was_paused || paused || Globals.Graphics.waiting)
             {
                 return;

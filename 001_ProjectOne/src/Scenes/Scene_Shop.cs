@@ -110,6 +110,7 @@ namespace ProjectOne
         public override void Update()
         {
             base.Update();
+            Globals.game_party.stats.time_spent_in_shops += (long)Globals.ElapsedGameTime.TotalMilliseconds;
             if (transitioning)
             {
                 return;

@@ -168,6 +168,7 @@ namespace ProjectOne
         public override void Update()
         {
             base.Update();
+            Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
             pp_window.Update();
             if (!transitioning)
             {

@@ -82,6 +82,7 @@ namespace ProjectOne
         public override void Update()
         {
             base.Update();
+            Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
             if (!transitioning)
             {
                 update_actor_selection();

@@ -47,6 +47,7 @@ namespace ProjectOne
                 help_window.Update();
             }
             base.Update();
+            Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
         }
 
         protected override void returnScene()
