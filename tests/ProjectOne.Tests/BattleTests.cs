@@ -3,9 +3,7 @@
 // actions counted in the stats; then the rules it rests on (BattleRuleTests):
 // the guard, and a state a power adds and a hit takes off.
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using RPG;
 using Xunit;
@@ -72,16 +70,6 @@ namespace ProjectOne.Tests
             Assert.True(gained > 0);
         }
 
-        /// <summary>A key held for one frame, as SDL hands it to MonoGame's keyboard.</summary>
-        private void Press(Keys key)
-        {
-            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            keys.Add(key);
-            host.Frames(1);
-            keys.Remove(key);
-            host.Frames(1);
-        }
-
         [Fact]
         public void AtTheLevelUpAfterAVictoryDownMovesTheCursorToSpiritAndAcceptRaisesIt()
         {
@@ -99,7 +87,7 @@ namespace ProjectOne.Tests
             int atk = hero.atk;
             int spi = hero.spi;
 
-            Press(Keys.Down);
+            host.Press(Keys.Down);
             GameHost.Accept();
 
             Assert.Equal(1, victory.index);

@@ -2,8 +2,6 @@
 // the promo gallery (Scene_Promo) opened from them.
 using System;
 using System.Linq;
-using System.Reflection;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace ProjectOne.Tests
@@ -16,15 +14,6 @@ namespace ProjectOne.Tests
         public ExtraTests(GameHost host)
         {
             this.host = host;
-        }
-
-        /// <summary>The command's key down for one update of the top scene, as the player presses it.</summary>
-        private static void Press(Command command)
-        {
-            FieldInfo keyboard = typeof(InputHelper).GetField("keyboard", BindingFlags.NonPublic | BindingFlags.Instance);
-            keyboard.SetValue(Globals.Input, new KeyboardState(command.keys[0]));
-            Globals.scene.Update();
-            keyboard.SetValue(Globals.Input, new KeyboardState());
         }
 
         [Fact]
@@ -41,14 +30,14 @@ namespace ProjectOne.Tests
             Scene_Promo promo = Assert.IsType<Scene_Promo>(Globals.scene);
             Window_Command pictures = promo.all_windows.OfType<Window_Command>().Single(w => w != Scene_Base.window_pausemenu);
             host.Frames(2);
-            Press(Command.RIGHT);
+            host.Press(Command.RIGHT.keys[0]);
             Assert.Equal(1, pictures.index);
             Assert.False(pictures.active);
             host.RunUntil(() => pictures.active);
             Assert.True(pictures.active);
             Assert.Same(promo, Globals.scene);
 
-            Press(Command.BACK);
+            host.Press(Command.BACK.keys[0]);
             Assert.IsType<Scene_Title>(Globals.scene);
         }
     }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
 using RPG;
 using Xunit;
 
@@ -47,6 +50,16 @@ namespace ProjectOne.Tests
             Globals.Input.delayedAccept = true;
             Globals.scene.Update();
             Globals.Input.delayedAccept = false;
+        }
+
+        /// <summary>A key held for one frame, as SDL hands it to MonoGame's keyboard, then let go for one frame.</summary>
+        public void Press(Keys key)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            keys.Add(key);
+            Frames(1);
+            keys.Remove(key);
+            Frames(1);
         }
 
         /// <summary>New Game on a new title, the difficulty accepted: the map of the new game, its wait over.</summary>
