@@ -205,5 +205,17 @@ namespace ProjectOne.Tests
             Assert.Equal(6, Globals.game_player.y);
             Assert.IsType<Scene_Map>(Globals.scene);
         }
+
+        [Fact]
+        public void BackToTitleFromThePauseMenuOfTheMapShowsTheTitle()
+        {
+            NewGame();
+            host.Press(ProjectOne.Command.PAUSE.keys[0]);
+            Scene_Base.window_pausemenu.index = 3;   // Back to title
+            Accept();
+
+            Assert.IsType<Scene_Title>(Globals.scene);
+            Scene_Base.window_pausemenu = null;
+        }
     }
 }

@@ -24,6 +24,8 @@ namespace ProjectOne
         private Rectangle backRect = new Rectangle( 0, 0, Globals.renderSize.X, Globals.renderSize.Y );
         protected static Rectangle overlayRect;
         public bool can_pause = false;
+        /// <summary>The pause menu was open in this frame's update, or opened or closed in it: the scene takes no keys.</summary>
+        protected bool paused_this_frame;
         private static int login_achi_menuIndex = -1;
         private static int sync_achi_menuIndex = -1;
         private static int show_achi_menuIndex = -1;
@@ -430,6 +432,7 @@ namespace ProjectOne
 
         public virtual void Update()
         {
+            paused_this_frame = paused;
             UpdateTransitions();
             if( paused )
             {
@@ -445,6 +448,7 @@ namespace ProjectOne
             {
                 paused = true;
             }
+            paused_this_frame |= paused;
         }
 
         protected void update_return_scene()

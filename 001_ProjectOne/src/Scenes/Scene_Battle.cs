@@ -65,6 +65,7 @@ namespace ProjectOne
 
         public override void start()
         {
+            can_pause = true;
             Globals.game_temp.in_battle = true;
             if (Animations.DefAanimation == null)
             {
@@ -179,8 +180,12 @@ namespace ProjectOne
 
         public override void Update()
         {
-            base.Update();
             Globals.game_party.stats.time_spent_in_battle += (long)Globals.ElapsedGameTime.TotalMilliseconds;
+            base.Update();
+            if (paused_this_frame)
+            {
+                return;
+            }
             update_basic();
             if (wait_count > 0)
             {

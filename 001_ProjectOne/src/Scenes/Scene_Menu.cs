@@ -49,6 +49,7 @@ namespace ProjectOne
         /// </summary>
         public override void start()
         {
+            can_pause = true;
             create_command_window();
             gold_window = new Window_Gold(0, 360);
             status_window = new Window_MenuStatus(160, 0);
@@ -95,9 +96,9 @@ namespace ProjectOne
         /// </summary>
         public override void Update()
         {
-            base.Update();
             Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
-            if (!transitioning)
+            base.Update();
+            if (!transitioning && !paused_this_frame)
             {
                 gold_window.Update();
                 status_window.Update();

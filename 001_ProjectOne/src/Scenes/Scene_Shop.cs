@@ -40,6 +40,7 @@ namespace ProjectOne
 
         public override void start()
         {
+            can_pause = true;
             help_window = new Window_Help();
             create_command_window();
             gold_window = new Window_Gold(384, 56);
@@ -109,9 +110,9 @@ namespace ProjectOne
 
         public override void Update()
         {
-            base.Update();
             Globals.game_party.stats.time_spent_in_shops += (long)Globals.ElapsedGameTime.TotalMilliseconds;
-            if (transitioning)
+            base.Update();
+            if (transitioning || paused_this_frame)
             {
                 return;
             }

@@ -60,6 +60,7 @@ namespace ProjectOne
 
         public override void start()
         {
+            can_pause = true;
             viewport = new Rectangle(0, 0, 544, 416);
             help_window = new Window_Help();
             help_window.viewport = viewport;
@@ -167,10 +168,10 @@ namespace ProjectOne
 
         public override void Update()
         {
-            base.Update();
             Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
+            base.Update();
             pp_window.Update();
-            if (!transitioning)
+            if (!transitioning && !paused_this_frame)
             {
                 help_window.Update();
                 if (skill_window.active)

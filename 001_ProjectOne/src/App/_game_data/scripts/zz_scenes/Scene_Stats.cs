@@ -41,6 +41,7 @@ namespace ProjectOne
 
         public override void start()
         {
+            can_pause = true;
             stats_window = new Window_Stats(0, 56, actor_index);
             help_window = new Window_Help();
             isto_window = new Window_Isto(0, stats_window.rectangle.Height + 56);
@@ -81,9 +82,9 @@ namespace ProjectOne
 
         public override void Update()
         {
-            base.Update();
             Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
-            if (!transitioning)
+            base.Update();
+            if (!transitioning && !paused_this_frame)
             {
                 update_actor_selection();
                 update_status_window();

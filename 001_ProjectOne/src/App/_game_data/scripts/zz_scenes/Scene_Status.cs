@@ -36,6 +36,7 @@ namespace ProjectOne
         }
         public override void start()
         {
+            can_pause = true;
             actor = Globals.game_party.members()[actor_index] as Game_Actor;
             status_window = new Window_Status(actor);
             status_window.transitionBehav = TransitionBehaviour.top;
@@ -62,9 +63,9 @@ namespace ProjectOne
         }
         public override void Update()
         {
-            base.Update();
             Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
-            if (!transitioning)
+            base.Update();
+            if (!transitioning && !paused_this_frame)
             {
                 status_window.Update();
                 update_return_scene();

@@ -30,6 +30,7 @@ namespace ProjectOne
         }
         public override void start()
         {
+            can_pause = true;
             help_window = new Window_Help();
             tactics_window = new Window_Tactics(0, 56, 544, 360, help_window);
             tactics_window.help_window = help_window;
@@ -40,14 +41,14 @@ namespace ProjectOne
         }
         public override void Update()
         {
-            if (!transitioning)
+            if (!transitioning && !paused_this_frame)
             {
                 update_return_scene();
                 tactics_window.Update();
                 help_window.Update();
             }
-            base.Update();
             Globals.game_party.stats.time_spent_in_menus += (long)Globals.ElapsedGameTime.TotalMilliseconds;
+            base.Update();
         }
 
         protected override void returnScene()
