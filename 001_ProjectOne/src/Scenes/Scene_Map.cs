@@ -56,10 +56,9 @@ namespace ProjectOne
 
         public override void Update()
         {
-            bool was_paused = paused;   // the key that closed the pause menu is not the map's
             Globals.game_party.stats.time_spent_in_map += (long)Globals.ElapsedGameTime.TotalMilliseconds;
             base.Update();
-            if (was_paused || paused || Globals.Graphics.waiting)
+            if (paused_this_frame || Globals.Graphics.waiting)
             {
                 return;
             }
