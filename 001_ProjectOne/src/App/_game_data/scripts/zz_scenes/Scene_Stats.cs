@@ -190,7 +190,7 @@ namespace ProjectOne
                             party.player_color(2),party.player_color(3)
                         };
                         isto_window.data_name = new string[stats_window.istol.Length];
-                        for (int i = 0; i < isto_window.colors.Length; i++)
+                        for (int i = 0; i < isto_window.data_name.Length; i++)
                         {
                             isto_window.data_name[i] = Globals.game_party.player_name(i);
                         }
