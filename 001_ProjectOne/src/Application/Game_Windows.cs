@@ -457,7 +457,7 @@ namespace ProjectOne
                 }
                 else
                 {
-                    index = Globals.game_message.face_index;
+                    index = -1;
                     contents_x = 112;
                 }
 
@@ -597,7 +597,7 @@ namespace ProjectOne
                         text = text.Remove(0, 2);
                         continue;
                     case '\x0002':
-                        text = text.Remove(0, 5);
+                        text = text.Remove(0, 4);
                         continue;
                     case '\x0003':
                     case '\x0004':
@@ -710,7 +710,8 @@ namespace ProjectOne
                         fontColor = text_color(n);
                         continue;
                     case '\x0002':
-                        break;
+                        text = text.Remove(0, 4);
+                        continue;
 
                     case '\x0003':
                         wait_count = 15;
