@@ -38,6 +38,11 @@ namespace ProjectOne
 
         public int draw_actor_equip(int actor_index, int x, int y)
         {
+            if (skill != null && skill.isPassive)
+            {
+                draw_actor_character(Globals.game_party.actor(actor_index), x, y);
+                return y + 3 * WLH/2;
+            }
             var mid_point = (rectangle.Width - (int) Globals.Fonts[0].MeasureString(users[0].loc_name).X)/2;
             draw_actor_character(Globals.game_party.actor(actor_index), mid_point - 48, y);
             draw_actor_character(Globals.game_party.actor(actor_index), rectangle.Width - mid_point + 14, y);
