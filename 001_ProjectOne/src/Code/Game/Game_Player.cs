@@ -196,8 +196,8 @@ namespace ProjectOne
 		{
 			int new_x = x * 256 - CENTER_X; // マス目 → 4倍座標
 			int new_y = y * 256 - CENTER_Y; // マス目 → 4倍座標
-			double w = Math.Floor((double)Math.Min(Globals.mapMaxWidth / 32, Globals.game_map.width)); // 横マス数
-			double h = Math.Floor((double)Math.Min(Globals.mapMaxHeight / 32, Globals.game_map.height)); // 縦マス数
+			double w = Math.Floor((double)(Globals.mapMaxWidth / 32)); // 横マス数
+			double h = Math.Floor((double)(Globals.mapMaxHeight / 32)); // 縦マス数
 			if (Globals.game_map.width < w)
 			{ // 横幅がマップの表示サイズより狭い場合
 				new_x = -(int)((w - Globals.game_map.width) / 2.0 * 256.0);
