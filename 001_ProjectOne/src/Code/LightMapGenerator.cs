@@ -346,8 +346,8 @@ namespace ProjectOne
 
             Globals.Device.BlendState = BlendState.Opaque;
 
-            if (effect.IsDisposed)
-                effect = new BasicEffect(Globals.Device);
+            if (effect == null || effect.IsDisposed)
+                effect = LightMapGenerator.effect = new BasicEffect(Globals.Device);
             (effect as BasicEffect).World = viewMatrix * projectionMatrix;
         }
         private static void DrawShadow(List<Vector3> verts, Effect effect, ref Vector2 a_intersect, ref Vector2 b_intersect, int sizeInBytes, Color shadowColor)
