@@ -152,7 +152,7 @@ namespace ProjectOne
     /// <returns></returns>
     private int WrapStatusIndex(int value)
     {
-      return (value + 4) % 4;
+      return (value + Globals.game_party.actors.Count) % Globals.game_party.actors.Count;
     }
 
     public override void Draw()
