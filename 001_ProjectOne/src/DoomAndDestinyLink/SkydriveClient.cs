@@ -75,6 +75,7 @@ namespace ProjectOne
             }
             else
             {
+                ApplicationUtilities.Resumed -= ApplicationUtilities_Resumed;
                 ApplicationUtilities.Resumed += new Action(ApplicationUtilities_Resumed);
             }
             ApplicationUtilities.open_http(string.Format(AuthURI("https://login.live.com/") + "oauth20_authorize.srf?client_id={0}&scope={1}&response_type=code&redirect_uri={2}",
@@ -95,7 +96,10 @@ namespace ProjectOne
 
         void ApplicationUtilities_Resumed()
         {
+            if (login_timeout_timer != null)
+                login_timeout_timer.Dispose();
             login_timeout_timer = new Timer(on_timed_out, null, 20000, Timeout.Infinite);
+            GetCompleted -= onCodeReceived;
             GetCompleted += onCodeReceived;
             GetLogin(string.Format(AuthURI("http://www.game-site.example/apps/") + "get_request_code.php?uniq={0}", SkydriveConstants.uniq));
         }
@@ -416,10 +420,14 @@ namespace ProjectOne
 
         internal void UploadFile(string file_path, string target_skydrive_friendly_path, AutoResetEvent ar_event)
         {
+            Error = null;
             navigateToFolder(Path.GetDirectoryName(target_skydrive_friendly_path), true);
 
             if (this.Error != null)
+            {
+                ar_event.Set();
                 return;
+            }
 
             if (currentFolderInfo != null)
             {
@@ -534,7 +542,10 @@ namespace ProjectOne
             Error = null;
             navigateToFolder(Path.GetDirectoryName(target_skydrive_file_name), false);
             if (Error != null)
+            {
+                ar_event.Set();
                 return;
+            }
             string file_id = null;
             foreach (Dictionary<string, object> f in currentFolderFiles)
             {
@@ -546,6 +557,7 @@ namespace ProjectOne
             if (file_id == null)
             {
                 Error = new Exception("File not found");
+                ar_event.Set();
                 return;
             }
             DownloadCompleted = null;
