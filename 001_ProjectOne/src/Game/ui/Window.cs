@@ -23,16 +23,16 @@ namespace ProjectOne
         // SpriteSortMode.FrontToBack, so a higher depth is drawn later, on top
         private const float z_to_layer = 1f / 200f;
         private const float gradient_offset = 0.000f;
-        private const float border_offset = 0.001f;
-        private const float cursor_offset = 0.002f;
-        private const float content_offset = 0.003f;
-        private const float gauge1_offset = 0.004f;
-        private const float gauge2_offset = 0.005f;
-        private const float gauge3_offset = 0.006f;
-        private const float faces_offset = 0.007f;
-        private const float chars_offset = 0.008f;
-        private const float icons_offset = 0.009f;
-        private const float text_offset = 0.010f;
+        private const float border_offset = 0.0004f;
+        private const float cursor_offset = 0.0008f;
+        private const float content_offset = 0.0012f;
+        private const float gauge1_offset = 0.0016f;
+        private const float gauge2_offset = 0.0020f;
+        private const float gauge3_offset = 0.0024f;
+        private const float faces_offset = 0.0028f;
+        private const float chars_offset = 0.0032f;
+        private const float icons_offset = 0.0036f;
+        private const float text_offset = 0.0040f;
 
         public static Texture2D windowskin;
         public static Color normalFontColor = Color.White;
