@@ -682,6 +682,8 @@ namespace ProjectOne
                     }
                 }
             }
+            if (max_taunt_i < 0)
+                return random_target;
             return active_members[max_taunt_i];
         }
 
@@ -862,7 +864,7 @@ namespace ProjectOne
                 for (int i = 0; i < followers.Count; i++)
                 {
                     var follower = followers[i];
-                    if (i < 3)
+                    if (i < 3 && i + 1 < actors.Count)
                         follower.actor = actors[i + 1];
                     follower.move_speed = Globals.game_player.move_speed;
                     if (Globals.game_player.dash)
