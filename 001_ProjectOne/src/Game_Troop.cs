@@ -172,7 +172,7 @@ namespace ProjectOne
             }
             if (co.enemy_valid)
             {
-                Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members()[co.enemy_index];
+                Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members().ElementAtOrDefault(co.enemy_index);
                 if (enemy==null)
                     return false;
                 if (enemy.hp * 100.0 / enemy.maxhp > co.enemy_hp)
