@@ -240,7 +240,6 @@ namespace ProjectOne
         {
             if (saving)
             {
-                Globals.Sound.play_save();
                 do_save();
             }
             else
@@ -364,7 +363,15 @@ namespace ProjectOne
             if (savefile_windows[selected_window_index].file_error != FileError.Generic)
             {
                 exception = try_write_save_data(savefile_windows[selected_window_index].filename);
-                returnScene();
+                if (exception == null)
+                {
+                    Globals.Sound.play_save();
+                    returnScene();
+                }
+                else
+                {
+                    Globals.Sound.play_buzzer();
+                }
             }
             else
             {
