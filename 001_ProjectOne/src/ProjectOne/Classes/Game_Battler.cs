@@ -229,7 +229,7 @@ namespace ProjectOne
         }
         public void evaluate_skill()
         {
-            int v = 0;
+            float v = 0f;
             if (!battler.skill_can_use(skill)) { return; }//Zero value
             List<Game_Battler> targets;
             if (skill.for_opponent) { targets = opponents_unit.existing_members; }
@@ -238,7 +238,7 @@ namespace ProjectOne
             else { targets = friends_unit.existing_members; }
             foreach (Game_Battler target in targets)
             {
-                v = (int)evaluate_skill_with_target(target);
+                v = evaluate_skill_with_target(target);
                 if (skill.for_all) { value += v; }
                 else if (v > value) { value = v; target_index = target.index; }
             }
