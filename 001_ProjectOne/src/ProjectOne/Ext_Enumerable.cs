@@ -26,7 +26,7 @@ public static class Ext_Enumerable
 
         for (int i = 0; i < vals.Count; i++)
         {
-            if (vals[i].Equals(nullval))
+            if (EqualityComparer<T2>.Default.Equals(vals[i], nullval))
                 dict.Remove(keys[i]);
         }
     }
