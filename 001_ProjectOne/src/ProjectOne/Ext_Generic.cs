@@ -30,7 +30,7 @@ public static class Ext_Generic
     {
         List<RPG.Skill> result = new List<RPG.Skill>(a);
         foreach (RPG.Skill s in b)
-        { a.Remove(s); }
+        { result.Remove(s); }
         return result;
     }
 
