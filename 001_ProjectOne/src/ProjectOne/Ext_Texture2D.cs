@@ -101,7 +101,7 @@ public static class Ext_Texture2D
             }
         }
         target.SetData<Color>(data2);
-        FileStream stream = new FileStream(filename + ".png", FileMode.OpenOrCreate);
+        FileStream stream = new FileStream(filename + ".png", FileMode.Create);
 
         target.SaveAsPng(stream, target.Width, target.Height);
         stream.Close();
@@ -109,7 +109,7 @@ public static class Ext_Texture2D
 
     public static void SavePngShort(this Texture2D source, string filename)
     {
-        FileStream stream = new FileStream(filename + ".png", FileMode.OpenOrCreate);
+        FileStream stream = new FileStream(filename + ".png", FileMode.Create);
         try
         {
 
