@@ -716,7 +716,7 @@ namespace ProjectOne
                 type = 0;
             else if (item is Armor)
                 type = item.kind + 1;
-            change_equip(type, item, true);
+            change_equip(type, item, test);
         }
 
         public void change_equip(int equip_type, BaseItem item)
