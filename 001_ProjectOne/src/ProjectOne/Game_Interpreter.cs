@@ -361,7 +361,7 @@ namespace ProjectOne
             }
             else
             {
-                Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members()[param];
+                Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members().ElementAtOrDefault(param);
                 if (enemy != null)
                 {
                     yield return enemy;
@@ -956,7 +956,7 @@ namespace ProjectOne
                     break;
                 // Enemy
                 case 5:
-                    enemy = (Game_Enemy)Globals.game_troop.members()[(int)paramList[1]];
+                    enemy = (Game_Enemy)Globals.game_troop.members().ElementAtOrDefault((int)paramList[1]);
                     if (enemy != null)
                     {
                         switch ((int)paramList[2])
@@ -1046,10 +1046,10 @@ namespace ProjectOne
         public Boolean command_413(params object[] paramList)
         {
 
-            while (list[index].indent != indent)
+            do
             {
                 --index;
-            }
+            } while (list[index].indent != indent);
             return true;
         }
 
@@ -1184,7 +1184,7 @@ namespace ProjectOne
                     }
                     break;
                 case 5:
-                    Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members()[(int)paramList[4]];
+                    Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members().ElementAtOrDefault((int)paramList[4]);
                     if (enemy != null)
                     {
                         switch ((int)paramList[5])
@@ -2219,7 +2219,7 @@ namespace ProjectOne
         public Boolean command_335(params object[] paramList)
         {
 
-            Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members()[(int)paramList[0]];
+            Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members().ElementAtOrDefault((int)paramList[0]);
             if ((enemy != null) && enemy.hidden)
             {
                 enemy.hidden = false;
@@ -2231,7 +2231,7 @@ namespace ProjectOne
         public Boolean command_336(params object[] paramList)
         {
 
-            Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members()[(int)paramList[0]];
+            Game_Enemy enemy = (Game_Enemy)Globals.game_troop.members().ElementAtOrDefault((int)paramList[0]);
             if (enemy != null)
             {
                 enemy.transform((int)paramList[1]);
@@ -2247,7 +2247,7 @@ namespace ProjectOne
             {
                 if (battler.exist)
                 {
-                    battler.animation_id = (int)paramList[1];
+                    battler.animation_id = (int)paramList[2];
                 }
             }
             return true;
