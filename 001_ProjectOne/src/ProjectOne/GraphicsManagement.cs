@@ -48,14 +48,16 @@ namespace ProjectOne
                 if (this.fadeTimer == 0)
                 {
                     this.fadingOut = false;
-                    if (fade_delegate != null) fade_delegate();
+                    Action callback = fade_delegate;
                     fade_delegate = null;
+                    if (callback != null) callback();
                 }
                 else if (this.fadeTimer == this.fadeLenght)
                 {
                     this.fadingIn = false;
-                    if (fade_delegate != null) fade_delegate();
+                    Action callback = fade_delegate;
                     fade_delegate = null;
+                    if (callback != null) callback();
                 }
             }
             if (transitioning)
