@@ -572,10 +572,9 @@ Buttons.LeftThumbstickRight
                 string r;
 
                 if (HelpScreen == null
-                    || (!help_screen_loc_not_found 
-                    && HelpScreen.Name != string.Format(input_help_pattern,
+                    || (HelpScreen.Name != string.Format(input_help_pattern,
                     this.favoriteInput.ToString(),
-                    Vocab.language_abbrev)))
+                    help_screen_loc_not_found ? "ENG" : Vocab.language_abbrev)))
                 {
                     r = this.favoriteInput.ToString();
                     HelpScreen = RPG.Cache.System(string.Format(input_help_pattern,
