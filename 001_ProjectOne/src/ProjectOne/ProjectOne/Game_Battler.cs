@@ -345,7 +345,7 @@ namespace ProjectOne
 			set
 			{
 				maxhp_plus += value - this.maxhp;
-				this.maxhp_plus = Math.Min(Math.Max(value, -9999), 9999);
+				this.maxhp_plus = Math.Min(Math.Max(this.maxhp_plus, -9999), 9999);
 				this.hp = Math.Min(this.hp, this.maxhp);
 			}
 		}
@@ -370,7 +370,7 @@ namespace ProjectOne
 			set
 			{
 				this.maxmp_plus += value - this.maxmp;
-				this.maxmp_plus = Math.Min(Math.Max(value, -9999), 9999);
+				this.maxmp_plus = Math.Min(Math.Max(this.maxmp_plus, -9999), 9999);
 				this.mp = Math.Min(this.mp, this.maxmp);
 			}
 		}
@@ -1076,9 +1076,9 @@ namespace ProjectOne
 				{
 					if (rand.Next(100) + 1 <= modify_release_chance(-15, Globals.data_states[key - 1].nonresistance))
 					{
+						_state_turns[key] = 0;
 						remove_state(key, null);
 						_removed_states.Add(key);
-						_state_turns[key] = 0;
 					}
 					else
 					{
@@ -1532,9 +1532,25 @@ namespace ProjectOne
 			return Globals.game_temp.in_battle || !skill.for_friend || skill_test(user, skill);
 		}
 
+		private Game_Battler clone_for_test()
+		{
+			Game_Battler copy = (Game_Battler)this.MemberwiseClone();
+			copy._states = new List<int>(_states);
+			copy._state_turns = new SDictionary<int, int>();
+			foreach (int key in _state_turns.Keys)
+			{
+				copy._state_turns[key] = _state_turns[key];
+			}
+			copy._added_states = new List<int>(_added_states);
+			copy._removed_states = new List<int>(_removed_states);
+			copy._remained_states = new List<int>(_remained_states);
+			copy.action = new Game_BattleAction(copy);
+			return copy;
+		}
+
 		public bool skill_test(Game_Battler user, Skill skill)
 		{
-			Game_Battler target_battler = (Game_Battler)this.MemberwiseClone();
+			Game_Battler target_battler = clone_for_test();
 			target_battler.make_obj_damage_value(user, skill);
 			target_battler.apply_state_changes(skill, user);
 			if (target_battler.hp_damage < 0 && target_battler.hp < target_battler.maxhp)
@@ -1678,7 +1694,7 @@ namespace ProjectOne
 
 		public bool item_test(Game_Battler user, Item item)
 		{
-			Game_Battler target_battler = (Game_Battler)this.MemberwiseClone();
+			Game_Battler target_battler = clone_for_test();
 			target_battler.make_obj_damage_value(user, item);
 			target_battler.apply_state_changes(item, user);
 			if (target_battler.hp_damage < 0 || target_battler.calc_hp_recovery(user, item) > 0)
