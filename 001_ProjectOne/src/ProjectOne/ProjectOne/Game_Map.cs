@@ -32,6 +32,12 @@ namespace ProjectOne
 
             initialize();
 
+            common_events = new Game_CommonEvent[Globals.data_common_events.Length];
+            for (int i = 0; i < Globals.data_common_events.Length; i++)
+            {
+                common_events[i] = new Game_CommonEvent(i);
+            }
+
             Game_Screen gs = new Game_Screen();
             gs.binary_read(br);
             screen = gs;
