@@ -82,7 +82,7 @@ namespace ProjectOne {
                 {
                     if (Globals.game_map.loop_vertical && (utilityRectDest.Y < (Globals.mapMaxHeight - (Globals.game_map.height * 0x20))))
                     {
-                        utilityRectDest.Y = ((Globals.game_map.height * 0x20) + utilityRectDest.Y) - oPosY;
+                        utilityRectDest.Y = (Globals.game_map.height * 0x20) + utilityRectDest.Y;
                     }
                     if ((utilityRectDest.Y <= Globals.mapMaxHeight) && (utilityRectDest.Y >= -utilityRectDest.Height))
                     {
