@@ -21,11 +21,11 @@ namespace ProjectOne
                     _data = (int[])value.Clone();
                     max = 0;
                     data_count = 0;
-                    if (_data.Length == 4)
+                    if (_data.Length <= max_horiz_bars)
                     {
                         for (int i = 0; i < _data.Length; ++i)
                             max = Math.Max(_data[i], max);
-                        data_count = 4;
+                        data_count = _data.Length;
                     }
                     else
                     {
@@ -51,11 +51,11 @@ namespace ProjectOne
                     _datal = (long[])value.Clone();
                     max = 0;
                     data_count = 0;
-                    if (_datal.Length == 4)
+                    if (_datal.Length <= max_horiz_bars)
                     {
                         for (int i = 0; i < _datal.Length; ++i)
                             max = Math.Max(_datal[i], max);
-                        data_count = 4;
+                        data_count = _datal.Length;
                     }
                     else
                     {
@@ -146,7 +146,7 @@ namespace ProjectOne
                             deltax = 24;
                         }
                         max_scroll = Math.Max(0, max_ancho_bars - (rectangle.Width - WLH));
-                        target_rect.X = (rectangle.X + contents_x) + deltax / 2;
+                        target_rect.X = (rectangle.X + contents_x) + deltax / 2 - x_scroll;
                         target_rect.Width = deltax - 2;
                         for (int i = 11; i < data_count + 11; ++i)
                         {
@@ -160,7 +160,7 @@ namespace ProjectOne
                                 else
                                     fontColor = non_selected_color;
                             } 
-                            draw_text_now(target_rect.X + x_scroll,rectangle.Height - WLH * 2,
+                            draw_text_now(target_rect.X,rectangle.Height - WLH * 2,
                                 target_rect.Width, WLH, data_name[i],1);
                             
                             target_rect.X += deltax;
@@ -196,7 +196,7 @@ namespace ProjectOne
                             deltax = 24;
                         }
 
-                        target_rect.X = rectangle.X  + contents_x + deltax / 2;
+                        target_rect.X = rectangle.X  + contents_x + deltax / 2 - x_scroll;
                         target_rect.Width = deltax - 2;
                         max_scroll = Math.Max(0, max_ancho_bars - (rectangle.Width - WLH));
                         for (int i = 11; i < data_count + 11; ++i)
@@ -212,7 +212,7 @@ namespace ProjectOne
                                 else
                                     fontColor = non_selected_color;
                             }
-                            draw_text_now(target_rect.X + x_scroll, rectangle.Height - WLH * 2,
+                            draw_text_now(target_rect.X, rectangle.Height - WLH * 2,
                                 target_rect.Width, WLH, data_name[i], 1);
 
                             target_rect.X += deltax;
