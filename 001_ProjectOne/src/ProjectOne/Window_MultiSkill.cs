@@ -60,6 +60,7 @@ namespace ProjectOne
             if (this.actorFilter == -1)
             {
                 int index = 0;
+                Dictionary<int, int> equipperBySkillId = new Dictionary<int, int>();
                 foreach (Game_Actor actor in this.actors)
                 {
                     foreach (Skill skill in actor.skill_inventory)
@@ -67,7 +68,7 @@ namespace ProjectOne
                         if (skill != null && !this.skillidToUserIndex.ContainsKey(skill.id))
                         {
                             this.data.Add(skill);
-                            this.indexToEquipperIndex.Add(index, actor.index);
+                            equipperBySkillId.Add(skill.id, actor.index);
                             this.skillidToUserIndex.Add(skill.id, actor.index);
                             index++;
                         }
@@ -86,20 +87,24 @@ namespace ProjectOne
                     }
                 }
                 this.data.Sort(Comparers.skillMenuComparer);
+                for (int i = 0; i < this.data.Count; i++)
+                {
+                    if (equipperBySkillId.ContainsKey(this.data[i].id)) { this.indexToEquipperIndex.Add(i, equipperBySkillId[this.data[i].id]); }
+                }
             }
             else
             {
                 int index = 0;
                 foreach (Skill skill in this.actors[this.actorFilter].skills)
                 {
-                    if (skill != null && !this.skillidToUserIndex.ContainsKey(skill.id))
+                    if (skill != null && !this.data.Exists(s => s.id == skill.id))
                     {
                         this.data.Add(skill);
                     }
                 }
                 foreach (Skill skill in this.actors[this.actorFilter].skill_inventory)
                 {
-                    if (skill != null && !this.skillidToUserIndex.ContainsKey(skill.id))
+                    if (skill != null && !this.data.Exists(s => s.id == skill.id))
                     {
                         this.data.Add(skill);
                     }
