@@ -1018,7 +1018,7 @@ namespace ProjectOne {
 				if (Globals.game_set.loop_vertical) {
 					int deltaFloor = Globals.mapMaxHeight - Globals.game_map.height * shadowMapTileS;
 					if (utilityRectDest.Y < deltaFloor) {
-						utilityRectDest.Y = Globals.game_map.height * shadowMapTileS + utilityRectDest.Y - oPos.Y;
+						utilityRectDest.Y = Globals.game_map.height * shadowMapTileS + utilityRectDest.Y;
 					}
 				}
 				if (utilityRectDest.Y <= Globals.mapMaxHeight && utilityRectDest.Y >= -utilityRectDest.Height) {
@@ -1204,7 +1204,9 @@ namespace ProjectOne {
 							LightSource changedSource = new LightSource(source.pos + Vector2.UnitX * frame * shadowMapTileS / 32f, source.radius, source.decay, source.color, source.variable, source.id, source.character);
 							MC.Dispose(shadowMaps[frame][source.id]);
 							shadowMaps[frame][source.id] = LightMapGenerator.FillShadowVol(changedSource, shadowMapTileS, Globals.AutolightSettings.darknessColor);
-							sources[idSource] = changedSource;
+							if (frame == 0) {
+								sources[idSource] = changedSource;
+							}
 						}
 						refresh = true;
 					}
@@ -1214,6 +1216,9 @@ namespace ProjectOne {
 
 		internal void UpdateCharacterLightMapSubTexture(Sprite_Character character) {
 			List<LightSource> tmp = new List<LightSource>() { new LightSource(character.GlobalPos * shadowMapTileS, 3f, DecayMode.Linear, Globals.AutolightSettings.lightColor, 0, Globals.game_player) };
+			if (characterLightMap != null) {
+				MC.Dispose(characterLightMap);
+			}
 			characterLightMap = LightMapGenerator.FillShadowVol(tmp, shadowMapTileS, Globals.AutolightSettings.darknessColor)[0]; 
 		}
 
