@@ -179,8 +179,8 @@ namespace ProjectOne
         #endregion
         internal void Draw(Game_Sidequest sidequest)
         {
-            int wth = rectangle.Width - (rectangle.X + Globals.renderTargetViewport.X);
-            int hgt = rectangle.Height - (rectangle.Y + Globals.renderTargetViewport.Y);
+            int wth = Globals.renderTargetViewport.Width - (rectangle.X + Globals.renderTargetViewport.X);
+            int hgt = Globals.renderTargetViewport.Height - (rectangle.Y + Globals.renderTargetViewport.Y);
 
             if (wth > 0 && hgt > 0 && wth > 0 && hgt > 0)
             {
