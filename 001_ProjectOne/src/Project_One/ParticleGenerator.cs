@@ -91,7 +91,7 @@ namespace ProjectOne
                 if (p.GetType() == typeof(GrowParticle))
                 {
                     s.Draw(t, p.pos, new Rectangle(((int)(p.age*4))*8,0,8,8), new Color((float)c.R,(float)c.G,(float)c.B,1 - p.age),
-                    p.angle, new Vector2(t.Width, t.Height) * 0.5f,((GrowParticle)p).s, SpriteEffects.None, 1);
+                    p.angle, new Vector2(8, 8) * 0.5f,((GrowParticle)p).s, SpriteEffects.None, 1);
                     continue;
                 }
                 s.Draw(t, p.pos, null, new Color((float)c.R, (float)c.G, (float)c.B, 1 - p.age),
