@@ -137,7 +137,7 @@ namespace ProjectOne
                 this.y = this.tempY;
                 this.z = this.tempZ;
                 this.angle = this.tempAngle;
-                if (isAnimation)
+                if (isAnimation && this.parent != null)
                     foreach (Sprite s in this.animation_sprites)
                         if (s.bitmap != null)
                         {
@@ -152,7 +152,7 @@ namespace ProjectOne
         private void StorePosition()
         {
             //Add the parent sprite for the animations to compensate
-            if (isAnimation)
+            if (isAnimation && this.parent != null)
                 foreach (Sprite s in this.animation_sprites)
                     if (s.bitmap != null)
                     {
