@@ -67,6 +67,10 @@ namespace ProjectOne
                     update_animation();
                 }
             }
+            else
+            {
+                update_flash();
+            }
         }
 
         public virtual bool isAnimation {
