@@ -19,7 +19,8 @@ namespace ProjectOne
             if (flash_duration > 0)
             {
                 float d = flash_duration;
-                premultiplied_flash_color = new Color((flash_color * (d - 1)) / d);
+                flash_color = (flash_color * (d - 1)) / d;
+                premultiplied_flash_color = new Color(flash_color);
                 flash_duration -= 1;
             }
         }
