@@ -48,6 +48,7 @@ namespace ProjectOne
                 return;
             }
             Globals.Sound.play_cancel();
+            Globals.Input.override_touch_system = false;
             Globals.scene_stack_pop_last();
         }
 
