@@ -180,6 +180,12 @@ namespace ProjectOne
         public override void Dispose()
         {
             this.tex.Dispose();
+            if (this.vertexBuffer != null)
+            {
+                Globals.Device.SetVertexBuffer(null);
+                this.vertexBuffer.Dispose();
+                this.vertexBuffer = null;
+            }
             base.Dispose();
         }
 
@@ -194,7 +200,15 @@ namespace ProjectOne
         {
             if (verts.Length > 2)
             {
-                this.vertexDeclaration = new VertexDeclaration(new VertexElement[] { new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0), new VertexElement(12, VertexElementFormat.Vector4, VertexElementUsage.Color, 0) });
+                if (this.vertexDeclaration == null)
+                {
+                    this.vertexDeclaration = new VertexDeclaration(new VertexElement[] { new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0), new VertexElement(12, VertexElementFormat.Vector4, VertexElementUsage.Color, 0) });
+                }
+                if (this.vertexBuffer != null)
+                {
+                    Globals.Device.SetVertexBuffer(null);
+                    this.vertexBuffer.Dispose();
+                }
                 this.vertexBuffer = new VertexBuffer(Globals.Device, this.vertexDeclaration, verts.Length, BufferUsage.WriteOnly);
                 this.vertexBuffer.SetData<VertexData>(verts);
                 foreach (EffectPass pass in this.effect.CurrentTechnique.Passes)
