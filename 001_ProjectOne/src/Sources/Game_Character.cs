@@ -275,7 +275,7 @@ namespace ProjectOne {
 			}
 		}
 		public virtual void update_bush_depth() {
-			if (this.object_ || this.priority_type != 1 || this.jump_count > 0) {
+			if (this.object_ || this.tile_id > 0 || this.priority_type != 1 || this.jump_count > 0) {
 				this.bush_depth = 0;
 				return;
 			}
