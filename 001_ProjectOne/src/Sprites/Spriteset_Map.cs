@@ -350,7 +350,7 @@ namespace ProjectOne
         {
             if (Globals.AutolightSettings.enabled)
             {
-                if (Globals.AutolightSettings.character)
+                if (Globals.AutolightSettings.character && !Globals.game_temp.in_battle)
                 {
                     tilemap.UpdateCharacterLightMapSubTexture(character_sprites[character_sprites.Count - 1]);
                     tilemap.CreateLightMapTex(character_sprites[character_sprites.Count - 1]);
