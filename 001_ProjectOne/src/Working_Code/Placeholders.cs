@@ -666,6 +666,9 @@ namespace ProjectOne
             if (e.Error != null)
             {
                 this.help_window.set_text(e.Error.Message);
+                this.is_working = false;
+                this.progressBar.visible = false;
+                this.active = true;
                 return;
             }
 
