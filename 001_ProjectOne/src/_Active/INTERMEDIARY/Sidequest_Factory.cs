@@ -18,7 +18,7 @@ namespace ProjectOne
                 {
                     split_description[0] = split_description[0].ToLowerInvariant();
                     split_description[1] = split_description[1].ToLowerInvariant();
-                    var quest_objs = split_description[0].Split(new string[] { ",", "and" }, StringSplitOptions.RemoveEmptyEntries);
+                    var quest_objs = split_description[0].Split(new string[] { ",", " and " }, StringSplitOptions.RemoveEmptyEntries);
                     List<Sidequest_Objective> objs = new List<Sidequest_Objective>(quest_objs.Length);
 
                     string precommand = "";
