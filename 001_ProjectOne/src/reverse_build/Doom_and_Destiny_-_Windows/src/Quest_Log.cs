@@ -59,7 +59,7 @@ namespace ProjectOne
         public bool containsStep(Quest_Step description) {
             if (steps != null) {
                 foreach (Quest_Step step in steps) {
-                    if (step.priority == description.priority) {
+                    if (step != null && step.priority == description.priority) {
                         return true;
                     }
                 }
