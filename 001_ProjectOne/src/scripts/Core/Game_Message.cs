@@ -197,10 +197,11 @@ namespace ProjectOne
 				if(lines[i].StartsWith("AR_") || lines[i].StartsWith("IT_") || lines[i].StartsWith("WE_")){
 					int keylen = -1;
 					char just=new char();
-					while(just !=' '){
+					while(just !=' ' && keylen < lines[i].Length - 1){
 						keylen ++;
 						just = lines[i][keylen];
 					}
+					if(just != ' ') keylen = lines[i].Length;
 					string key = "";
 					string name ="";
 					string[] eng;
@@ -214,7 +215,7 @@ namespace ProjectOne
 					}else{
 						key=ssss.ToLowerInvariant();
 					}
-					name = cn[0];
+					name = (cn != null && cn.Length > 0) ? cn[0] : ((eng != null && eng.Length > 0) ? eng[0] : ssss);
 					
 					if(Globals.itemNamesEng.ContainsKey(key) &&key.Length > 2){
 						this.position = 4;
@@ -271,7 +272,7 @@ namespace ProjectOne
 						if(cur_match.Index<=0)
 							break;
 						buffer = buffer.Insert(0, cur_match.Value);
-						lines[i] = lines[i].Substring(0, (cur_match.Index-1));
+						lines[i] = lines[i].Substring(0, word_matcher == _word_matcher_cn ? cur_match.Index : (cur_match.Index-1));
 						if(j ==1)
 							break;
 						j--;
