@@ -499,6 +499,8 @@ namespace RPG
             var s = Cache.BGS(name);
             if (s == null)
                 return;
+            if (BGS != null)
+                BGS.Stop();
             BGS = s.CreateInstance();
             BGS.IsLooped = true;
             bgs_fade_factor = 1;
