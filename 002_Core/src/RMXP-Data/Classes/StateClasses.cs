@@ -46,8 +46,8 @@ namespace RPG
         public string message2 = "";
         public string message3 = "";
         public string message4 = "";
-        public int[] element_set;
-        public int[] state_set;
+        public int[] element_set = new int[0];
+        public int[] state_set = new int[0];
         public string note = "";
         public int slip_damage_ratio;
         public int slip_damage_fixed;
