@@ -348,15 +348,15 @@ namespace RPG
             length = elements.Length;
             bw.Write(length);
             for (int i = 0; i < length; i++)
-                bw.Write(elements[i]);
+                bw.Write(elements[i] ?? "");
             length = switches.Length;
             bw.Write(length);
             for (int i = 0; i < length; i++)
-                bw.Write(switches[i]);
+                bw.Write(switches[i] ?? "");
             length = variables.Length;
             bw.Write(length);
             for (int i = 0; i < length; i++)
-                bw.Write(variables[i]);
+                bw.Write(variables[i] ?? "");
             boat.binary_write(bw);
             ship.binary_write(bw);
             airship.binary_write(bw);
@@ -368,7 +368,7 @@ namespace RPG
             length = sounds.Length;
             bw.Write(length);
             for (int i = 0; i < sounds.Length; i++)
-                sounds[i].binary_write(bw);
+                (sounds[i] ?? new AudioFile()).binary_write(bw);
 
             bw.Write(test_troop_id);
             bw.Write(start_map_id);
@@ -378,8 +378,8 @@ namespace RPG
             bw.Write(battler_name);
             bw.Write(battler_hue);
             bw.Write(edit_map_id);
-            bw.Write(passages.Length);
-            for (int i = 0; i < passages.Length; i++)
+            bw.Write(passages == null ? 0 : passages.Length);
+            for (int i = 0; passages != null && i < passages.Length; i++)
                 passages[i].binary_write(bw);
         }
     }
