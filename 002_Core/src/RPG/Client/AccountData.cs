@@ -45,9 +45,9 @@ namespace RPG {
         
         public void binary_write(BinaryWriter bw) {
             bw.Write(this.account_number);
-            bw.Write(this.username);
-            bw.Write(this.password);
-            bw.Write(this.displayname);
+            bw.Write(this.username ?? string.Empty);
+            bw.Write(this.password ?? string.Empty);
+            bw.Write(this.displayname ?? string.Empty);
         }
         
         public void binary_read(BinaryReader br) {
