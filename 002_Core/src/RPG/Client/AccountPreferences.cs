@@ -98,6 +98,9 @@ Buttons.RightShoulder}};
     public bool inputModeAutoHide = true;
         
         public AccountPreferences(int account_number) {
+            this.KKeys = new Dictionary<string, Keys>(AccountPreferences.DefaultKKeys);
+            this.Btns = new Dictionary<string, Buttons>(AccountPreferences.DefaultBtns);
+            this._user_id = Guid.NewGuid().ToString();
         }
         
         public void binary_write(BinaryWriter bw) {
