@@ -84,9 +84,9 @@ namespace RPG
 		public bool damage_to_mp;
 		public bool absorb_damage;
 		public bool ignore_defense;
-		public int[] element_set;
-		public int[] plus_state_set;
-		public int[] minus_state_set;
+		public int[] element_set = new int[0];
+		public int[] plus_state_set = new int[0];
+		public int[] minus_state_set = new int[0];
 		public int stun;
 
 		public UsableItem()
@@ -436,8 +436,8 @@ namespace RPG
 		public bool fast_attack;
 		public bool dual_attack;
 		public bool critical_bonus;
-		public int[] element_set;
-		public int[] state_set;
+		public int[] element_set = new int[0];
+		public int[] state_set = new int[0];
 		public int ranged_bullet_icon;
 
 		public AnimationType animation_type = AnimationType.Attack;
@@ -603,8 +603,8 @@ namespace RPG
 		public bool half_mp_cost;
 		public bool double_exp_gain;
 		public bool auto_hp_recover;
-		public int[] element_set;
-		public int[] state_set;
+		public int[] element_set = new int[0];
+		public int[] state_set = new int[0];
 
 		#region ファイルへの書き出し
 		public override void binary_write(BinaryWriter bw)
