@@ -491,7 +491,7 @@ namespace RPG {
         }
 
         public void ReverseDigest() {
-            List<object> p = new List<object>();
+            List<object> p = new List<object>(parameters);
             types = new int[p.Count];
             ints = new List<int>();
             int64s = new List<long>();
