@@ -134,10 +134,10 @@ namespace RPG
         {
             flag = false;
             Texture2D character = LoadTextureResource("Characters", Characters, filename, 0);
-            if (character == null)
+            if (character == null || character == TextureMissing)
             {
                 character = Battler(filename, 0);
-                if (character != null)
+                if (character != null && character != TextureMissing)
                     flag = true;
             }
             return character;
@@ -518,7 +518,7 @@ namespace RPG
             {
                 if (File.Exists("Content/" + path + ".mp3"))
                 {
-                 return Song.FromUri("Test", new Uri("Content/" + path + ".mp3"));
+                 return Song.FromUri("Test", new Uri("Content/" + path + ".mp3", UriKind.Relative));
                 } 
             }
             return null;
@@ -591,6 +591,11 @@ namespace RPG
             ClearResourceDictionary(BGSlist);
             ClearResourceDictionary(MElist);
             Content.Unload();
+            Fonts.Clear();
+            SElist.Clear();
+            BGMlist.Clear();
+            BGSlist.Clear();
+            MElist.Clear();
 
         }
     }
