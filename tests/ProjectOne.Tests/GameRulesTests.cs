@@ -1,3 +1,4 @@
+using System.Linq;
 using RPG;
 using Xunit;
 
@@ -85,6 +86,41 @@ namespace ProjectOne.Tests
             Assert.True(Globals.game_switches[5]);
             Assert.Equal(17, Globals.game_variables[3]);
             Assert.False(interpreter.running());
+        }
+
+        [Fact]
+        public void InterpreterRepeatsALoopUntilItsBranchBreaksItAndRaisesMaxHpByTheAmount()
+        {
+            Game_Actor hero = Globals.game_party.actor(0);
+            int maxhp = hero.maxhp;
+            EventCommand[] list =
+            {
+                Command(112, 0),
+                Command(122, 1, 3, 3, 1, 0, 1),
+                Command(111, 1, 1, 3, 0, 3, 1),
+                Command(113, 2),
+                Command(0, 2),
+                Command(412, 1),
+                Command(0, 1),
+                Command(413, 0),
+                Command(317, 0, 1, 0, 0, 0, 10),
+                Command(0, 0),
+            };
+            Game_Interpreter interpreter = new Game_Interpreter();
+            interpreter.setup(list);
+            interpreter.update();
+
+            Assert.Equal(3, Globals.game_variables[3]);
+            Assert.Equal(maxhp + 10, hero.maxhp);
+        }
+
+        [Fact]
+        public void AnExtraFollowerWalksBehindAPartyOfTwo()
+        {
+            Globals.game_variables.extra_follower = 1;
+            Globals.game_party.update_followers();
+
+            Assert.Equal(new[] { 2, 1 }, Globals.game_party.followers.Select(follower => follower.actor));
         }
 
         [Fact]

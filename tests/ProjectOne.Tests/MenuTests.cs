@@ -69,6 +69,46 @@ namespace ProjectOne.Tests
             Assert.Equal(new[] { "An old woman lost her ring.", "The ring is back with its owner." },
                          Globals.game_party.quest_logs.Single().steps.Select(step => step.description));
         }
+
+        [Fact]
+        public void TacticsSwapTheChosenLeaderWithTheLastOfAPartyOfThree()
+        {
+            host.NewGame();
+            int[] order = Globals.game_party.actors.ToArray();
+            Assert.Equal(3, order.Length);
+            Globals.scene.call_scene(new Scene_Tactics());
+            RunUntil(() => Globals.scene is Scene_Tactics && !Globals.scene.transitioning);
+            GameHost.Accept();                                    // the first place chosen
+            host.Press(Command.UP.keys[0]);                       // up, past the top to the last place
+
+            Assert.Equal(new[] { order[2], order[1], order[0] }, Globals.game_party.actors);
+        }
+
+        [Fact]
+        public void PartyStatsOfAPartyOfThreeDrawOneBarEachWhenAHeroIsAboveLevelThree()
+        {
+            host.NewGame();
+            Globals.game_party.actor(0).change_level(6, false);
+            Globals.scene.call_scene(new Scene_Stats());
+            RunUntil(() => Globals.scene is Scene_Stats && !Globals.scene.transitioning);
+            host.Frames(2);
+
+            Assert.IsType<Scene_Stats>(Globals.scene);
+        }
+
+        [Fact]
+        public void ASkillBothLearnedAndInTheInventoryIsListedOnceOnTheHerosPage()
+        {
+            host.NewGame();
+            Game_Actor hero = Globals.game_party.actor(0);
+            Skill skill = Globals.data_skills.First(s => s != null);
+            hero.learn_skill(skill.id);
+            hero.skillInventory_id.Add(skill.id);
+
+            Window_MultiSkill page = new Window_MultiSkill(0, 112, 544, 304, 0);
+            Assert.Equal(hero.skills.Concat(hero.skill_inventory).Select(s => s.id).Distinct().Count(), page.item_max);
+            page.Dispose();
+        }
     }
 
     /// <summary>

@@ -83,6 +83,29 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void ASaveThatCannotBeWrittenKeepsTheFilesOpenInsteadOfGoingBackAsSaved()
+        {
+            string slot = Path.Combine(FileTools.root, "Save01");
+            File.WriteAllText(slot, "");                          // a file where the slot's folder goes
+            try
+            {
+                NewGame(true);
+                host.Frames(2);
+                Globals.scene.paused = true;
+                Scene_Base.window_pausemenu.index = 1;
+                GameHost.Accept();
+                Assert.IsType<Scene_File>(Globals.scene);
+                GameHost.Accept();
+
+                Assert.IsType<Scene_File>(Globals.scene);
+            }
+            finally
+            {
+                File.Delete(slot);
+            }
+        }
+
+        [Fact]
         public void NewGameUnpaidIsATrialGameSavedByTheEventToATrialSlotAndPaidToASaveSlot()
         {
             foreach (bool paid in new[] { false, true })
