@@ -1,4 +1,3 @@
-using System.Linq;
 using RPG;
 using Xunit;
 
@@ -112,15 +111,6 @@ namespace ProjectOne.Tests
 
             Assert.Equal(3, Globals.game_variables[3]);
             Assert.Equal(maxhp + 10, hero.maxhp);
-        }
-
-        [Fact]
-        public void AnExtraFollowerWalksBehindAPartyOfTwo()
-        {
-            Globals.game_variables.extra_follower = 1;
-            Globals.game_party.update_followers();
-
-            Assert.Equal(new[] { 2, 1 }, Globals.game_party.followers.Select(follower => follower.actor));
         }
 
         [Fact]

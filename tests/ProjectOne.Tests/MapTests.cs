@@ -87,6 +87,17 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void AnExtraFollowerSetByAnEventWalksBehindAPartyOfThree()
+        {
+            NewGame();
+            int[] party = Globals.game_party.actors.ToArray();
+            Run(Command(122, 0, 101, 101, 0, 0, 1));              // variable 101: the extra follower, actor 1
+            Frames(2);
+
+            Assert.Equal(new[] { party[1], party[2], 1 }, Globals.game_party.followers.Select(follower => follower.actor));
+        }
+
+        [Fact]
         public void MessageWithAChoiceRunsTheBranchOfTheChoiceMade()
         {
             NewGame();
