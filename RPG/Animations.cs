@@ -473,21 +473,21 @@ namespace RPG {
            
         }
 
-        public static AnimatiOne Parse(string p) {
+        public static AnimatiOne Parse(string sequence) {
 
 
-            return new AnimatiOne(GetList(p));
+            return new AnimatiOne(GetList(sequence));
         }
 
-        static List<AnimationEvent> GetList(string p) {
-            var v = p.Split(',');
+        static List<AnimationEvent> GetList(string sequence) {
+            var names = sequence.Split(',');
             var list = new List<AnimationEvent>();
-            for (int i = 0; i < v.Length; i++) {
+            for (int i = 0; i < names.Length; i++) {
 
-                if (DefAanimation.ContainsKey(v[i])) {
-                    list.AddRange(GetList(DefAanimation[v[i]]));
+                if (DefAanimation.ContainsKey(names[i])) {
+                    list.AddRange(GetList(DefAanimation[names[i]]));
                 } else {
-                    list.Add(new AnimationEvent(DefElement[v[i]]));
+                    list.Add(new AnimationEvent(DefElement[names[i]]));
                 }
 
             }

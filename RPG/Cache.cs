@@ -84,7 +84,7 @@ namespace RPG
             Content = game.contentManager as MyContentManager;
             Device = game.GraphicsDevice;
 
-            TextureMissing = TextureFactory.MakeTexture(Device, 2, 2, "Cache.initialize"); ;
+            TextureMissing = TextureFactory.MakeTexture(Device, 2, 2, "Cache.initialize");
             TextureMissing.SetData(new Color[] { Color.Purple, Color.Purple, Color.Purple, Color.Purple });
 
             AnimatiOnes = new SDictionary<string, AnimatiOne>();
@@ -130,15 +130,15 @@ namespace RPG
         /// Replaces $game_player.character_name
         /// Characters stored in Graphics/Characters, then Graphics/Battlers
         /// </summary>
-        public static Texture2D Character(string filename, out bool flag)
+        public static Texture2D Character(string filename, out bool isFullSize)
         {
-            flag = false;
+            isFullSize = false;
             Texture2D character = LoadTextureResource("Characters", Characters, filename, 0);
             if (character == null || character == TextureMissing)
             {
                 character = Battler(filename, 0);
                 if (character != null && character != TextureMissing)
-                    flag = true;
+                    isFullSize = true;
             }
             return character;
         }
@@ -473,7 +473,7 @@ namespace RPG
         {
             if (File.Exists("Content/" + path + ".xnb"))
             {
-                return (T)Content.Load<T>(path);
+                return Content.Load<T>(path);
             }
             return default(T);
         }

@@ -11,7 +11,7 @@ namespace RPG
         private static Dictionary<Texture2D, float[][]> tex2HSVmap = new Dictionary<Texture2D, float[][]>(); 
         private static Dictionary<Texture2D, Color[]> tex2emptydata = new Dictionary<Texture2D, Color[]>();
 
-        private static Effect hueEffect_0, hueEffect_1;
+        private static Effect rgb2hsvEffect, hsv2rgbEffect;
 
         public static Texture2D ModifyHue(int delta, Texture2D immagine)
         {
@@ -22,8 +22,8 @@ namespace RPG
 
         public static void init()
         {
-            hueEffect_0 = hueEffect_0 ?? Cache.Content.Load<Effect>("FX/rgb2hsv");
-            hueEffect_1 = hueEffect_1 ?? Cache.Content.Load<Effect>("FX/hsv2rgb");
+            rgb2hsvEffect = rgb2hsvEffect ?? Cache.Content.Load<Effect>("FX/rgb2hsv");
+            hsv2rgbEffect = hsv2rgbEffect ?? Cache.Content.Load<Effect>("FX/hsv2rgb");
         }
 
         public static void ModifyHue_Gpu(int delta, Texture2D immagine, ref RenderTarget2D output)
@@ -36,9 +36,9 @@ namespace RPG
                 RenderTarget2D rt = new RenderTarget2D(Cache.Device, immagine.Width, immagine.Height); // empty image, correct size
                 Cache.Device.SetRenderTarget(rt);
                 Cache.Device.Clear(Color.Black);
-                Cache.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise, hueEffect_0);
-                if (hueEffect_0 != null)
-                    hueEffect_0.Parameters["deltaH"].SetValue(delta);
+                Cache.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise, rgb2hsvEffect);
+                if (rgb2hsvEffect != null)
+                    rgb2hsvEffect.Parameters["deltaH"].SetValue(delta);
                 Cache.SpriteBatch.Draw(immagine, Vector2.Zero, Color.White);
                 Cache.SpriteBatch.End();
 
@@ -47,7 +47,7 @@ namespace RPG
                 Cache.Device.SetRenderTarget(output);
 
                 // do hsv2rgb
-                Cache.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise, hueEffect_1);
+                Cache.SpriteBatch.Begin(SpriteSortMode.Immediate, BlendState.Opaque, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise, hsv2rgbEffect);
                 Cache.SpriteBatch.Draw(rt, Vector2.Zero, Color.White);
                 Cache.SpriteBatch.End();
 
@@ -125,8 +125,8 @@ namespace RPG
             float g = color.G / 255f;
             float b = color.B / 255f;
 
-            float max = (float)Math.Max(Math.Max(r, g), b);
-            float min = (float)Math.Min(Math.Min(r, g), b);
+            float max = Math.Max(Math.Max(r, g), b);
+            float min = Math.Min(Math.Min(r, g), b);
             float chroma = max - min;
             float hue;
 

@@ -320,10 +320,10 @@ namespace RPG
             event_id = br.ReadInt32();
         }
 
-        public RumblePoint(int p, int p_2)
+        public RumblePoint(int event_id, int f)
         {
-            event_id = p;
-            F = p_2;
+            this.event_id = event_id;
+            F = f;
         }
 
         internal void binary_write(BinaryWriter bw)

@@ -24,17 +24,17 @@ namespace RPG
 
         public static bool is_ignore_message(string message_id)
         {
-            DateTime nowTime;
-            if (instance.broadcast_message_ignore != null && instance.broadcast_message_ignore.TryGetValue("*", out nowTime))
+            DateTime ignore_until;
+            if (instance.broadcast_message_ignore != null && instance.broadcast_message_ignore.TryGetValue("*", out ignore_until))
             {
-                if (DateTime.Now > nowTime)
+                if (DateTime.Now > ignore_until)
                     remove_ignore("*");
                 else
                     return true;
             }
-            if (instance.broadcast_message_ignore != null && instance.broadcast_message_ignore.TryGetValue(message_id, out nowTime))
+            if (instance.broadcast_message_ignore != null && instance.broadcast_message_ignore.TryGetValue(message_id, out ignore_until))
             {
-                if (DateTime.Now > nowTime)
+                if (DateTime.Now > ignore_until)
                     remove_ignore(message_id);
                 else
                     return true;

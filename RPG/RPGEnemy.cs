@@ -80,11 +80,11 @@ namespace RPG {
             hiddenHp = br.ReadBoolean();
             priority = br.ReadInt32();
             length = br.ReadInt32();
-            string[] sss = new string[length];
+            string[] tag_names = new string[length];
             for (int i = 0; i < length; i++) {
-                sss[i] = br.ReadString();
+                tag_names[i] = br.ReadString();
             }
-            tags = new List<string>(sss);
+            tags = new List<string>(tag_names);
         }
 
         public void binary_write(BinaryWriter bw) {

@@ -141,8 +141,7 @@ namespace RPG
         // 暫定式        
         float calc_exp(float x)
         {
-            float r = (float)((Math.Pow(2, ((x * 100 - 100) / 20)) - 0.03) * 1.03);
-            return r;
+            return (float)((Math.Pow(2, ((x * 100 - 100) / 20)) - 0.03) * 1.03);
         }
 
         void apply_bgs_volume_change()
@@ -545,7 +544,7 @@ namespace RPG
             }
         }
 
-        public void stop_SE(string p)
+        public void stop_SE(string name)
         {
             if (SE != null)
             {
@@ -580,12 +579,12 @@ namespace RPG
 
         }
 
-        public void stop_BGM(string p)
+        public void stop_BGM(string name)
         {
             stop_BGM();
         }
 
-        public void stop_ME(string p)
+        public void stop_ME(string name)
         {
             stop_ME();
         }

@@ -87,7 +87,7 @@ namespace RPG
             colorPlus = new Color(red > 0 ? red / 255 : 0,
                                        green > 0 ? green / 255 : 0,
                                        blue > 0 ? blue / 255 : 0,
-                                       (byte)0);
+                                       0);
             Vector3 v = colorPlus.ToVector3();
             // if any of the additive channels are 1, the alpha channel is 1... 
             // i.e. the independant color will be mapped to 1
@@ -97,7 +97,7 @@ namespace RPG
             colorMinus = new Color(red < 0 ? -red / 255 : 0,
                                        green < 0 ? -green / 255 : 0,
                                        blue < 0 ? -blue / 255 : 0,
-                                       (byte)0);
+                                       0);
             if (colorMinus.ToVector3().Length() > 0) colorMinus.A = 255;
         }
 
