@@ -547,29 +547,29 @@ namespace ProjectOne
             }
         }
 
-        internal void add_kills(string p)
+        internal void add_kills(string name)
         {
-            string p2 = p.ToLowerInvariant();
-            if (!kills.ContainsKey(p2))
+            string key = name.ToLowerInvariant();
+            if (!kills.ContainsKey(key))
             {
-                kills.Add(p2, 1);
+                kills.Add(key, 1);
             }
             else
             {
-                kills[p2] = kills[p2] + 1;
+                kills[key] = kills[key] + 1;
             }
         }
 
-        internal int get_kills(string p)
+        internal int get_kills(string name)
         {
-            string p2 = p.ToLowerInvariant();
-            if (!kills.ContainsKey(p2))
+            string key = name.ToLowerInvariant();
+            if (!kills.ContainsKey(key))
             {
                 return 0;
             }
             else
             {
-                return kills[p2];
+                return kills[key];
             }
         }
 

@@ -22,8 +22,7 @@ public static class Ext_Generic
     }
     public static Color toColor(this RPG.MyColor original)
     {
-        Color c = new Color(original.red / 255f, original.green / 255f, original.blue / 255f, original.alpha / 255f);
-        return c;
+        return new Color(original.red / 255f, original.green / 255f, original.blue / 255f, original.alpha / 255f);
     }
 
     public static List<RPG.Skill> Remove(this List<RPG.Skill> a, List<RPG.Skill> b)
@@ -84,17 +83,17 @@ public static class Ext_Generic
         if (minAngle >= maxAngle)
             throw new Exception();
 
-        value %= (float)(2 * Math.PI);
+        value %= MathHelper.TwoPi;
         if (value < 0)
-            value += (float)(2 * Math.PI);
+            value += MathHelper.TwoPi;
 
-        minAngle %= (float)(2 * Math.PI);
+        minAngle %= MathHelper.TwoPi;
         if (minAngle < 0)
-            minAngle += (float)(2 * Math.PI);
+            minAngle += MathHelper.TwoPi;
 
-        maxAngle %= (float)(2 * Math.PI);
+        maxAngle %= MathHelper.TwoPi;
         if (maxAngle < 0)
-            maxAngle += (float)(2 * Math.PI);
+            maxAngle += MathHelper.TwoPi;
 
         if (minAngle < maxAngle)
             return value < maxAngle && value > minAngle;
@@ -104,20 +103,20 @@ public static class Ext_Generic
 
     public static float SubtractAngle(this float value, float angle)
     {
-        value %= (float)(2 * Math.PI);
+        value %= MathHelper.TwoPi;
         if (value < 0)
-            value += (float)(2 * Math.PI);
+            value += MathHelper.TwoPi;
 
-        angle %= (float)(2 * Math.PI);
+        angle %= MathHelper.TwoPi;
         if (angle < 0)
-            angle += (float)(2 * Math.PI);
+            angle += MathHelper.TwoPi;
 
         float result = value - angle;
         if (result > MathHelper.Pi)
-            result -= (float)(2 * Math.PI);
+            result -= MathHelper.TwoPi;
 
         if (result < -MathHelper.Pi)
-            result += (float)(2 * Math.PI);
+            result += MathHelper.TwoPi;
 
         return result;
     }
@@ -197,8 +196,7 @@ public static class Ext_Generic
     }
     public static string MyReplace(this string originale, string oldValue, string newValue)
     {
-        string temporanea = originale.Replace(oldValue, newValue);
-        return temporanea;
+        return originale.Replace(oldValue, newValue);
     }
     /// <summary>
     /// Reverse a string

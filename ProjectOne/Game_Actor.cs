@@ -761,8 +761,8 @@ namespace ProjectOne
                     armor4_id = item_id;
                     break;
             }
-            this.hp = (int)((float)(hp * (float)maxhp) + 0.5f);
-            this.mp = (int)((float)(mp * (float)maxmp) + 0.5f);
+            this.hp = (int)((hp * (float)maxhp) + 0.5f);
+            this.mp = (int)((mp * (float)maxmp) + 0.5f);
             cached_maxhp = maxhp;
             cached_maxmp = maxmp;
         }
@@ -879,7 +879,7 @@ namespace ProjectOne
 
         public void change_level(int level, bool show)
         {
-            level = Math.Max(Math.Min(level, 99), 1);
+            level = Math.Max(Math.Min(level, max_level), 1);
             change_exp(exp_list[level], show);
         }
 
@@ -928,12 +928,12 @@ namespace ProjectOne
             Globals.game_party.unlocks.skills[skill_id - 1] += 1;                           
         }
 
-        internal void unacquire_skill(int p)
+        internal void unacquire_skill(int skill_id)
         {
-            if (skill_learn(p))
-                unequip_skill(p);
-            if (skill_acquired(p))
-                skillInventory_id.Remove(p);
+            if (skill_learn(skill_id))
+                unequip_skill(skill_id);
+            if (skill_acquired(skill_id))
+                skillInventory_id.Remove(skill_id);
             sortSkills();
         }
 
@@ -1048,12 +1048,12 @@ namespace ProjectOne
             this.face_index = face_index;
         }
 
-        internal void set_graphic(object p, object p_2, object p_3, object p_4)
+        internal void set_graphic(object character_name, object character_index, object face_name, object face_index)
         {
-            this.character_name = (string)p;
-            this.character_index = (int)p_2;
-            this.face_name = (string)p_3;
-            this.face_index = (int)p_4;
+            this.character_name = (string)character_name;
+            this.character_index = (int)character_index;
+            this.face_name = (string)face_name;
+            this.face_index = (int)face_index;
         }
 
         internal override bool use_sprite
@@ -1176,8 +1176,8 @@ namespace ProjectOne
             float mp = (float)this._mp / (float)maxmp;
             maxhp_plus = 0;
             maxmp_plus = 0;
-            this._hp = (int)((float)(hp * (float)maxhp) + 0.5f);
-            this._mp = (int)((float)(mp * (float)maxmp) + 0.5f);
+            this._hp = (int)((hp * (float)maxhp) + 0.5f);
+            this._mp = (int)((mp * (float)maxmp) + 0.5f);
             mdmg_plus = 0;
             cri_plus = 0;
             res_plus = 0;
@@ -1196,8 +1196,8 @@ namespace ProjectOne
                     this.add_Skill_Passive_Effects(skillid);
                 }
             }
-            this._hp = (int)((float)(hp * (float)maxhp) + 0.5f);
-            this._mp = (int)((float)(mp * (float)maxmp) + 0.5f);
+            this._hp = (int)((hp * (float)maxhp) + 0.5f);
+            this._mp = (int)((mp * (float)maxmp) + 0.5f);
         }
         public override int retribution_factor
         {

@@ -126,22 +126,22 @@ namespace ProjectOne
             if (bitmap == null) { return 0; }
             if (parallax_loop_x) { return parallax_x / 16; }
             if (loop_horizontal) { return 0; }
-            int sx = bitmap.Width - 544;
-            int sy = map.width * 32 - 544;
-            if (sx <= 0 || sy <= 0) { return 0; }
+            int w1 = bitmap.Width - 544;
+            int w2 = map.width * 32 - 544;
+            if (w1 <= 0 || w2 <= 0) { return 0; }
 
-            return parallax_x * sx / sy / 8;
+            return parallax_x * w1 / w2 / 8;
         }
         public int calc_parallax_y(Microsoft.Xna.Framework.Graphics.Texture2D bitmap)
         {
             if (bitmap == null) { return 0; }
             if (parallax_loop_y) { return parallax_y / 16; }
             if (loop_vertical) { return 0; }
-            int sx = bitmap.Height - Globals.mapMaxHeight;
-            int sy = map.height * 32 - Globals.mapMaxHeight;
-            if (sx <= 0 || sy <= 0) { return 0; }
+            int h1 = bitmap.Height - Globals.mapMaxHeight;
+            int h2 = map.height * 32 - Globals.mapMaxHeight;
+            if (h1 <= 0 || h2 <= 0) { return 0; }
 
-            return parallax_y * sx / sy / 8;
+            return parallax_y * h1 / h2 / 8;
         }
         /// <summary>
         /// Gets data_XML

@@ -438,7 +438,7 @@ namespace ProjectOne {
 				this.move_failed = true;
 			}
 		}
-		public virtual bool check_event_trigger_touch(int x, int p) {return false;}
+		public virtual bool check_event_trigger_touch(int x, int y) {return false;}
 		public virtual void move_left() {
 			this.move_left(true);
 		}

@@ -353,7 +353,7 @@ Buttons.LeftThumbstickRight
             {
                 if (Globals.game_party != null && Globals.game_party.avg_level<5)
                 {
-                    min_opacity=(decimal)(((int)((5f - Globals.game_party.avg_level) / 5 * 128))+32);
+                    min_opacity=(((int)((5f - Globals.game_party.avg_level) / 5 * 128))+32);
                 }else
                     min_opacity = 32;
             }
@@ -674,9 +674,7 @@ Buttons.LeftThumbstickRight
         {
             get
             {
-                bool r = false;
-                r |= this.hold(Command.CTRL);
-                return r;
+                return this.hold(Command.CTRL);
             }
         }
 

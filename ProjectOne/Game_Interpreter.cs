@@ -737,16 +737,16 @@ namespace ProjectOne
                 index++;
                 while (list[index].code == 401)
                 {
-                    Globals.game_message.add_texts((string)((object[])list[index].parameters)[0]);
+                    Globals.game_message.add_texts((string)list[index].parameters[0]);
                     index++;
                 }
                 if (list[index].code == 102)
                 {
-                    this.setup_choices((object[])list[index].parameters);
+                    this.setup_choices(list[index].parameters);
                 }
                 else if (list[index].code == 103)
                 {
-                    this.setup_num_input((object[])list[index].parameters);
+                    this.setup_num_input(list[index].parameters);
                 }
                 this.set_message_waiting();
             }
@@ -937,15 +937,15 @@ namespace ProjectOne
                                 break;
                             // スキル
                             case 2:
-                                result = actor.skill_learn((int)(Globals.data_skills[(int)paramList[3] - 1]).id);
+                                result = actor.skill_learn(Globals.data_skills[(int)paramList[3] - 1].id);
                                 break;
                             // 武器
                             case 3:
-                                result = ((List<Weapon>)actor.weapons).Contains(Globals.data_weapons[(int)paramList[3] - 1]);
+                                result = actor.weapons.Contains(Globals.data_weapons[(int)paramList[3] - 1]);
                                 break;
                             // 防具
                             case 4:
-                                result = ((List<Armor>)actor.armors).Contains(Globals.data_armors[(int)paramList[3] - 1]);
+                                result = actor.armors.Contains(Globals.data_armors[(int)paramList[3] - 1]);
                                 break;
                             // ステート
                             case 5:
@@ -1100,7 +1100,7 @@ namespace ProjectOne
             {
                 if (list[i].code == 118)
                 {
-                    if ((string)((object[])list[i].parameters)[0] == label_name)
+                    if ((string)list[i].parameters[0] == label_name)
                     {
                         this.index = i;
                         break;
@@ -1872,9 +1872,7 @@ namespace ProjectOne
                 Globals.game_troop.setup(troop_id);
                 Globals.game_troop.can_escape = (Boolean)paramList[2];
                 Globals.game_troop.can_lose = (Boolean)paramList[3];
-                Game_Temp game_temp = Globals.game_temp;
-                game_temp.battle_proc = (MyIntDelegate)Delegate.Combine(
-                    game_temp.battle_proc, (MyIntDelegate) delegate(int n) { branch[indent] = n; });
+                Globals.game_temp.battle_proc += delegate(int n) { branch[indent] = n; };
                 Globals.game_temp.next_scene = "battle";
             }
             index++;
@@ -2335,14 +2333,14 @@ namespace ProjectOne
         /// <returns>実行結果</returns>
         public Boolean command_355(params object[] paramList)
         {
-            string script = ((string)((object[])list[index].parameters)[0])+"\n";
+            string script = ((string)list[index].parameters[0])+"\n";
             while (true)
             {
                 if (list[index + 1].code != 655)
                 {
                     break;
                 }
-                script = script + ((string)((object[])list[index + 1].parameters)[0]) + "\n";
+                script = script + ((string)list[index + 1].parameters[0]) + "\n";
                 index++;
             }
             this.eval(script);
@@ -2772,8 +2770,7 @@ namespace ProjectOne
                 notfoundskill.description = "Skill name was not found in data skill Game_Interpreter ln2464";
                 return notfoundskill;
             }
-            Skill foundskill = Globals.data_skills[i];
-            return foundskill;
+            return Globals.data_skills[i];
         }
 
         static void ParseAutolight(String line)

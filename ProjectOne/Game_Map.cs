@@ -887,8 +887,7 @@ namespace ProjectOne
                 item = new EventCommand();
                 item.code = 402;
                 item.indent = 0;
-                var k = i;
-                item.parameters = new object[] { k };
+                item.parameters = new object[] { i };
 
                 list.Add(item);
 
