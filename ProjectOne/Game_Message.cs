@@ -196,32 +196,32 @@ namespace ProjectOne
 				}
 				if(lines[i].StartsWith("AR_") || lines[i].StartsWith("IT_") || lines[i].StartsWith("WE_")){
 					int keylen = -1;
-					char just=new char();
-					while(just !=' ' && keylen < lines[i].Length - 1){
+					char ch=new char();
+					while(ch !=' ' && keylen < lines[i].Length - 1){
 						keylen ++;
-						just = lines[i][keylen];
+						ch = lines[i][keylen];
 					}
-					if(just != ' ') keylen = lines[i].Length;
+					if(ch != ' ') keylen = lines[i].Length;
 					string key = "";
 					string name ="";
 					string[] eng;
-					string[] cn;
-					string ssss=lines[i].Substring(0,keylen);
-					Globals.item_dictionary.TryGetValue(ssss, out cn);
-					Globals.item_dictionary_en.TryGetValue(ssss, out eng);
+					string[] loc;
+					string code=lines[i].Substring(0,keylen);
+					Globals.item_dictionary.TryGetValue(code, out loc);
+					Globals.item_dictionary_en.TryGetValue(code, out eng);
 					
 					if(eng != null && eng.Length>0){
 						key = eng[0].ToLowerInvariant();
 					}else{
-						key=ssss.ToLowerInvariant();
+						key=code.ToLowerInvariant();
 					}
-					name = (cn != null && cn.Length > 0) ? cn[0] : ((eng != null && eng.Length > 0) ? eng[0] : ssss);
+					name = (loc != null && loc.Length > 0) ? loc[0] : ((eng != null && eng.Length > 0) ? eng[0] : code);
 					
 					if(Globals.itemNamesEng.ContainsKey(key) &&key.Length > 2){
 						this.position = 4;
 						lines.Insert(i, Vocab.item_found);
-						int[] itein = Globals.itemNamesEng[key];
-						int icon =itein[2];
+						int[] entry = Globals.itemNamesEng[key];
+						int icon =entry[2];
 						lines[i+1]=String.Format("\\I[{0}]{1}\\I[{0}]",icon,name);
 					}
 				}else if(lines[i].EndsWith("has been found!")){

@@ -34,7 +34,7 @@ namespace ProjectOne
 		public SDictionary<int,int> _items;						// possedute oggetti
 		public SDictionary<int,int> _weapons;					// weapone possedute
 		public SDictionary<int,int> _armors;						// armatura posseduta
-        public int max_gold = 2147483647;
+        public int max_gold = int.MaxValue;
         public List<Game_MoveListElement> move_list;
         private bool tempo_scaduto = false;
         public static int MAX_MEMBERS = 5;
@@ -354,7 +354,7 @@ namespace ProjectOne
 					{
 						for (int i = 0; i < actors.Count; i++)
 						{
-							if (actor(i).weapon_id == (item as Weapon).id)
+							if (actor(i).weapon_id == item.id)
 								num++;
 						}
 						return num;
@@ -412,28 +412,28 @@ namespace ProjectOne
 		// object gain
 		public void gain_item(BaseItem item, int n, bool include_equip)
 		{
-			int iteml = item_number(item);
+			int number = item_number(item);
             if (item == null)
                 return;
             if (item.GetType() == typeof(Item))
             {
-                _items[item.id] = Math.Min(Math.Max(iteml + n, 0), 999);
+                _items[item.id] = Math.Min(Math.Max(number + n, 0), 999);
                 if (n > 0)
                     Globals.game_party.unlocks.items[item.id-1]++;
             }
             else if (item is Weapon)
             {
-                _weapons[item.id] = Math.Min(Math.Max(iteml + n, 0), 999);
+                _weapons[item.id] = Math.Min(Math.Max(number + n, 0), 999);
                 if (n > 0)
                     Globals.game_party.unlocks.weapons[item.id-1]++;
             }
             else if (item is Armor)
             {
-                _armors[item.id] = Math.Min(Math.Max(iteml + n, 0), 999);
+                _armors[item.id] = Math.Min(Math.Max(number + n, 0), 999);
                 if (n > 0)
                     Globals.game_party.unlocks.armors[item.id-1]++;
             }
-            n += iteml;
+            n += number;
 			if (include_equip && n < 0)
 			{
 				foreach (Game_Actor actor in members())

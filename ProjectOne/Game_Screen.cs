@@ -74,7 +74,7 @@ namespace ProjectOne
 			shake_speed = br.ReadInt32();
 			shake_duration = br.ReadInt32();
 			shake_direction = br.ReadInt32();
-			shake = (float)Math.Max(-shake_power * 2, Math.Min(shake_power * 2, shake));
+			shake = Math.Max(-shake_power * 2, Math.Min(shake_power * 2, shake));
 			
 		}
         public void clear()
@@ -251,9 +251,9 @@ namespace ProjectOne
 
 		public void update_pictures()
 		{
-			foreach (Game_Picture Game_Picture in pictures)
+			foreach (Game_Picture picture in pictures)
 			{
-				Game_Picture.update();
+				picture.update();
 			}
 		}
 

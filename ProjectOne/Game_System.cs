@@ -42,7 +42,7 @@ namespace ProjectOne
         }
         public ME battle_end_me
         {
-            get { return Globals.data_system.battle_end_me != null ? Globals.data_system.battle_end_me : null; }
+            get { return Globals.data_system.battle_end_me; }
             set { Globals.data_system.battle_end_me = value; }
         }
 

@@ -266,9 +266,9 @@ namespace ProjectOne
         public List<BaseItem> make_drop_items()
         {
             List<BaseItem> list = new List<BaseItem>();
-            foreach (Game_Enemy item in this.dead_members)
+            foreach (Game_Enemy enemy in this.dead_members)
             {
-                foreach (var drop in new Enemy.DropItem[] { item.drop_item1, item.drop_item2 })
+                foreach (var drop in new Enemy.DropItem[] { enemy.drop_item1, enemy.drop_item2 })
                 {
                     if (drop.kind != 0)
                     {
@@ -299,8 +299,7 @@ namespace ProjectOne
 
         internal int resource_count(int p)
         {
-            int a = 0;
-            return a;
+            return 0;
         }
 
 
@@ -308,8 +307,7 @@ namespace ProjectOne
         {
             get
             {
-                int a = 0;
-                return a;
+                return 0;
             }
         }
     }

@@ -534,13 +534,12 @@ namespace ProjectOne
                         float spaceWidth = (Globals.Fonts[0].MeasureString(" ").X);
                         foreach (string line in text.Split(new char[] { '\0', '\n' }, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            string l = line;
-                            string originalLine = l;
+                            string padded = line;
                             for (float lineSpaceWidth = (size.X - MeasureText(line).X); lineSpaceWidth > 2 * spaceWidth; lineSpaceWidth -= 2 * spaceWidth)
                             {
-                                l = " " + l + " ";
+                                padded = " " + padded + " ";
                             }
-                            text = text.Replace(originalLine, l);
+                            text = text.Replace(line, padded);
                         }
                         size = MeasureText(text);
 
@@ -1130,10 +1129,7 @@ namespace ProjectOne
 
             while (!only_dead && index >= 0 && (index < 4) && (left_unit.member(index).dead))
             {
-                if (Enumerable.Count(left_unit.existing_members, delegate(Game_Battler m)
-                {
-                    return m is Game_Actor;
-                }) == 0)
+                if (left_unit.existing_members.Count(m => m is Game_Actor) == 0)
                 {
                     return;
                 }
@@ -1248,10 +1244,7 @@ namespace ProjectOne
             this.draw_text_now(4 + WLH / 2, WLH * 2 + WLH / 2, 92, WLH, Vocab.armor2);
             this.draw_text_now(4 + WLH / 2, WLH * 3 + WLH / 2, 92, WLH, Vocab.armor3);
             this.draw_text_now(4 + WLH / 2, WLH * 4 + WLH / 2, 92, WLH, Vocab.armor4);
-            BaseItem item1;
-
-            item1 = this.data[0];
-            this.draw_item_name(item1, 92 + WLH / 2, WLH / 2);
+            this.draw_item_name(this.data[0], 92 + WLH / 2, WLH / 2);
             this.draw_item_name(this.data[1], 92 + WLH / 2, WLH + WLH / 2);
             this.draw_item_name(this.data[2], 92 + WLH / 2, WLH * 2 + WLH / 2);
             this.draw_item_name(this.data[3], 92 + WLH / 2, WLH * 3 + WLH / 2);

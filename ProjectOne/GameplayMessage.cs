@@ -116,46 +116,46 @@ namespace ProjectOne
             float offsetX = pos.X - pp.X / 2f - upperleft.X;
             Microsoft.Xna.Framework.Point points = new Microsoft.Xna.Framework.Point((int) pp.X, (int) pp.Y);
             Microsoft.Xna.Framework.Point pixel = new Microsoft.Xna.Framework.Point((int) upperleft.X, (int) upperleft.Y);
-            Microsoft.Xna.Framework.Point kimoot = new Microsoft.Xna.Framework.Point(pixel.X + points.X, pixel.Y + points.Y);
+            Microsoft.Xna.Framework.Point bottomRight = new Microsoft.Xna.Framework.Point(pixel.X + points.X, pixel.Y + points.Y);
             trect.X = pixel.X - 4;
             trect.Y = pixel.Y - 4;
             trect.Width = 4;
             trect.Height = 4;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(tl), Microsoft.Xna.Framework.Color.White);
-            trect.X = kimoot.X;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(tr), Microsoft.Xna.Framework.Color.White);
-            trect.Y = kimoot.Y;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(br), Microsoft.Xna.Framework.Color.White);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, tl, Microsoft.Xna.Framework.Color.White);
+            trect.X = bottomRight.X;
+            Globals.SpriteBatch.Draw(bigBalloon, trect, tr, Microsoft.Xna.Framework.Color.White);
+            trect.Y = bottomRight.Y;
+            Globals.SpriteBatch.Draw(bigBalloon, trect, br, Microsoft.Xna.Framework.Color.White);
             trect.X = pixel.X - 4;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(bl), Microsoft.Xna.Framework.Color.White);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, bl, Microsoft.Xna.Framework.Color.White);
             trect.X = pixel.X;
             trect.Width = Math.Max(0, ((int) pos.X) - trect.X - 5);
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(b), Microsoft.Xna.Framework.Color.White);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, b, Microsoft.Xna.Framework.Color.White);
             trect.X = trect.X + 10 + trect.Width;
-            trect.Width = Math.Max(0, kimoot.X - trect.X);
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(b), Microsoft.Xna.Framework.Color.White);
+            trect.Width = Math.Max(0, bottomRight.X - trect.X);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, b, Microsoft.Xna.Framework.Color.White);
             trect.Width = points.X;
             trect.X = pixel.X;
             trect.Y = pixel.Y - 4;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(t), Microsoft.Xna.Framework.Color.White);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, t, Microsoft.Xna.Framework.Color.White);
             trect.Width = 4;
             trect.Height = points.Y;
             trect.X = pixel.X - 4;
             trect.Y = pixel.Y;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(l), Microsoft.Xna.Framework.Color.White);
-            trect.X = kimoot.X;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(r), Microsoft.Xna.Framework.Color.White);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, l, Microsoft.Xna.Framework.Color.White);
+            trect.X = bottomRight.X;
+            Globals.SpriteBatch.Draw(bigBalloon, trect, r, Microsoft.Xna.Framework.Color.White);
             trect.Width = points.X;
             trect.Height = points.Y;
             trect.X = pixel.X;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(center), Microsoft.Xna.Framework.Color.White);
+            Globals.SpriteBatch.Draw(bigBalloon, trect, center, Microsoft.Xna.Framework.Color.White);
             trect.Width = spike.Width;
             trect.Height = spike.Height;
             trect.X = (int) (pos.X - (spike.Width / 2));
-            trect.Y = kimoot.Y;
-            Globals.SpriteBatch.Draw(bigBalloon, trect, new Microsoft.Xna.Framework.Rectangle?(spike), Microsoft.Xna.Framework.Color.White);
+            trect.Y = bottomRight.Y;
+            Globals.SpriteBatch.Draw(bigBalloon, trect, spike, Microsoft.Xna.Framework.Color.White);
             pos.X -= offsetX;
-            Globals.SpriteBatch.DrawString(font, message, pos, Ext_Generic.preMultiplied(this.color, alpha), 0f, (Microsoft.Xna.Framework.Vector2) (pp / 2f), scale, SpriteEffects.None, 0.96f);
+            Globals.SpriteBatch.DrawString(font, message, pos, this.color.preMultiplied(alpha), 0f, pp / 2f, scale, SpriteEffects.None, 0.96f);
         }
 
         public void Draw(Microsoft.Xna.Framework.Graphics.GraphicsDevice device, Microsoft.Xna.Framework.Graphics.SpriteFont font)
@@ -173,11 +173,11 @@ namespace ProjectOne
                         case MessageBehaviour.Stay:
                             if (this.parent != null)
                             {
-                                upperLeft = new Microsoft.Xna.Framework.Vector2((float) this.parent.x, (float) (this.parent.y - bigBalloon.Height));
+                                upperLeft = new Microsoft.Xna.Framework.Vector2(this.parent.x, this.parent.y - bigBalloon.Height);
                             }
                             else if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                             {
-                                upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (float) (device.Viewport.Height / 2));
+                                upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, device.Viewport.Height / 2);
                             }
                             else
                             {
@@ -188,7 +188,7 @@ namespace ProjectOne
                         case MessageBehaviour.ExitTop:
                             if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                             {
-                                upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (((float) (device.Viewport.Height / 2)) * (1f - ((this.time / this.life) * 0.8f))));
+                                upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, ((device.Viewport.Height / 2) * (1f - ((this.time / this.life) * 0.8f))));
                             }
                             else
                             {
@@ -199,10 +199,10 @@ namespace ProjectOne
                         case MessageBehaviour.ThrowBounceLeft:                        {
                                 float tv = this.time / this.life;
                                 float magx = 32f - ((tv / 2f) * 32f);
-                                float magy = (float) (Math.Abs((double) (Math.Exp((double) (-tv * 5f)) * Math.Sin((double) ((tv * 3f) * 3.1415926535897931)))) * 32.0);
+                                float magy = (float) (Math.Abs(Math.Exp(-tv * 5f) * Math.Sin((tv * 3f) * Math.PI)) * 32.0);
                                 if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                                 {
-                                    upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (float) (device.Viewport.Height / 2));
+                                    upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, device.Viewport.Height / 2);
                                 }
                                 else
                                 {
@@ -211,14 +211,14 @@ namespace ProjectOne
                                 break;
                             }
                         default:
-                            alpha = (byte) (255.0 * Math.Sin((double) ((0.5 + ((this.time / this.life) / 2f)) * 3.1415926535897931)));
+                            alpha = (byte) (255.0 * Math.Sin((0.5 + ((this.time / this.life) / 2f)) * Math.PI));
                             if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                             {
-                                upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (float) (device.Viewport.Height / 2));
+                                upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, device.Viewport.Height / 2);
                             }
                             else
                             {
-                                upperLeft = new Microsoft.Xna.Framework.Vector2(this.overridePos.X, this.overridePos.Y - ((float) bigBalloon.Height));
+                                upperLeft = new Microsoft.Xna.Framework.Vector2(this.overridePos.X, this.overridePos.Y - bigBalloon.Height);
                             }
                             break;
                     }
@@ -252,10 +252,10 @@ namespace ProjectOne
                                     cs[k] = picks[k];
                                 }
                                 float widthOfVector = -magx - numbers[this.fontIndex].MeasureString(new string(cs)).X + 8f;
-                                magy = ((float) (Math.Abs((double) (Math.Exp((double) (-tv * 5f)) * Math.Sin((double) ((tv * 3f) * 3.1415926535897931)))) * 32.0)) * 1f;
+                                magy = ((float) (Math.Abs(Math.Exp(-tv * 5f) * Math.Sin((tv * 3f) * Math.PI)) * 32.0)) * 1f;
                                 if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                                 {
-                                    upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (float) (device.Viewport.Height / 2));
+                                    upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, device.Viewport.Height / 2);
                                 }
                                 else
                                 {
@@ -274,10 +274,10 @@ namespace ProjectOne
                                         cs[k] = picks[k];
                                     }
                                     float widthOfVector = magx - numbers[this.fontIndex].MeasureString(new string(cs)).X + totalWidth - 8f;
-                                    magy = ((float) (Math.Abs((double) (Math.Exp((double) (-tv * 5f)) * Math.Sin((double) ((tv * 3f) * 3.1415926535897931)))) * 32.0)) * 1f;
+                                    magy = ((float) (Math.Abs(Math.Exp(-tv * 5f) * Math.Sin((tv * 3f) * Math.PI)) * 32.0)) * 1f;
                                     if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                                     {
-                                        upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (float) (device.Viewport.Height / 2));
+                                        upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, device.Viewport.Height / 2);
                                     }
                                     else
                                     {
@@ -295,10 +295,10 @@ namespace ProjectOne
                                     cs[k] = picks[k];
                                 }
                                 float offx = -numbers[this.fontIndex].MeasureString(new string(cs)).X;
-                                float offy = (float) (Math.Sin((double) ((tv * 3.1415926535897931) / 2.0)) * 48.0);
+                                float offy = (float) (Math.Sin((tv * Math.PI) / 2.0) * 48.0);
                                 if (this.overridePos == Microsoft.Xna.Framework.Vector2.Zero)
                                 {
-                                    upperLeft = new Microsoft.Xna.Framework.Vector2((float) (device.Viewport.Width / 2), (float) (device.Viewport.Height / 2));
+                                    upperLeft = new Microsoft.Xna.Framework.Vector2(device.Viewport.Width / 2, device.Viewport.Height / 2);
                                 }
                                 else
                                 {

@@ -299,26 +299,26 @@ namespace ProjectOne
                 Verts.RemoveAt(0);
             }
             top.Add(last_); bottom.Add(last_);
-            List<Vector3> lower_ = new List<Vector3>() { first };
+            List<Vector3> lower_hull = new List<Vector3>() { first };
             while (bottom.Count > 0)
             {
-                lower_.Add(bottom[0]);
+                lower_hull.Add(bottom[0]);
                 bottom.RemoveAt(0);
-                while (lower_.Count >= 3 && last3notConvex(lower_))
-                    lower_.RemoveAt(lower_.Count - 2);
+                while (lower_hull.Count >= 3 && last3notConvex(lower_hull))
+                    lower_hull.RemoveAt(lower_hull.Count - 2);
             }
-            List<Vector3> lower = new List<Vector3>() { first };
+            List<Vector3> upper_hull = new List<Vector3>() { first };
             while (top.Count > 0)
             {
-                lower.Add(top[0]);
+                upper_hull.Add(top[0]);
                 top.RemoveAt(0);
-                while (lower.Count >= 3 && !last3notConvex(lower))
-                    lower.RemoveAt(lower.Count - 2);
+                while (upper_hull.Count >= 3 && !last3notConvex(upper_hull))
+                    upper_hull.RemoveAt(upper_hull.Count - 2);
             }
-            lower.Reverse();
-            lower.RemoveAt(0);//take out last vert so there aren't any doubles
-            Verts.AddRange(lower_);
-            Verts.AddRange(lower);
+            upper_hull.Reverse();
+            upper_hull.RemoveAt(0);//take out last vert so there aren't any doubles
+            Verts.AddRange(lower_hull);
+            Verts.AddRange(upper_hull);
             return Verts;
         }
         private static bool last3notConvex(List<Vector3> lower_hull)

@@ -238,7 +238,7 @@ namespace ProjectOne
                 Vector3 pos = -Vector3.Normalize(parent.speed) * 10 + 
                     Vector3.Transform((float)-(10 + ranGen.Next(10)) * Vector3.Normalize(parent.speed), Matrix.CreateRotationZ((float)((ranGen.Next(60) - 30) / 180f * 3.14159265)));
                 Moving_Sprite newMovingSprite = new Moving_Sprite("Star", 
-                    new Vector3((float)parent.x, (float)parent.y, (float)parent.z) + pos, 0.0f, time);
+                    new Vector3(parent.x, parent.y, parent.z) + pos, 0.0f, time);
                 newMovingSprite.bitmap = RPG.Cache.System("IconSet");
                 newMovingSprite.src_rect = new Rectangle(this.icon_indx % 16 * 24, this.icon_indx / 16 * 24, 24, 24);
                 newMovingSprite.speed = -Vector3.Transform((parent.speed * 0.5f), Matrix.CreateRotationZ((float)((ranGen.Next(90) - 45) / 180f * 3.14159265)));

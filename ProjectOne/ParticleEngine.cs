@@ -109,7 +109,7 @@ namespace ProjectOne
         {
             if (alive)
             {
-            	l -= (float)dt;
+            	l -= dt;
             	base.Update(dt, force, moment);
             }
         }

@@ -338,9 +338,9 @@ namespace ProjectOne
                 {
                     window.UpdateTransition( transitionTimer );
                 }
-                var flag = transitionTimer == 1f;
-                transitioningOut = !flag;
-                if( flag && onTransitionOutFinished != null )
+                var finished = transitionTimer == 1f;
+                transitioningOut = !finished;
+                if( finished && onTransitionOutFinished != null )
                 {
                     onTransitionOutFinished();
                 }
@@ -353,8 +353,8 @@ namespace ProjectOne
                 {
                     window.UpdateTransition( transitionTimer );
                 }
-                var flag = transitionTimer == 1f;
-                transitioningIn = !flag;
+                var finished = transitionTimer == 1f;
+                transitioningIn = !finished;
             }
         }
 
@@ -485,21 +485,21 @@ namespace ProjectOne
 
         protected void DrawWindows()
         {
-            var flag2 = false;
+            var any_visible = false;
             foreach( Window window in all_windows )
             {
-                flag2 |= window.visible;
+                any_visible |= window.visible;
             }
             if( all_windows.Count > 0 )
             {
-                if( flag2 )
+                if( any_visible )
                 {
                     Globals.SpriteBatchBegin( DrawContext.Menu, SpriteSortMode.FrontToBack );
-                    foreach( Window added in all_windows )
+                    foreach( Window window in all_windows )
                     {
-                        if( added.visible )
+                        if( window.visible )
                         {
-                            added.Draw();
+                            window.Draw();
                         }
                     }
                     Globals.SpriteBatch.End();

@@ -121,12 +121,12 @@ namespace ProjectOne
         public void create_command_window()
         {
             String[] commands = new String[3];
-            String com_new_game = Vocab.easy;
-            String com_continue = Vocab.normal;
-            String com_shut_down = Vocab.hard;
-            commands[0] = com_new_game;
-            commands[1] = com_continue;
-            commands[2] = com_shut_down;
+            String com_easy = Vocab.easy;
+            String com_normal = Vocab.normal;
+            String com_hard = Vocab.hard;
+            commands[0] = com_easy;
+            commands[1] = com_normal;
+            commands[2] = com_hard;
             command_window = new Window_Command(172, commands, 1, 3, 4, 1);
             command_window.setXY(
               (544 - command_window.rectangle.Width) / 2,
