@@ -96,12 +96,9 @@ namespace ProjectOne
         public void create_command_window()
         {
             String[] commands = new String[3];
-            String com_to_title = Vocab.to_title;
-            String com_shut_down = Vocab.shutdown;
-            String com_cancel = Vocab.cancel;
-            commands[0] = com_to_title;
-            commands[1] = com_shut_down;
-            commands[2] = com_cancel;
+            commands[0] = Vocab.to_title;
+            commands[1] = Vocab.shutdown;
+            commands[2] = Vocab.cancel;
             command_window = new Window_Command(172, commands);
             if (Globals.game_switches.disable_to_title)
                 command_window.enabledChoices[0] = false;

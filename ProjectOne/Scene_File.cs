@@ -455,12 +455,12 @@ namespace ProjectOne
           if(FileTools.DirectoryExists(dirname))
             {FileTools.DeleteDirectory(dirname);}
             FileTools.CreateDirectory(dirname);
-            var s0 = prepareDataBase();
-            FileTools.writeToFile(Path.Combine(dirname, "base.bin"), s0);
-            var s1 = new SaveDataGame() { game_message = Globals.game_message, game_switches = Globals.game_switches,
+            var base_data = prepareDataBase();
+            FileTools.writeToFile(Path.Combine(dirname, "base.bin"), base_data);
+            var game_data = new SaveDataGame() { game_message = Globals.game_message, game_switches = Globals.game_switches,
               game_system=Globals.game_system, game_variables=Globals.game_variables};
             FileTools.writeTextToFile(Path.Combine(dirname , "platform.txt"), Environment.OSVersion.ToString());
-            FileTools.writeToFile(Path.Combine(dirname, "game.bin"), s1);
+            FileTools.writeToFile(Path.Combine(dirname, "game.bin"), game_data);
             FileTools.writeToFile(Path.Combine(dirname , "self_switches.bin"), Globals.game_self_switches);
             FileTools.writeToFile(Path.Combine(dirname , "map.bin"), Globals.game_map);
             FileTools.writeToFile(Path.Combine(dirname , "actors.bin"), Globals.game_actors);

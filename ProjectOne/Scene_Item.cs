@@ -167,9 +167,9 @@ namespace ProjectOne
             }
         }
 
-        private void setupItemWindow(int p)
+        private void setupItemWindow(int item_type)
         {
-            item_window.itemType = p;
+            item_window.itemType = item_type;
             item_window.refresh();
         }
 
@@ -230,14 +230,14 @@ namespace ProjectOne
                     if (i == -1)
                     {
                         if (item_window.item is RPG.Armor)
-                            actor1.change_equip((int)item_window.item.kind + 1, item_window.item);
+                            actor1.change_equip(item_window.item.kind + 1, item_window.item);
                         else
                             actor1.change_equip(0, item_window.item);
                     }
                     else if (actor1 == actor2)
                     {
                         if (item_window.item is RPG.Armor)
-                            actor1.change_equip((int)item_window.item.kind + 1, null);
+                            actor1.change_equip(item_window.item.kind + 1, null);
                         else
                             actor1.change_equip(0, null);
                     }
@@ -245,8 +245,8 @@ namespace ProjectOne
                     {
                         if (item_window.item is RPG.Armor)
                         {
-                            actor2.change_equip((int)item_window.item.kind + 1, null);
-                            actor1.change_equip((int)item_window.item.kind + 1, item_window.item);
+                            actor2.change_equip(item_window.item.kind + 1, null);
+                            actor1.change_equip(item_window.item.kind + 1, item_window.item);
                         }
                         else
                         {
@@ -436,7 +436,7 @@ namespace ProjectOne
                 }
                 else if (item_window.equippingActor == i && item_window.item is RPG.Armor)
                 {
-                    fakeEquip[i].change_equip((int)item_window.item.kind + 1, null, true);
+                    fakeEquip[i].change_equip(item_window.item.kind + 1, null, true);
                     atLeastOnePositive = true;
                 }
                 else if (fakeEquip[i].equippable(item_window.item))

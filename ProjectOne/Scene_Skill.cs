@@ -226,9 +226,9 @@ namespace ProjectOne
             
         }
 
-        private void setupSkillWindow(int p)
+        private void setupSkillWindow(int filter_index)
         {
-            skill_window.actorFilter = p - 1;
+            skill_window.actorFilter = filter_index - 1;
             skill_window.refresh();
             skill_window.top_row = 0;
         }

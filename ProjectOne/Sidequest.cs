@@ -35,15 +35,15 @@ namespace ProjectOne
                     break;
 
                 case Objective_Type.item:
-                    descr = String.Format(Vocab.quest_recover, count, ((BaseItem)Globals.data_items[target-1]).loc_name.pluralize(count));
+                    descr = String.Format(Vocab.quest_recover, count, Globals.data_items[target-1].loc_name.pluralize(count));
                     break;
 
                 case Objective_Type.weapon:
-                    descr = String.Format(Vocab.quest_recover, count, ((BaseItem)Globals.data_weapons[target - 1]).loc_name.pluralize(count));
+                    descr = String.Format(Vocab.quest_recover, count, Globals.data_weapons[target - 1].loc_name.pluralize(count));
                     break;
 
                 case Objective_Type.armor:
-                    descr = String.Format(Vocab.quest_recover, count, ((BaseItem)Globals.data_armors[target - 1]).loc_name.pluralize(count));
+                    descr = String.Format(Vocab.quest_recover, count, Globals.data_armors[target - 1].loc_name.pluralize(count));
                     break;
 
                 case Objective_Type.explore:
@@ -57,8 +57,7 @@ namespace ProjectOne
 
         internal string CompletionString()
         {
-            string str = done.ToString() + "/" + count.ToString();
-            return str;
+            return done.ToString() + "/" + count.ToString();
         }
 
         internal float RelativeCompletion()

@@ -71,7 +71,7 @@ namespace ProjectOne
             SkydriveConstants.redirect = string.Format("http%3A%2F%2Fwww.game-site.example%2Fapps%2Ftest.php?uniq={0}", SkydriveConstants.uniq);
             if (Steamworks.SteamUtils.IsOverlayEnabled())
             {
-                overlay_func = Steamworks.Callback<Steamworks.GameOverlayActivated_t>.Create(func);
+                overlay_func = Steamworks.Callback<Steamworks.GameOverlayActivated_t>.Create(on_overlay_activated);
             }
             else
             {
@@ -84,7 +84,7 @@ namespace ProjectOne
         }
 
         Steamworks.Callback<Steamworks.GameOverlayActivated_t> overlay_func;
-        private void func(Steamworks.GameOverlayActivated_t pCallback)
+        private void on_overlay_activated(Steamworks.GameOverlayActivated_t pCallback)
         {
             if (pCallback.m_bActive != 0)
                 return;
@@ -188,11 +188,11 @@ namespace ProjectOne
         }
 
 
-        internal void GetAsync(string p1, object user_state)
+        internal void GetAsync(string path, object user_state)
         {
 
 
-            string uri = string.Format(ApiURI + "{0}?access_token={1}", p1, Uri.EscapeUriString(SkydriveConstants.access_token));
+            string uri = string.Format(ApiURI + "{0}?access_token={1}", path, Uri.EscapeUriString(SkydriveConstants.access_token));
             if (!Client.IsBusy)
             {
                 Client.Headers = new WebHeaderCollection();
@@ -364,16 +364,16 @@ namespace ProjectOne
             }
         }
 
-        internal void DownloadAsync(string p1)
+        internal void DownloadAsync(string file_id)
         {
-            DownloadAsync(p1, null);
+            DownloadAsync(file_id, null);
         }
 
-        internal void DownloadAsync(string p1, object user_state)
+        internal void DownloadAsync(string file_id, object user_state)
         {
 
 
-            string uri = string.Format(ApiURI + "{0}/content?download=true&access_token={1}", p1, Uri.EscapeUriString(SkydriveConstants.access_token));
+            string uri = string.Format(ApiURI + "{0}/content?download=true&access_token={1}", file_id, Uri.EscapeUriString(SkydriveConstants.access_token));
 
             Client.Headers = new WebHeaderCollection();
             Client.OpenReadCompleted += new OpenReadCompletedEventHandler(SkydriveClient_DownloadCompleted);

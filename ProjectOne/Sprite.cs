@@ -178,8 +178,8 @@ namespace ProjectOne
             }
 
             // Here we use some trig to determine the draw position
-            draw_pos.X = x2 - (oPos.Y - height / 2) * (float)Math.Sin((double)angleInRadians);
-            draw_pos.Y = y2 - (oPos.Y - height / 2) * (float)(1.0 - (double)Math.Cos((double)angleInRadians));
+            draw_pos.X = x2 - (oPos.Y - height / 2) * (float)Math.Sin(angleInRadians);
+            draw_pos.Y = y2 - (oPos.Y - height / 2) * (float)(1.0 - Math.Cos(angleInRadians));
         }
 
         public virtual void DrawInstant(Vector2 position, int zzz, Color c)

@@ -241,7 +241,7 @@ namespace ProjectOne
         {
             if (timing.SE != null)
             {
-                ((AudioFile)timing.SE).play();
+                timing.SE.play();
             }
 
             switch (timing.flash_scope)
@@ -284,7 +284,7 @@ namespace ProjectOne
         {
             if (flash_duration >= 1)
             {
-                double d = (double)flash_duration;
+                double d = flash_duration;
                 flash_color.A = (byte)(flash_color.A * (d - 1) / d);
                 flash_color.R = (byte)(flash_color.R * (d - 1) / d);
                 flash_color.G = (byte)(flash_color.G * (d - 1) / d);

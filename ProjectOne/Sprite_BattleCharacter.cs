@@ -118,7 +118,7 @@ namespace ProjectOne
     private bool trailing;
     private Vector2 shadowCenter;
 
-    public static int T_030;
+    public static int walk_pattern;
 
     /// <summary>
     /// 元の位置
@@ -194,7 +194,7 @@ namespace ProjectOne
     public static Texture2D tileset_bitmap(int tile_id)
     {
       int set_number = tile_id / 256;
-      int index = set_number + 5;
+      int index = set_number + (int)Libraries.B;
       if (index >= 0)
       {
         return Spriteset_Map.get_bitmap(index);
@@ -294,7 +294,7 @@ namespace ProjectOne
         if (!isFullSize)
         {
           int index = character.character_index;
-          int sx = T_030 * cw;
+          int sx = walk_pattern * cw;
           int sy = index * ch;
           src_rect.X = sx;
           src_rect.Y = sy;
@@ -1226,7 +1226,7 @@ namespace ProjectOne
     public override void update()
     {
       //タイマーの処理
-      uprs();
+      update_timers();
 
       if (following_path)
       {
@@ -1264,7 +1264,7 @@ namespace ProjectOne
 
     /// <summary>コールバック用のタイマーを進めます
     /// </summary>
-    private void uprs()
+    private void update_timers()
     {
       if (timers.Count > 0)
       {

@@ -83,31 +83,31 @@ namespace ProjectOne {
         {
             if (this.battler.white_flash)
             {
-                this.effect_type = 1;
+                this.effect_type = WHITEN;
                 this.effect_duration = 0x10;
                 this.battler.white_flash = false;
             }
             if (this.battler.blink)
             {
-                this.effect_type = 2;
+                this.effect_type = BLINK;
                 this.effect_duration = 20;
                 this.battler.blink = false;
             }
             if (!this.battler_visible && this.battler.exist)
             {
-                this.effect_type = 3;
+                this.effect_type = APPEAR;
                 this.effect_duration = 0x10;
                 this.battler_visible = true;
             }
             if (this.battler_visible && this.battler.hidden)
             {
-                this.effect_type = 4;
+                this.effect_type = DISAPPEAR;
                 this.effect_duration = 0x20;
                 this.battler_visible = false;
             }
             if (this.battler.collapse)
             {
-                this.effect_type = 5;
+                this.effect_type = COLLAPSE;
                 this.effect_duration = 0x30;
                 this.battler.collapse = false;
                 this.battler_visible = false;

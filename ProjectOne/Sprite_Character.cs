@@ -88,11 +88,11 @@ namespace ProjectOne
 
         public static Texture2D tileset_bitmap(int tile_id)
         {
-            int index = tile_id / 0x100;
-            int num2 = index + 5;
-            if (num2 >= 0)
+            int set_number = tile_id / 0x100;
+            int index = set_number + (int)Libraries.B;
+            if (index >= 0)
             {
-                return Spriteset_Map.get_bitmap(num2);
+                return Spriteset_Map.get_bitmap(index);
             }
             return null;
         }
@@ -187,7 +187,7 @@ namespace ProjectOne
         {
             get
             {
-                return (new Vector2((float) (this.character.real_x / 256f), (float) (this.character.real_y / 256f)) + new Vector2(0.5f, 0.5f));
+                return (new Vector2((this.character.real_x / 256f), (this.character.real_y / 256f)) + new Vector2(0.5f, 0.5f));
             }
         }
 
@@ -195,12 +195,12 @@ namespace ProjectOne
         {
             if (this.tile_id == 0)
             {
-                int num = this.character.character_index;
-                int num2 = (this.character.pattern < 3) ? this.character.pattern : 1;
-                int num3 = (((num % 4) * 3) + num2) * this.cw;
-                int num4 = (((num / 4) * 4) + ((this.character.direction - 2) / 2)) * this.ch;
-                base.src_rect.X = num3;
-                base.src_rect.Y = num4;
+                int index = this.character.character_index;
+                int pattern = (this.character.pattern < 3) ? this.character.pattern : 1;
+                int sx = (((index % 4) * 3) + pattern) * this.cw;
+                int sy = (((index / 4) * 4) + ((this.character.direction - 2) / 2)) * this.ch;
+                base.src_rect.X = sx;
+                base.src_rect.Y = sy;
                 base.src_rect.Width = this.cw;
                 base.src_rect.Height = this.ch;
             }
@@ -231,11 +231,11 @@ namespace ProjectOne
                     this.balloon_sprite.x = this.x;
                     this.balloon_sprite.y = this.y - base.height;
                     this.balloon_sprite.z = 0xa1;
-                    int num;
+                    int sx;
                     if (Globals.game_temp.in_battle)
                     {
-                        num = ((this.balloon_duration / 8) % 6) + 1;
-                        num *= 0x20;
+                        sx = ((this.balloon_duration / 8) % 6) + 1;
+                        sx *= 0x20;
                         this.balloon_sprite.y += (this.src_rect.X / this.cw) % 3;
                         if (this.battler is Game_Enemy)
                         {
@@ -249,14 +249,14 @@ namespace ProjectOne
                     }
                     else if (this.balloon_duration < BALLOON_WAIT)
                     {
-                        num = 0xe0;
+                        sx = 0xe0;
                     }
                     else
                     {
-                        num = (7 - ((this.balloon_duration - BALLOON_WAIT) / 8)) * 0x20;
+                        sx = (7 - ((this.balloon_duration - BALLOON_WAIT) / 8)) * 0x20;
                     }
-                    int num2 = (this.balloon_id - 1) * 0x20;
-                    this.balloon_sprite.src_rect = new Rectangle(num, num2, 0x20, 0x20);
+                    int sy = (this.balloon_id - 1) * 0x20;
+                    this.balloon_sprite.src_rect = new Rectangle(sx, sy, 0x20, 0x20);
                 }
             }
         }
@@ -337,10 +337,10 @@ namespace ProjectOne
             }
         }
 
-        public void start_animation(global::RPG.Animation animation, bool mirror, int timer)
+        public void start_animation(Animation animation, bool mirror, int timer)
         {
             this.timers.Add(timer);
-            this.OnTimerEnd.Add(delegate (object param0, EventArgs param1) {
+            this.OnTimerEnd.Add(delegate {
                 this.start_animation(animation, mirror);
             });
         }

@@ -89,11 +89,11 @@ namespace ProjectOne {
                         utilityRectDest.X += shake;
                         if (this.animated && (maxAnimations > 1))
                         {
-                            Globals.SpriteBatch.Draw(this.sourceTex[animatedTilesTime], utilityRectDest, new Rectangle?(this.bounds), Globals.tintColor, 0f, Vector2.Zero, SpriteEffects.None, 0f);
+                            Globals.SpriteBatch.Draw(this.sourceTex[animatedTilesTime], utilityRectDest, this.bounds, Globals.tintColor, 0f, Vector2.Zero, SpriteEffects.None, 0f);
                         }
                         else
                         {
-                            Globals.SpriteBatch.Draw(this.sourceTex[0], utilityRectDest, new Rectangle?(this.bounds), Globals.tintColor, 0f, Vector2.Zero, SpriteEffects.None, 0f);
+                            Globals.SpriteBatch.Draw(this.sourceTex[0], utilityRectDest, this.bounds, Globals.tintColor, 0f, Vector2.Zero, SpriteEffects.None, 0f);
                         }
                     }
                 }

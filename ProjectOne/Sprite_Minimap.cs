@@ -53,17 +53,17 @@ namespace ProjectOne {
         {
             if (((!Globals.game_temp.in_battle && (this.minimapOpennes > 0f)) && Globals.game_map.isOverworldMap))
             {
-                int num = 0;
-                int num2 = (int) (192f * (this.minimapOpennes - 1f));
-                int num3 = Math.Max(0, Math.Min(Globals.game_player.x, (this.miniMap.Width / 2) - 0x40) - 0x40) * 2;
-                int num4 = Math.Max(0, Math.Min(Globals.game_player.y, (this.miniMap.Height / 2) - 0x30) - 0x30) * 2;
-                Globals.SpriteBatch.Draw(this.miniMap, new Vector2((float) num, (float) num2), new Rectangle?(new Rectangle(num3, num4, 0x100, 0xc0)), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.95f);
-                Globals.SpriteBatch.Draw(this.cross, new Vector2((float) ((num + ((Globals.game_player.x * 2) - num3)) - 4), (float) ((num2 + ((Globals.game_player.y * 2) - num4)) - 4)), null, Color.Red, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.96f);
+                int draw_x = 0;
+                int draw_y = (int) (192f * (this.minimapOpennes - 1f));
+                int src_x = Math.Max(0, Math.Min(Globals.game_player.x, (this.miniMap.Width / 2) - 0x40) - 0x40) * 2;
+                int src_y = Math.Max(0, Math.Min(Globals.game_player.y, (this.miniMap.Height / 2) - 0x30) - 0x30) * 2;
+                Globals.SpriteBatch.Draw(this.miniMap, new Vector2(draw_x, draw_y), new Rectangle(src_x, src_y, 0x100, 0xc0), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.95f);
+                Globals.SpriteBatch.Draw(this.cross, new Vector2(((draw_x + ((Globals.game_player.x * 2) - src_x)) - 4), ((draw_y + ((Globals.game_player.y * 2) - src_y)) - 4)), null, Color.Red, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.96f);
                 foreach (Vector2 vector in this.minimapPins)
                 {
-                    if (((vector.X * 2f) - num3) < 256f && ((vector.Y * 2f) - num4) < 182f)
+                    if (((vector.X * 2f) - src_x) < 256f && ((vector.Y * 2f) - src_y) < 182f)
                     {
-                        Globals.SpriteBatch.Draw(this.flag, new Vector2((float) (num + ((vector.X * 2f) - num3)) - 4, (float) (num2 + ((vector.Y * 2f) - num4)) - 4), null, Color.Silver, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.96f);
+                        Globals.SpriteBatch.Draw(this.flag, new Vector2((draw_x + ((vector.X * 2f) - src_x)) - 4, (draw_y + ((vector.Y * 2f) - src_y)) - 4), null, Color.Silver, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.96f);
                     }
                 }
             }
@@ -71,7 +71,7 @@ namespace ProjectOne {
 
         internal void add_pin(int x, int y)
         {
-            this.minimapPins.Add(new Vector2((float) x, (float) y));
+            this.minimapPins.Add(new Vector2(x, y));
         }
     }
 }

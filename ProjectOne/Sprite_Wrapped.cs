@@ -26,38 +26,38 @@ namespace ProjectOne
             {
                 int width = base.bitmap.Width;
                 int height = base.bitmap.Height;
-                int num3 = -((int) (((this.oPos.X % width) + width) % width));
-                int num4 = -((int) (((this.oPos.Y % height) + height) % height));
-                int num5;
-                int num6;
+                int start_x = -((int) (((this.oPos.X % width) + width) % width));
+                int start_y = -((int) (((this.oPos.Y % height) + height) % height));
+                int area_width;
+                int area_height;
                 if (Globals.game_temp.in_battle)
                 {
-                    num5 = Globals.renderSize.X;
-                    num6 = Globals.renderSize.Y;
+                    area_width = Globals.renderSize.X;
+                    area_height = Globals.renderSize.Y;
                 }
                 else
                 {
-                    num5 = Math.Min(Globals.mapMaxWidth, (int) (Globals.game_map.width * TileMap2D.tileSize_destination));
-                    num6 = Math.Min(Globals.mapMaxHeight, (int) (Globals.game_map.height * TileMap2D.tileSize_destination));
+                    area_width = Math.Min(Globals.mapMaxWidth, Globals.game_map.width * TileMap2D.tileSize_destination);
+                    area_height = Math.Min(Globals.mapMaxHeight, Globals.game_map.height * TileMap2D.tileSize_destination);
                 }
                 helperSource.X = helperSource.Y = 0;
                 helperSource.Width = helperDest.Width = base.bitmap.Width;
                 helperSource.Height = helperDest.Height = base.bitmap.Height;
-                for (int i = num3; i < num5; i += width)
+                for (int i = start_x; i < area_width; i += width)
                 {
-                    int num8 = i + shake;
-                    if (num8 < 0)
+                    int dest_x = i + shake;
+                    if (dest_x < 0)
                     {
                         helperDest.X = shake;
-                        helperDest.Width = width + num8;
+                        helperDest.Width = width + dest_x;
                         helperSource.X = width - helperDest.Width;
                     }
                     else
                     {
-                        helperDest.X = num8;
-                        if (i >= (num5 - width))
+                        helperDest.X = dest_x;
+                        if (i >= (area_width - width))
                         {
-                            helperDest.Width = num5 - i;
+                            helperDest.Width = area_width - i;
                         }
                         else
                         {
@@ -65,7 +65,7 @@ namespace ProjectOne
                         }
                         helperSource.X = 0;
                     }
-                    for (int j = num4; j < num6; j += height)
+                    for (int j = start_y; j < area_height; j += height)
                     {
                         if (j < 0)
                         {
@@ -76,9 +76,9 @@ namespace ProjectOne
                         else
                         {
                             helperDest.Y = j;
-                            if (j > (num6 - height))
+                            if (j > (area_height - height))
                             {
-                                helperDest.Height = num6 - j;
+                                helperDest.Height = area_height - j;
                             }
                             else
                             {
@@ -88,7 +88,7 @@ namespace ProjectOne
                         }
                         helperSource.Width = helperDest.Width;
                         helperSource.Height = helperDest.Height;
-                        Globals.SpriteBatch.Draw(base.bitmap, helperDest, new Rectangle?(helperSource), this.bitmapColor, this.rotation, Vector2.Zero, SpriteEffects.None, this.z / 200f);
+                        Globals.SpriteBatch.Draw(base.bitmap, helperDest, helperSource, this.bitmapColor, this.rotation, Vector2.Zero, SpriteEffects.None, this.z / 200f);
                     }
                 }
             }

@@ -26,7 +26,7 @@ namespace ProjectOne
         public Sprite pointer;
         Vector2 pointer_target = -Vector2.One * 1000;
         float t;
-        public int T_030 = 0;
+        public int walk_pattern = 0;
 
         public Sprite_BattleCharacter active_character;
         public Sprite_BattleCharacter target_character;
@@ -324,9 +324,9 @@ namespace ProjectOne
         //--------------------------------------------------------------------------
         public void update(Game_Battler active_battler, Game_Battler selected_battler)
         {
-            t = (t + (float)(.05)) % 4;
-            T_030 = (int)t - 2 * ((int)t / 3);
-            Sprite_BattleCharacter.T_030 = T_030;
+            t = (t + 0.05f) % 4;
+            walk_pattern = (int)t - 2 * ((int)t / 3);
+            Sprite_BattleCharacter.walk_pattern = walk_pattern;
             update_battleback();   // 戦闘背景
             update_enemies(active_battler, selected_battler);  // 敵キャラスプライト
             update_actors(active_battler, selected_battler);   // 味方キャラスプライト
@@ -395,7 +395,7 @@ namespace ProjectOne
             }
             else
             {// 2 animated form resource
-                pointer.src_rect.Y = T_030 * 32;
+                pointer.src_rect.Y = walk_pattern * 32;
             }
 
             if (!show_pointer)
@@ -418,7 +418,7 @@ namespace ProjectOne
                 Vector2 v = (pointer_target - new Vector2(pointer.x, pointer.y)) * 1f;
                 if (v.Length() > 2)
                 {
-                    Vector2 v2 = (float)Math.Min(v.Length(), 20f) * Vector2.Normalize(v);
+                    Vector2 v2 = Math.Min(v.Length(), 20f) * Vector2.Normalize(v);
                     pointer.x += (int)v2.X;
                     pointer.y += (int)v2.Y;
                 }
@@ -569,7 +569,7 @@ namespace ProjectOne
             return new Vector2(active_battler.sprite.x, active_battler.sprite.y);
         }
 
-        internal void battler_do_animation(Game_Battler active_battler, string p)
+        internal void battler_do_animation(Game_Battler active_battler, string animation_name)
         {
             Sprite_BattleCharacter sprite = null;
 
@@ -584,52 +584,52 @@ namespace ProjectOne
             }
 
             //load animation
-            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[p]);
+            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[animation_name]);
             //do animation
             sprite.start_animation(animation, null, 0);
         }
         //--------------------------------------------------------------------------
         // * アニメーション開始
         //     targets       : アニメーション対象
-        //     p             : アニメーション名
+        //     animation_name: アニメーション名
         //--------------------------------------------------------------------------
-        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string p)
+        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string animation_name)
         {
             List<Sprite_BattleCharacter> spriteList = targets.ConvertAll(b => b.sprite);
             Sprite_BattleCharacter sprite = active_battler.sprite;
 
             ////load animation
-            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[p]);
+            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[animation_name]);
             ////do animation
             sprite.start_animation(animation, spriteList);
         }
-        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string p, int animation_id)
+        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string animation_name, int animation_id)
         {
             //load list
-            battler_do_animation(active_battler, targets, p, animation_id, -1);
+            battler_do_animation(active_battler, targets, animation_name, animation_id, -1);
         }
-        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string p, int animation_id, int item_icon_index)
+        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string animation_name, int animation_id, int item_icon_index)
         {
             //load list
             List<Sprite_BattleCharacter> spriteList = targets.ConvertAll(b => b.sprite);
             Sprite_BattleCharacter sprite = active_battler.sprite;
 
             ////load animation
-            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[p.TrimEnd(' ')]);
+            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[animation_name.TrimEnd(' ')]);
             // set item icon index.
             sprite.inuse_icon_index = item_icon_index;
             ////do animation
             sprite.start_animation(animation, spriteList, animation_id);
         }
 
-        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string p, int[] parames)
+        internal void battler_do_animation(Game_Battler active_battler, List<Game_Battler> targets, string animation_name, int[] parames)
         {
             //load list
             List<Sprite_BattleCharacter> spriteList = targets.ConvertAll(b => b.sprite);
             Sprite_BattleCharacter sprite = active_battler.sprite;
 
             ////load animation
-            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[p]);
+            AnimatiOne animation = Animations.Parse(Animations.DefAanimation[animation_name]);
             sprite.inuse_icon_index = parames[1];
             sprite.event_x = parames[2];
             sprite.event_y = parames[3];
@@ -690,7 +690,7 @@ namespace ProjectOne
         {
             get
             {
-                return (Game_Battler)(Globals.scene as Scene_Battle).active_battler;
+                return (Globals.scene as Scene_Battle).active_battler;
             }
         }
 

@@ -81,11 +81,11 @@ namespace ProjectOne
             {
                 for (int i = 0; i < 9; i++)
                 {
-                    int ii = Globals.game_variables.get_tilemap_index(i);
-                    string iii = ii > 0 ? ii.ToString() : "";
-                    if (i < 8 || iii != "")
+                    int tilemap_index = Globals.game_variables.get_tilemap_index(i);
+                    string suffix = tilemap_index > 0 ? tilemap_index.ToString() : "";
+                    if (i < 8 || suffix != "")
                     {
-                        TileMap2D.SetBitmap(i, Cache.System("Tile" + tilemap_names[i] + iii));
+                        TileMap2D.SetBitmap(i, Cache.System("Tile" + tilemap_names[i] + suffix));
                     }
                     else
                     {
@@ -151,7 +151,7 @@ namespace ProjectOne
             {
                 if (Globals.game_set.events[i].eve.toDraw)
                 {
-                    sprite = new Sprite_Character(viewport1, Globals.game_set.events[i] as Game_Character);
+                    sprite = new Sprite_Character(viewport1, Globals.game_set.events[i]);
                     if (!Globals.game_set.events[i].eve.isFixed)
                     {
                         character_sprites.Add(sprite);
@@ -167,7 +167,7 @@ namespace ProjectOne
             {
                 foreach (Game_Vehicle i in Globals.game_map.vehicles)
                 {
-                    sprite = new Sprite_Character(viewport1, i as Game_Character);
+                    sprite = new Sprite_Character(viewport1, i);
                     character_sprites.Add(sprite);
                 }
                 bool caterpillar = !Globals.game_map.isOverworldMap && !Globals.game_switches.show_caterpillar;
@@ -177,12 +177,12 @@ namespace ProjectOne
 
                     foreach (Game_Follower catmember in Globals.game_party.followers)
                     {
-                        this.character_sprites.Add(new Sprite_Character(viewport1, catmember as Game_Character));
+                        this.character_sprites.Add(new Sprite_Character(viewport1, catmember));
                         this.character_sprites[character_sprites.Count - 1].character.deltaZ = 0;
                         priority += 1;
                     }
                 }
-                this.character_sprites.Add(new Sprite_Character(viewport1, Globals.game_player as Game_Character));
+                this.character_sprites.Add(new Sprite_Character(viewport1, Globals.game_player));
                 if (Globals.game_map.isOverworldMap)
                 {
                     int overworldZoom = 72;
@@ -364,9 +364,9 @@ namespace ProjectOne
 
         public void update_weather()
         {
-            this.weather.type = (int)Globals.game_map.screen.weather_type;
+            this.weather.type = Globals.game_map.screen.weather_type;
             this.weather.max = (int)Globals.game_map.screen.weather_max;
-            this.weather.ox = (int)Globals.game_map.display_x / 8;
+            this.weather.ox = Globals.game_map.display_x / 8;
             this.weather.oy = Globals.game_map.display_y / 8;
             this.weather.update();
 
@@ -467,11 +467,11 @@ namespace ProjectOne
 
         internal static Texture2D get_bitmap(int p)
         {
-            int ii = Globals.game_variables.get_tilemap_index(p);
-            string iii = ii > 0 ? ii.ToString() : "";
-            if (p < 8 || iii != "")
+            int tilemap_index = Globals.game_variables.get_tilemap_index(p);
+            string suffix = tilemap_index > 0 ? tilemap_index.ToString() : "";
+            if (p < 8 || suffix != "")
             {
-                return Cache.System("Tile" + tilemap_names[p] + iii);
+                return Cache.System("Tile" + tilemap_names[p] + suffix);
             }
             else
             {

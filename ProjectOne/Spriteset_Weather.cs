@@ -38,25 +38,25 @@ namespace ProjectOne
             this.max = 0;
             this.ox = 0;
             this.oy = 0;
-            Microsoft.Xna.Framework.Color dd = new Microsoft.Xna.Framework.Color(spriteLimit, spriteLimit, spriteLimit, 160);
-            Microsoft.Xna.Framework.Color ee = new Microsoft.Xna.Framework.Color(spriteLimit, spriteLimit, spriteLimit, spriteLimit);
+            Microsoft.Xna.Framework.Color strong_color = new Microsoft.Xna.Framework.Color(spriteLimit, spriteLimit, spriteLimit, 160);
+            Microsoft.Xna.Framework.Color faint_color = new Microsoft.Xna.Framework.Color(spriteLimit, spriteLimit, spriteLimit, spriteLimit);
             for (int i = 0; i <= 6; i++)
             {
-                Ext_Texture2D.fill_rect(rain_bitmap, 6 - i, i * 6, 1, 6, dd);
+                Ext_Texture2D.fill_rect(rain_bitmap, 6 - i, i * 6, 1, 6, strong_color);
             }
             this.storm_bitmap = TextureFactory.MakeTexture(Globals.Device, 34, 64, "SpriteSet_Weather.Initialize");
 
             for (int i = 0; i <= 31; i++)
             {
-                Ext_Texture2D.fill_rect(storm_bitmap, 33 - i, i * 2, 1, 2, ee);
-                Ext_Texture2D.fill_rect(storm_bitmap, 32 - i, i * 2, 1, 2, dd);
-                Ext_Texture2D.fill_rect(storm_bitmap, 31 - i, i * 2, 1, 2, ee);
+                Ext_Texture2D.fill_rect(storm_bitmap, 33 - i, i * 2, 1, 2, faint_color);
+                Ext_Texture2D.fill_rect(storm_bitmap, 32 - i, i * 2, 1, 2, strong_color);
+                Ext_Texture2D.fill_rect(storm_bitmap, 31 - i, i * 2, 1, 2, faint_color);
             }
             this.snow_bitmap = TextureFactory.MakeTexture(Globals.Device, 6, 6, "SpriteSet_Weather.Initialize");
-            Ext_Texture2D.fill_rect(snow_bitmap, 0, 1, 6, 4, ee);
-            Ext_Texture2D.fill_rect(snow_bitmap, 1, 0, 4, 6, ee);
-            Ext_Texture2D.fill_rect(snow_bitmap, 1, 2, 4, 2, dd);
-            Ext_Texture2D.fill_rect(snow_bitmap, 2, 1, 2, 4, dd);
+            Ext_Texture2D.fill_rect(snow_bitmap, 0, 1, 6, 4, faint_color);
+            Ext_Texture2D.fill_rect(snow_bitmap, 1, 0, 4, 6, faint_color);
+            Ext_Texture2D.fill_rect(snow_bitmap, 1, 2, 4, 2, strong_color);
+            Ext_Texture2D.fill_rect(snow_bitmap, 2, 1, 2, 4, strong_color);
 
             this.sprites = new List<Sprite>();
             for (int i = 0; i < 40; i++)

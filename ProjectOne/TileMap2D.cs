@@ -308,7 +308,7 @@ namespace ProjectOne {
 				source.X = index % 8 * tileSize_source + indexHww * tileSize_source * 8;
             }
             else if (mapValue >= firstTileA1 && mapValue < lastTileA1) { // the auto tiles are 8 tiles large (the A1s have two pages)
-				tileset = 0;
+				tileset = (int)Libraries.A1;
 				index = mapValue - firstTileA1;
 				multiplier = index / 48;
 				j = index % 48;
@@ -335,15 +335,15 @@ namespace ProjectOne {
 				}
 			}else if (isTileA2(mapValue)) {
                 
-				tileset = 1;
+				tileset = (int)Libraries.A2;
 				tileType = 3;
 				index = mapValue - firstTileA2; // 48 tiles large
                 
 				j = (index % 48);
-				multiplier = (int)(index / 48);
+				multiplier = index / 48;
 
 				if (index >= 0 && index < firstTileA5) {
-					source.Y = (int)(multiplier / 8) * 3 * tileSize_source;
+					source.Y = (multiplier / 8) * 3 * tileSize_source;
 					source.X = multiplier % 8 * 2 * tileSize_source;
 					
                     if(isTable(mapValue)) {
@@ -354,19 +354,19 @@ namespace ProjectOne {
 				}
 			}
 			else if (isTileA3(mapValue)) { // the same as before roughly except the index
-				tileset = 2;
+				tileset = (int)Libraries.A3;
 				tileType = 2;
 				index = mapValue - firstTileA3;
 				j = (index % 48);
-				multiplier = (int)(index / 48);
+				multiplier = index / 48;
 
 				if (index >= 0 && index < firstTileA5) {
-					source.Y = (int)(multiplier / 8) * 2 * tileSize_source;
+					source.Y = (multiplier / 8) * 2 * tileSize_source;
 					source.X = multiplier % 8 * 2 * tileSize_source;
 				}
 			}
 			else if (isTileA4(mapValue)) {
-				tileset = 3;
+				tileset = (int)Libraries.A4;
 				if (mapValue >= lastTileA4) { //different rules there
 					if (mapValue >= lastTileA4 + 384) {
 						index = mapValue - (lastTileA4 + 384);
@@ -404,7 +404,7 @@ namespace ProjectOne {
 					}
 				}
 				j = (index % 48);
-				source.X = (int)(index / 48) * 2 * tileSize_source; // copied from A2
+				source.X = (index / 48) * 2 * tileSize_source; // copied from A2
 			}
             
 			if (tileType == 0) {
@@ -549,7 +549,7 @@ namespace ProjectOne {
 		public void Update() {
 			animatedTilesTime = (int)((Globals.TotalGameTime.TotalSeconds / .5) % 3); 
 			steppingTilesTime = (int)((Globals.TotalGameTime.TotalSeconds / .2) % 4); 
-			steppingTilesTime = steppingTilesTime - 2 * (int)(steppingTilesTime / 3);
+			steppingTilesTime = steppingTilesTime - 2 * (steppingTilesTime / 3);
 			if (minimap != null) {
 				minimap.update();
 			}
@@ -1168,21 +1168,20 @@ namespace ProjectOne {
 
 		internal void CreateLightSubTextures(List<Sprite_Character> events) {
 			if (Constants.EnabledFeatures.HasFlag(Features.LIGHT_EFFECTS)) {
-				int l = shadowMapTileS;
 				sources = new List<LightSource>();
 				if (Globals.AutolightSettings.obstacles != ObstacleGenMode.OFF) {
-					GenerateObstacles(l);
+					GenerateObstacles(shadowMapTileS);
 				}
-				GenerateSources(events, l, sources);
+				GenerateSources(events, shadowMapTileS, sources);
 				shadowMaps = new Texture2D[n_lightsteps][];
 				List<LightSource> tmpSources = new List<LightSource>();
 				for (int frame = 0; frame < n_lightsteps; frame++) {
 					tmpSources.Clear();
 					foreach (LightSource s in sources) {
-						LightSource light = new LightSource(s.pos + Vector2.UnitX * frame * l / 32f, s.radius, s.decay, s.color, s.id, s.character);
+						LightSource light = new LightSource(s.pos + Vector2.UnitX * frame * shadowMapTileS / 32f, s.radius, s.decay, s.color, s.id, s.character);
 						tmpSources.Add(light);
 					}
-					shadowMaps[frame] = LightMapGenerator.FillShadowVol(tmpSources, l, Globals.AutolightSettings.darknessColor).ToArray();
+					shadowMaps[frame] = LightMapGenerator.FillShadowVol(tmpSources, shadowMapTileS, Globals.AutolightSettings.darknessColor).ToArray();
 				}
 			}
 		}
@@ -1393,7 +1392,7 @@ namespace ProjectOne {
 					}
                 }
                 if(player != null)
-                    Globals.SpriteBatch.Draw(characterLightMap, new Vector2(-oPos.X, -oPos.Y) + player.GlobalPos * 32, null, Color.White, 0, Vector2.One * characterLightMap.Width / 2, 1f, SpriteEffects.None, 0.95f);
+                    Globals.SpriteBatch.Draw(characterLightMap, new Vector2(-oPos.X, -oPos.Y) + player.GlobalPos * shadowMapTileS, null, Color.White, 0, Vector2.One * characterLightMap.Width / 2, 1f, SpriteEffects.None, 0.95f);
                 Globals.SpriteBatch.End();
                 LightMap = lightmap_rt;
                 Globals.Graphics.SetRenderTarget(null);
@@ -1455,8 +1454,8 @@ namespace ProjectOne {
 			public    bool              animated;
 			public    bool              isEmpty;
 
-			public Tile(Texture2D[] Texture2D, Rectangle bounds, float layer, bool animated) {
-				sourceTex = Texture2D;
+			public Tile(Texture2D[] textures, Rectangle bounds, float layer, bool animated) {
+				sourceTex = textures;
 				this.bounds = bounds;
 				this.layer = layer;
 				this.animated = animated;
