@@ -324,7 +324,7 @@ namespace ProjectOne
                 cw = bitmap.Width / 12;
                 ch = bitmap.Height / 8;
             }
-            float scale = (float)Math.Min(1, 64f / Math.Max(cw, ch));
+            float scale = Math.Min(1, 64f / Math.Max(cw, ch));
 
             Rectangle src_rect = new Rectangle((1 * cw), n * ch, cw, ch);
             Globals.SpriteBatch.Draw(bitmap, new Vector2(rectangle.X + x, rectangle.Y + y), src_rect, Color.White, 0, new Vector2(mirror ? cw : 0, ch), scale, mirror ? SpriteEffects.FlipHorizontally : SpriteEffects.None, layer_chars);
@@ -476,8 +476,8 @@ namespace ProjectOne
         {
             draw_actor_face(actor.actor, (x + 200) / 2, y, 92);
 
-            Globals.SpriteBatch.Draw(windowskin, new Vector2(x + 150, y + 10), new Rectangle(88, 16, 16, 8), Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, layer_border);
-            Globals.SpriteBatch.Draw(windowskin, new Vector2(x + 150, y + 78), new Rectangle(88, 40, 16, 8), Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, layer_border);
+            Globals.SpriteBatch.Draw(windowskin, new Vector2(x + 150, y + 10), arrow_up_source, Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, layer_border);
+            Globals.SpriteBatch.Draw(windowskin, new Vector2(x + 150, y + 78), arrow_down_source, Color.White, 0, Vector2.Zero, 1.0f, SpriteEffects.None, layer_border);
         }
 
         internal void draw_actor_state_compact(int x, int y, Game_Actor actor)
@@ -678,7 +678,7 @@ namespace ProjectOne
         {
             full = Math.Max(current, full);
             full = Math.Max(1, full);
-            int current_width = (int)(width * current / full);
+            int current_width = width * current / full;
             gaugeRect.X = x + rectangle.X - (int)oPos.X;
             gaugeRect.Y = y + WLH - 8 + rectangle.Y - (int)oPos.Y;
             gaugeRect.Width = width;
@@ -722,7 +722,6 @@ namespace ProjectOne
             fontColor = system_color();
             draw_text_now(x, y, 30, WLH,  Vocab.cp_a);
             fontColor = normal_color();
-            int module = Globals.Fonts[0].LineSpacing; 
             int xr = x + width;
             if (width < 120)
             {
@@ -742,7 +741,6 @@ namespace ProjectOne
             fontColor = system_color();
             draw_text_now(x, y, 30, WLH, Vocab.cp_a);
             fontColor = normal_color();
-            int module = Globals.Fonts[0].LineSpacing;
             int xr = x + width;
             if (width < 120)
             {
@@ -784,7 +782,7 @@ namespace ProjectOne
             string str;
             int param;
             float      bns;
-            Color        lly = (bonus == 0) ? normal_color() : ((bonus > 0) ? power_up_color : power_down_color());
+            Color        value_color = (bonus == 0) ? normal_color() : ((bonus > 0) ? power_up_color : power_down_color());
             int w1 = (int)(total_w * 0.6f);
             switch (type)
             {
@@ -878,7 +876,7 @@ namespace ProjectOne
             }
             this.fontColor = fontColor;
             draw_text_now(x, y, w1, WLH, str);
-            this.fontColor = lly;
+            this.fontColor = value_color;
             if (bns != 0)
             {
                 draw_text_now(x + w1, y, (int)(total_w * 0.4f), WLH, param + " + " + (int)bns, 2);
@@ -1065,12 +1063,12 @@ namespace ProjectOne
             setXY((544 - rectangle.Width) / 2, (416 - rectangle.Height) / 2);
         }
 
-        internal void draw_text_now(int x, int y, int width, int WLH, string p)
+        internal void draw_text_now(int x, int y, int width, int WLH, string text)
         {
-            draw_text_now(x, y, width, WLH, p, 0, 1.0f);
+            draw_text_now(x, y, width, WLH, text, 0, 1.0f);
         }
-        internal float draw_text_now(int x, int y, int width, int WLH, string p, int p_6)
-        { return draw_text_now(x, y, width, WLH, p, p_6, 1.0f);
+        internal float draw_text_now(int x, int y, int width, int WLH, string text, int indent)
+        { return draw_text_now(x, y, width, WLH, text, indent, 1.0f);
         
         
         }

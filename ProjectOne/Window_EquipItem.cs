@@ -38,7 +38,7 @@ namespace ProjectOne
                     return false;
                 }
             }
-            return ((Game_Actor) actor).equippable(item);
+            return actor.equippable(item);
         }
 
         public override bool enable(RPG.BaseItem item)

@@ -48,16 +48,16 @@ namespace ProjectOne
                 rect.Top - (top_row * WLH) <= 0)
                 return;
             rect.Width = rect.Width - 12;
-            bool reg = true;
+            bool enabled = true;
             if (skill.isEmptySkill() == false)
             {
                 draw_text_now(rect.X + 10, rect.Y, rect.Width / column_max, rect.Height, skill.pp.ToString(), 2);
-                draw_item_name(skill, rect.X, rect.Y, reg);
+                draw_item_name(skill, rect.X, rect.Y, enabled);
                 
             }
             else
             {
-                draw_item_name_only(skill, rect.X, rect.Y, reg );
+                draw_item_name_only(skill, rect.X, rect.Y, enabled );
             }
         }
         public override void update_help()

@@ -184,7 +184,7 @@ namespace ProjectOne
                 
                 draw_party_characters(496, 52);
 
-                draw_playtime((int)WLH, 34 + WLH / 2, 128, 1);
+                draw_playtime(WLH, 34 + WLH / 2, 128, 1);
             } 
             
         }

@@ -48,8 +48,8 @@ namespace ProjectOne
                 rect.Top - (top_row * WLH) <= 0)
                 return;
             rect.Width = rect.Width - 12;
-            bool reg = skill.pp <= actor.cp;
-            draw_item_name(skill, rect.X, rect.Y, reg);
+            bool enabled = skill.pp <= actor.cp;
+            draw_item_name(skill, rect.X, rect.Y, enabled);
             draw_text_now(rect.X + 10, rect.Y, rect.Width / column_max, rect.Height, skill.pp.ToString(), 2);
         }
         public override void update_help()

@@ -71,7 +71,7 @@ namespace ProjectOne
                 int barWidth = (int)(base.rectangle.Width / ((this.episode_count + this.level_count) + 2.5));
                 this.target_rect.X = base.rectangle.X + barWidth;
                 this.target_rect.Width = barWidth;
-                int labelStep = (int)Math.Max((float)((((float)this.level_count) / 10f) + 0.49f), (float)1f);
+                int labelStep = (int)Math.Max((((float)this.level_count) / 10f) + 0.49f, 1f);
                 for (int j = 1; j < this._data.Length; j++)
                 {
                     if (j <= this.episode_count)
@@ -99,7 +99,7 @@ namespace ProjectOne
                     this.PreparePolygonDraw();
                     Vector4 color = this.colors[0].ToVector4();
                     int left_value = 0;
-                    Vector2 bottom_left = new Vector2((float)(base.rectangle.X + barWidth), (float)(base.rectangle.Bottom - (Window_Base.WLH * 2)));
+                    Vector2 bottom_left = new Vector2(base.rectangle.X + barWidth, base.rectangle.Bottom - (Window_Base.WLH * 2));
                     int width = this.target_rect.Width;
                     int right_value = 0;
                     for (int k = 1; k < this._data.Length; k++)
@@ -146,7 +146,7 @@ namespace ProjectOne
                 int barWidth = (int)(base.rectangle.Width / ((this.episode_count + this.level_count) + 2.5));
                 this.target_rect.X = base.rectangle.X + barWidth;
                 this.target_rect.Width = barWidth;
-                int labelStep = (int)Math.Max((float)((((float)this.level_count) / 10f) + 0.49f), (float)1f);
+                int labelStep = (int)Math.Max((((float)this.level_count) / 10f) + 0.49f, 1f);
                 for (int m = 1; m < this._datal.Length; m++)
                 {
                     if (m <= this.episode_count)
@@ -224,9 +224,9 @@ namespace ProjectOne
         {
             int width = Globals.mapMaxWidth;
             int height = Globals.mapMaxHeight;
-            this.cameraPos = new Vector3((float)(width / 2), (float)(height / 2), -10f);
-            this.viewMatrix = Matrix.CreateLookAt(this.cameraPos, new Vector3((float)(width / 2), (float)(height / 2), 0f), new Vector3(0f, -1f, 0f));
-            this.projectionMatrix = Matrix.CreateOrthographic((float)width, (float)height, 1f, 200f);
+            this.cameraPos = new Vector3(width / 2, height / 2, -10f);
+            this.viewMatrix = Matrix.CreateLookAt(this.cameraPos, new Vector3(width / 2, height / 2, 0f), new Vector3(0f, -1f, 0f));
+            this.projectionMatrix = Matrix.CreateOrthographic(width, height, 1f, 200f);
             Globals.Device.RasterizerState = RasterizerState.CullNone;
             Globals.Device.BlendState = BlendState.AlphaBlend;
             this.effect.World = this.viewMatrix * this.projectionMatrix;
@@ -250,7 +250,7 @@ namespace ProjectOne
                     {
                         for (int i = 0; i < this._data.Length; i++)
                         {
-                            this.max = Math.Max((long)this._data[i], (long)this.max);
+                            this.max = Math.Max((long)this._data[i], this.max);
                         }
                         this.data_count = 4;
                     }
@@ -258,7 +258,7 @@ namespace ProjectOne
                     {
                         for (int j = 1; j < this._data.Length; j++)
                         {
-                            this.max = Math.Max((long)this._data[j], (long)this.max);
+                            this.max = Math.Max((long)this._data[j], this.max);
                         }
                         this.episode_count = Globals.game_temp.episode;
                         this.level_count = Globals.game_party.max_level;

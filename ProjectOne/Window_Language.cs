@@ -34,7 +34,7 @@ namespace ProjectOne
             ((Window_Selectable)this).initialize(new Rectangle(0, 0, width, ((rows == 0) ? ((this.commands.Length + (columns - 1)) / columns) : rows) * this.flag_size + 0x20), base.spacing);
             for (int i = 0; i < this.commands.Length; i++)
             {
-                this.flags.Add(Cache.System(string.Format("Flags/{0}", (object[])new object[] { this.commands[i] })));
+                this.flags.Add(Cache.System(string.Format("Flags/{0}", new object[] { this.commands[i] })));
             }
             this.enabledChoices = new bool[this.commands.Length];
             for (int j = 0; j < this.enabledChoices.Length; j++)
@@ -59,7 +59,7 @@ namespace ProjectOne
         public override void draw_item(int index, bool enabled)
         {
             Rectangle rectangle = this.screen_rect(index);
-            Globals.SpriteBatch.Draw(this.flags[index], rectangle, null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, (float)base.layer_icons);
+            Globals.SpriteBatch.Draw(this.flags[index], rectangle, null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, base.layer_icons);
         }
 
         private Rectangle screen_rect(int index)

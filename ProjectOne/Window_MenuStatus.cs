@@ -56,13 +56,13 @@ namespace ProjectOne
                     int x = 0x68 + (Window_Base.WLH / 2);
                     int y = (actor.index * 0x60) + (Window_Base.WLH / 2);
                     this.draw_actor_face(actor.actor, 2 + (Window_Base.WLH / 2), (actor.index * 0x60) + (2 + (Window_Base.WLH / 2)), 0x5c);
-                    this.draw_actor_name((Game_Battler)actor, x, y);
+                    this.draw_actor_name(actor, x, y);
                     this.draw_actor_class(actor, x + 120, y);
                     this.draw_actor_level(actor, x, y + Window_Base.WLH);
                     this.draw_actor_cp_only(actor, x, y + (Window_Base.WLH * 2), 0x38);
-                    this.draw_actor_hp((Game_Battler)actor, x + 120, y + Window_Base.WLH);
-                    this.draw_actor_mp((Game_Battler)actor, x + 120, y + (Window_Base.WLH * 2));
-                    this.draw_actor_state((Game_Battler)actor, x, (y + (Window_Base.WLH * 3)) - 2);
+                    this.draw_actor_hp(actor, x + 120, y + Window_Base.WLH);
+                    this.draw_actor_mp(actor, x + 120, y + (Window_Base.WLH * 2));
+                    this.draw_actor_state(actor, x, (y + (Window_Base.WLH * 3)) - 2);
                 }
             }
         }

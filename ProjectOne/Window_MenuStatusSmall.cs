@@ -65,8 +65,7 @@ namespace ProjectOne
             }
             else
             {
-                Rectangle rectangle2 = this.item_rect(base.index);
-                base.cursor_rect = rectangle2;
+                base.cursor_rect = this.item_rect(base.index);
             }
         }
 
@@ -80,9 +79,9 @@ namespace ProjectOne
                     int x = 0x68 + (Window_Base.WLH / 2);
                     int y = (actor.index * 0x60) + (Window_Base.WLH / 2);
                     this.draw_actor_face(actor.actor, 2 + (Window_Base.WLH / 2), (actor.index * 0x60) + (2 + (Window_Base.WLH / 2)), 0x5c);
-                    this.draw_actor_name((Game_Battler)actor, x, y);
-                    this.draw_actor_hp((Game_Battler)actor, x, y + Window_Base.WLH);
-                    this.draw_actor_mp((Game_Battler)actor, x, y + (Window_Base.WLH * 2));
+                    this.draw_actor_name(actor, x, y);
+                    this.draw_actor_hp(actor, x, y + Window_Base.WLH);
+                    this.draw_actor_mp(actor, x, y + (Window_Base.WLH * 2));
                 }
             }
         }

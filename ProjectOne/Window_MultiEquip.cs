@@ -68,7 +68,7 @@ namespace ProjectOne
                     {
                         base.fontColor = Color.Green;
                     }
-                    this.draw_text_now(0, base.rectangle.Height - ((Window_Base.WLH / 2) * 3), base.rectangle.Width, Window_Base.WLH, string.Format(this.unequipping ? Vocab.to_unequip : Vocab.to_equip, new object[] { " ", Vocab.press_a }), 1);
+                    this.draw_text_now(0, base.rectangle.Height - ((Window_Base.WLH / 2) * 3), base.rectangle.Width, Window_Base.WLH, string.Format(this.unequipping ? Vocab.to_unequip : Vocab.to_equip, " ", Vocab.press_a), 1);
                     base.fontColor = base.normal_color();
                 }
             }
@@ -133,16 +133,16 @@ namespace ProjectOne
 
         public int draw_actor_parameter_change(int index, int x, int y)
         {
-            int new_value = -1;
+            int line = -1;
             if (index == -1)
             {
                 base.fontColor = base.normal_color();
                 for (int i = 4; i < 12; i++)
                 {
-                    this.draw_parameter(x, y + (Window_Base.WLH * new_value), i, -1);
-                    new_value++;
+                    this.draw_parameter(x, y + (Window_Base.WLH * line), i, -1);
+                    line++;
                 }
-                return (Window_Base.WLH * (new_value - 1)) + y;
+                return (Window_Base.WLH * (line - 1)) + y;
             }
             base.fontColor = base.normal_color();
             if (this.new_actors[index] == null)
@@ -151,15 +151,15 @@ namespace ProjectOne
             }
             for (int j = 4; j < 12; j++)
             {
-                this.draw_parameter(x, y + (Window_Base.WLH * new_value), j, index);
-                new_value++;
+                this.draw_parameter(x, y + (Window_Base.WLH * line), j, index);
+                line++;
             }
-            return (Window_Base.WLH * (new_value - 1)) + y;
+            return (Window_Base.WLH * (line - 1)) + y;
         }
 
         public Weapon weaker_weapon(Game_Actor actor)
         {
-            return (Weapon)actor.weapons[0];
+            return actor.weapons[0];
         }
 
         public void set_new_parameters(Game_Actor[] temp_actors)

@@ -375,7 +375,7 @@ namespace ProjectOne
                 {
                     users.Add(actors[i]);
                 }
-                data.Add(actors[i].skills.ToArray() as BaseItem[]);
+                data.Add(actors[i].skills.ToArray());
             }
             column_max = users.Count;
             item_max = users.Count;

@@ -455,7 +455,7 @@ namespace ProjectOne
 
                 y += vertical_spacing / 2;
                 int ys = y;
-                int log1 = 0;
+                int resistances_drawn = 0;
                 y += vertical_spacing;
 
                 //immune states
@@ -463,21 +463,21 @@ namespace ProjectOne
                 {
                     if (eval != 3 && eval != 2)
                     {
-                        int asda = 0;
-                        int qwerty = 0;
+                        int drawn_count = 0;
+                        int rank_count = 0;
                         for (int z = 1; z < enemy.state_ranks.data.Length - 1; z++)
                         {
                             if (Globals.data_states[z - 1].name != "" && enemy.state_ranks.data[z] == eval)
                             {
-                                qwerty++;
+                                rank_count++;
                             }
                         }
-                        if (qwerty > 0)
+                        if (rank_count > 0)
                         {
                             int sx = x;
                             string difLable = string.Format("{0} : ", Vocab.stateRankToString(eval));
                             int string_width = 78; 
-                            int actionsPerLine = qwerty;
+                            int actionsPerLine = rank_count;
                             int nr_actionsPerLine = actionsPerLine;
                             int lines = 1;
                             while (actionsPerLine * 26 + string_width > rectangle.Width - WLH)
@@ -493,12 +493,11 @@ namespace ProjectOne
                                 if (Globals.data_states[z - 1].name != "" && enemy.state_ranks.data[z] == eval)
                                 {
                                     x += 26;
-                                    int num = z;
-                                    draw_icon(Globals.data_states[num - 1].icon_index, x, y);
-                                    log1 += 1;
-                                    asda++;
+                                    draw_icon(Globals.data_states[z - 1].icon_index, x, y);
+                                    resistances_drawn += 1;
+                                    drawn_count++;
                                     i1++;
-                                    if (i1 > actionsPerLine || asda == qwerty)
+                                    if (i1 > actionsPerLine || drawn_count == rank_count)
                                     {
                                         x = sx + string_width;
                                         y += vertical_spacing;
@@ -510,7 +509,7 @@ namespace ProjectOne
                         }
                     }
                 }
-                if (log1 > 0)
+                if (resistances_drawn > 0)
                 {
                     draw_text_now(x, ys, width, WLH, Vocab.state_resistances, Alignment.center);
                 }
@@ -519,7 +518,7 @@ namespace ProjectOne
                     y -= WLH;
                 }
                 ys = y;
-                log1 = 0;
+                resistances_drawn = 0;
                 y += vertical_spacing;
 
                 //immune elements
@@ -527,20 +526,20 @@ namespace ProjectOne
                 {
                     if (eval != 3)
                     {
-                        int qwerty = 0;
+                        int rank_count = 0;
                         for (int z = 0; z < enemy.element_ranks.data.Length - 1; z++)
                         {
                             if (Globals.data_system.elements[z] != "" && enemy.element_ranks.data[z] == eval)
                             {
-                                qwerty++;
+                                rank_count++;
                             }
                         }
-                        if (qwerty > 0)
+                        if (rank_count > 0)
                         {
                             int sx = x;
                             string difLable = string.Format("{0} : ", Vocab.elementRankToString(eval));
                             int string_width = 78;
-                            int actionsPerLine = qwerty;
+                            int actionsPerLine = rank_count;
                             int nr_actionsPerLine = actionsPerLine;
                             int lines = 1;
                             while (actionsPerLine * 26 + string_width > rectangle.Width - 4 * WLH) 
@@ -557,9 +556,8 @@ namespace ProjectOne
                                 if (Globals.data_system.elements[z] != "" && enemy.element_ranks.data[z] == eval)
                                 {
                                     x += 26;
-                                    int num = z;
-                                    draw_icon(num + 991, x, y);
-                                    log1 += 1;
+                                    draw_icon(z + 991, x, y);
+                                    resistances_drawn += 1;
                                     i1++;
                                     if (i1 > actionsPerLine)
                                     {
@@ -573,7 +571,7 @@ namespace ProjectOne
                         }
                     }
                 }
-                if (log1 > 0)
+                if (resistances_drawn > 0)
                 {
                     draw_text_now(x, ys, width, WLH, Vocab.elemental_resistances, Alignment.center);
                 }
@@ -1169,23 +1167,23 @@ namespace ProjectOne
 
         #region shared code
 
-        private int DrawItemBasicInfos(BaseItem weapon, int x, int y, int width)
+        private int DrawItemBasicInfos(BaseItem item, int x, int y, int width)
         {
             //Name
-            draw_text_now(x, y, width, WLH, weapon.loc_name, Alignment.center);
-            if (weapon is Armor)
+            draw_text_now(x, y, width, WLH, item.loc_name, Alignment.center);
+            if (item is Armor)
             {
                 y += WLH;
-                draw_text_now(x, y, width, WLH, string.Format("({0})", Vocab.armorKindToString((weapon as Armor).kind)), Alignment.center);
+                draw_text_now(x, y, width, WLH, string.Format("({0})", Vocab.armorKindToString((item as Armor).kind)), Alignment.center);
             }
             y += vertical_spacing;
 
             //Icon
-            draw_icon(weapon.icon_index, x + width / 2 - 12, y);
+            draw_icon(item.icon_index, x + width / 2 - 12, y);
             y += vertical_spacing;
 
             //Description
-            draw_text_now(x, y, width, WLH, weapon.description, Alignment.center);
+            draw_text_now(x, y, width, WLH, item.description, Alignment.center);
             y += vertical_spacing;
             return y;
         }

@@ -17,9 +17,7 @@ namespace ProjectOne
 
         public void initialize()
         {
-            string str = Vocab.fight;
-            string str2 = Vocab.escape;
-            initialize(128, new string[] {str, str2},  1, 4, 32);
+            initialize(128, new string[] {Vocab.fight, Vocab.escape},  1, 4, 32);
             active = false;           
         }
 

@@ -63,7 +63,7 @@ namespace ProjectOne
 
         internal void Draw(int chapter)
         {
-            int hgt = 248;
+            int width = 248;
             int wth = Globals.renderTargetViewport.Width - (rectangle.X + Globals.renderTargetViewport.X);
             int hgt2 = Globals.renderTargetViewport.Height - (rectangle.Y + Globals.renderTargetViewport.Y);
             if (wth > 0 && hgt2 > 0)
@@ -71,28 +71,28 @@ namespace ProjectOne
                 fontColor = Window.normalFontColor;
                 contents_x = 0;
                 contents_y = 0;
-                int txth = 4 * WLH;
-                int wth2 = 70;
+                int y = 4 * WLH;
+                int x = 70;
                 int totalSides = Globals.game_sidequests.Count;
                 int completedSides = Globals.completed_sidequests;
-                float sidequestPCT = (float)((int)(((float)completedSides / (float)totalSides * 15 * 10)) / 10f);
+                float sidequestPCT = (int)(((float)completedSides / (float)totalSides * 15 * 10)) / 10f;
 
                 int totalSecrets = Globals.max_secrets;
                 int foundSecrets = Globals.game_variables.total_secrets;
-                float secretPCT = (float)((int)(((float)foundSecrets / (float)totalSecrets * 15 * 10)) / 10f);
+                float secretPCT = (int)(((float)foundSecrets / (float)totalSecrets * 15 * 10)) / 10f;
 
-                draw_text_now(wth2, txth, hgt - 48, 24, Vocab.completed);
-                draw_text_now(wth2, txth, hgt, 24, ((Globals.game_temp.episode - 1) * 10 + sidequestPCT + secretPCT)+" %", 2);
-                txth += 5 * WLH / 2;
-                draw_text_now(wth2, txth, hgt - 48, 24, Vocab.story);
-                draw_text_now(wth2, txth, hgt, 24, (Globals.game_temp.episode - 1).ToString() + " / 7", 2);
+                draw_text_now(x, y, width - 48, 24, Vocab.completed);
+                draw_text_now(x, y, width, 24, ((Globals.game_temp.episode - 1) * 10 + sidequestPCT + secretPCT)+" %", 2);
+                y += 5 * WLH / 2;
+                draw_text_now(x, y, width - 48, 24, Vocab.story);
+                draw_text_now(x, y, width, 24, (Globals.game_temp.episode - 1).ToString() + " / 7", 2);
                 
-                txth += 3 * WLH / 2;
-                draw_text_now(wth2, txth, hgt - 48, 24, Vocab.side_quests);
-                draw_text_now(wth2, txth, hgt, 24, (completedSides + " / " + totalSides), 2);
-                txth += 3 * WLH / 2;
-                draw_text_now(wth2, txth, hgt - 48, 24, Vocab.secrets);
-                draw_text_now(wth2, txth, hgt, 24, (foundSecrets + " / " + totalSecrets), 2);
+                y += 3 * WLH / 2;
+                draw_text_now(x, y, width - 48, 24, Vocab.side_quests);
+                draw_text_now(x, y, width, 24, (completedSides + " / " + totalSides), 2);
+                y += 3 * WLH / 2;
+                draw_text_now(x, y, width - 48, 24, Vocab.secrets);
+                draw_text_now(x, y, width, 24, (foundSecrets + " / " + totalSecrets), 2);
                 y_scroll = 0;
             }
         }

@@ -512,9 +512,9 @@ namespace ProjectOne
         }
 
 
-        internal void setup(string[] p)
+        internal void setup(string[] commands)
         {
-            initialize(rectangle, p, column_max, row_max, spacing);
+            initialize(rectangle, commands, column_max, row_max, spacing);
 
         }
 
@@ -865,7 +865,7 @@ namespace ProjectOne
                 }
             }
         }
-        public void NavigateTo(string p, string id)
+        public void NavigateTo(string name, string id)
         {
 
             this.currentFolder = id;

@@ -26,12 +26,12 @@ namespace ProjectOne
             this.initialize(new Rectangle(x,y,304,304));
             this.column_max = 2;
             this.item_max = 2;
-            int hgt = 128;
-            int wth = 108;
+            int top = 128;
+            int left = 108;
             confirm_rects = new Rectangle[]
             {
-                new Rectangle(wth,hgt+WLH*3,48,32),
-                new Rectangle(wth+64,hgt+WLH*3,48,32)
+                new Rectangle(left,top+WLH*3,48,32),
+                new Rectangle(left+64,top+WLH*3,48,32)
             };
             index = 0;
         }

@@ -71,78 +71,78 @@ namespace ProjectOne
 
         private void DrawItemInfo(ref int y, ref int x)
         {
-            var skill = (Item) item;
+            var usable_item = (Item) item;
             var width = rectangle.Width - WLH;
-            draw_text_now(x, y, width, WLH, "Owned: "+Globals.game_party.item_number(skill), 1);
+            draw_text_now(x, y, width, WLH, "Owned: "+Globals.game_party.item_number(usable_item), 1);
             y += WLH;
-            y = DrawItemBasicInfos(skill, x, y, width);
+            y = DrawItemBasicInfos(usable_item, x, y, width);
             
-            if (skill.isRation)
+            if (usable_item.isRation)
                 draw_text_now(x, y, width, WLH, "Automatic use after winn. a battle", 1);
             else
-                draw_text_now(x, y, width, WLH, "Usable " + OccasionToString(((UsableItem) skill).occasion)+ " on " + ScopeToString(((UsableItem) skill).scope), 1);
+                draw_text_now(x, y, width, WLH, "Usable " + OccasionToString(usable_item.occasion)+ " on " + ScopeToString(usable_item.scope), 1);
             y += WLH / 2 * 3;
-            if (((UsableItem) skill).base_damage != 0)
+            if (usable_item.base_damage != 0)
             {
-                draw_text_now(x, y, width, WLH, (((UsableItem) skill).base_damage > 0 ? "Base Dmg: " : "Base HP healing: ") + Math.Abs(((UsableItem) skill).base_damage), 0);
-                draw_text_now(x, y, width, WLH, "Variance: " + ((UsableItem) skill).variance, 2);
+                draw_text_now(x, y, width, WLH, (usable_item.base_damage > 0 ? "Base Dmg: " : "Base HP healing: ") + Math.Abs(usable_item.base_damage), 0);
+                draw_text_now(x, y, width, WLH, "Variance: " + usable_item.variance, 2);
                 y += WLH / 2 * 3;
-                draw_text_now(x, y, width, WLH, "Attack Force: " + ((UsableItem) skill).atk_f, 0);
-                draw_text_now(x, y, width, WLH, "Spirit Force: " + ((UsableItem) skill).spi_f, 2);
+                draw_text_now(x, y, width, WLH, "Attack Force: " + usable_item.atk_f, 0);
+                draw_text_now(x, y, width, WLH, "Spirit Force: " + usable_item.spi_f, 2);
                 y += WLH / 2 * 3;
-                draw_text_now(x, y, width, WLH, "Attack Force: " + ((UsableItem) skill).atk_f, 0);
-                draw_text_now(x, y, width, WLH, "Spirit Force: " + ((UsableItem) skill).spi_f, 2);
+                draw_text_now(x, y, width, WLH, "Attack Force: " + usable_item.atk_f, 0);
+                draw_text_now(x, y, width, WLH, "Spirit Force: " + usable_item.spi_f, 2);
                 y += WLH / 2 * 3;
             }
-            if (skill.hp_recovery > 0 && skill.hp_recovery_rate > 0)
+            if (usable_item.hp_recovery > 0 && usable_item.hp_recovery_rate > 0)
             {
-                draw_text_now(x, y, width, WLH, "HP recovered: " + skill.hp_recovery, 0);
-                draw_text_now(x, y, width, WLH, "+ " + skill.hp_recovery_rate + " %", 2);
+                draw_text_now(x, y, width, WLH, "HP recovered: " + usable_item.hp_recovery, 0);
+                draw_text_now(x, y, width, WLH, "+ " + usable_item.hp_recovery_rate + " %", 2);
                 y += WLH / 2 * 3;
             } 
             else
             {
-                if (skill.hp_recovery > 0)
+                if (usable_item.hp_recovery > 0)
                 {
-                    draw_text_now(x, y, width, WLH, "HP recovered: " + skill.hp_recovery, 1);
+                    draw_text_now(x, y, width, WLH, "HP recovered: " + usable_item.hp_recovery, 1);
                     y += WLH / 2 * 3;
                 } 
-                if (skill.hp_recovery_rate > 0)
+                if (usable_item.hp_recovery_rate > 0)
                 {
-                    draw_text_now(x, y, width, WLH, "HP recovered: " + skill.hp_recovery_rate + " %", 1);
+                    draw_text_now(x, y, width, WLH, "HP recovered: " + usable_item.hp_recovery_rate + " %", 1);
                     y += WLH / 2 * 3;
                 }
             }
-            if (skill.mp_recovery > 0 && skill.mp_recovery_rate > 0)
+            if (usable_item.mp_recovery > 0 && usable_item.mp_recovery_rate > 0)
             {
-                draw_text_now(x, y, width, WLH, "MP recovered: " + skill.mp_recovery, 0);
-                draw_text_now(x, y, width, WLH, "+ " + skill.mp_recovery_rate + " %", 2);
+                draw_text_now(x, y, width, WLH, "MP recovered: " + usable_item.mp_recovery, 0);
+                draw_text_now(x, y, width, WLH, "+ " + usable_item.mp_recovery_rate + " %", 2);
                 y += WLH / 2 * 3;
             }
             else
             {
-                if (skill.mp_recovery > 0)
+                if (usable_item.mp_recovery > 0)
                 {
-                    draw_text_now(x, y, width, WLH, "MP recovered: " + skill.mp_recovery, 1);
+                    draw_text_now(x, y, width, WLH, "MP recovered: " + usable_item.mp_recovery, 1);
                     y += WLH / 2 * 3;
                 }
-                if (skill.mp_recovery_rate > 0)
+                if (usable_item.mp_recovery_rate > 0)
                 {
-                    draw_text_now(x, y, width, WLH, "MP recovered: " + skill.mp_recovery_rate + " %", 1);
+                    draw_text_now(x, y, width, WLH, "MP recovered: " + usable_item.mp_recovery_rate + " %", 1);
                     y += WLH / 2 * 3;
                 }
             }          
-            var effect = SkillToSpecial(skill);
+            var effect = SkillToSpecial(usable_item);
             if (effect != "")
             {
-                draw_text_now(x, y, width, WLH, "Specials : " + SkillToSpecial(skill), 1);
+                draw_text_now(x, y, width, WLH, "Specials : " + SkillToSpecial(usable_item), 1);
                 y += WLH / 2 * 3;
             }
-            if (((UsableItem)skill).plus_state_set.Length > 0)
+            if (usable_item.plus_state_set.Length > 0)
             {
                 var init = x;
                 var offset = (int)Globals.Fonts[0].MeasureString("Causes : ").X;
-                var state_cnt = ((UsableItem) skill).plus_state_set.Length;
+                var state_cnt = usable_item.plus_state_set.Length;
                 var a = state_cnt;
                 var pages = 1;
                 while (a*26 + offset > rectangle.Width - WLH*2)
@@ -153,10 +153,10 @@ namespace ProjectOne
                 draw_text_now(x, y + (pages - 1)*WLH/2, width, WLH, "Causes : ", 0);
                 x = x + offset;
                 var count = 1;
-                for (var i = 0; i < ((UsableItem) skill).plus_state_set.Length; i++)
+                for (var i = 0; i < usable_item.plus_state_set.Length; i++)
                 {
                     x = x + 26;
-                    var id = ((UsableItem) skill).plus_state_set[i];
+                    var id = usable_item.plus_state_set[i];
                     draw_icon(Globals.data_states[id - 1] .icon_index, x, y);
                     count++;
                     if (count > a)
@@ -169,11 +169,11 @@ namespace ProjectOne
                 x = init;
                 y = y + WLH / 2*3;
             }
-            if (((UsableItem)skill).minus_state_set.Length > 0)
+            if (usable_item.minus_state_set.Length > 0)
             {
                 var init = x;
                 var offset = (int)Globals.Fonts[0].MeasureString("Removes : ").X;
-                var state_cnt = ((UsableItem) skill).minus_state_set.Length;
+                var state_cnt = usable_item.minus_state_set.Length;
                 var a = state_cnt;
                 var pages = 1;
                 while (a*26 + offset > rectangle.Width - WLH)
@@ -184,9 +184,9 @@ namespace ProjectOne
                 draw_text_now(x, y + (pages - 1)*WLH/2, width, WLH, "Removes : ", 0);
                 x = x + offset;
                 var count = 1;
-                for (var i = 0; i < ((UsableItem) skill).minus_state_set.Length; i++)
+                for (var i = 0; i < usable_item.minus_state_set.Length; i++)
                 {
-                    var id = ((UsableItem) skill).minus_state_set[i];
+                    var id = usable_item.minus_state_set[i];
                     draw_icon(Globals.data_states[id - 1].icon_index, x, y);
                     count++;
                     x = x + 26;
@@ -281,16 +281,16 @@ namespace ProjectOne
             return y;
         }
 
-        private int DrawItemBasicInfos(BaseItem weapon, int x, int y, int width)
+        private int DrawItemBasicInfos(BaseItem item, int x, int y, int width)
         {
-            draw_text_now(x, y, width, WLH, weapon.loc_name, 1);
-            if (weapon is Armor)
+            draw_text_now(x, y, width, WLH, item.loc_name, 1);
+            if (item is Armor)
             {
                 y += WLH;
-                draw_text_now(x, y, width, WLH, "(" + armorKindToString(((Armor) weapon).kind) + ")", 1);
+                draw_text_now(x, y, width, WLH, "(" + armorKindToString(((Armor) item).kind) + ")", 1);
             }
             y += WLH / 2 * 3;
-            draw_icon(weapon.icon_index, x + width / 2 - 12, y); // Icon Size 24x24
+            draw_icon(item.icon_index, x + width / 2 - 12, y); // Icon Size 24x24
             y += WLH / 2 * 3;
             return y;
         }

@@ -97,7 +97,7 @@ namespace ProjectOne
                     y += height;
                     draw_icon(skill.icon_index, x + width/2 - 12, y); // Icon Size 24x24
                     y += height;
-                    draw_text_now(x, y, width, WLH, string.Format(Vocab.usable_on, Vocab.OccasionToString(((UsableItem) skill).occasion), Vocab.ScopeToString(((UsableItem) skill).scope)), 1);
+                    draw_text_now(x, y, width, WLH, string.Format(Vocab.usable_on, Vocab.OccasionToString(skill.occasion), Vocab.ScopeToString(skill.scope)), 1);
                     y += height;
                     if (!users[0].skill_learn(skill.id) && skill.pp > users[0].cp)
                         fontColor = Color.Red;
@@ -196,7 +196,7 @@ namespace ProjectOne
                     {
                         var init = x;
                         var offset = (int)Globals.Fonts[0].MeasureString(Vocab.removes).X;
-                        var state_cnt = ((UsableItem)skill).minus_state_set.Length;
+                        var state_cnt = skill.minus_state_set.Length;
                         var a = state_cnt;
                         var pages = 1;
                         while (a * 26 + offset > rectangle.Width)
@@ -207,9 +207,9 @@ namespace ProjectOne
                         draw_text_now(x, y + (pages - 1) * WLH / 2, width, WLH, Vocab.removes, 0);
                         x = x + offset;
                         var count = 1;
-                        for (var i = 0; i < ((UsableItem)skill).minus_state_set.Length; i++)
+                        for (var i = 0; i < skill.minus_state_set.Length; i++)
                         {
-                            var id = ((UsableItem)skill).minus_state_set[i];
+                            var id = skill.minus_state_set[i];
                             draw_icon(Globals.data_states[id - 1].icon_index, x, y);
                             count++;
                             x = x + 26;

@@ -41,28 +41,28 @@ namespace ProjectOne
         this.data = new List<Stat>();
         foreach (string statNamesSingle in Vocab.stat_names_single)
           this.data.Add(new Stat(statNamesSingle, 0.0f));
-        this.data[0].value = (float) gameActor.stats.damage_dealt;
-        this.data[1].value = (float) gameActor.stats.damage_healed;
-        this.data[2].value = (float) (gameActor.stats.damage_healed + gameActor.stats.damage_dealt);
-        this.data[3].value = (float) gameActor.stats.hate_generated;
-        this.data[4].value = (float) gameActor.stats.enemies_killed;
-        this.data[5].value = (float) gameActor.stats.party_members_resurrected;
-        this.data[6].value = (float) gameActor.stats.guards_performed;
-        this.data[7].value = (float) gameActor.stats.attacks_performed;
-        this.data[8].value = (float) gameActor.stats.items_used;
-        this.data[9].value = (float) gameActor.stats.skills_used;
-        this.data[10].value = (float) gameActor.stats.total_actions_performed;
-        this.data[11].value = (float) gameActor.stats.ko_turns;
-        this.data[12].value = (float) gameActor.stats.damage_taken;
-        this.data[13].value = (float) gameActor.stats.deaths;
-        this.data[14].value = (float) gameActor.stats.statuses_inflicted;
-        this.data[15].value = (float) gameActor.stats.statuses_gotten;
-        this.data[16].value = (float) gameActor.stats.max_statuses_gotten;
-        this.data[17].value = (float) gameActor.stats.statuses_removed;
-        this.data[18].value = (float) gameActor.stats.mp_damage;
-        this.data[19].value = (float) gameActor.stats.mp_damage_taken;
-        this.data[20].value = (float) gameActor.stats.mp_healed;
-        this.data[21].value = (float) gameActor.stats.mp_spent;
+        this.data[0].value = gameActor.stats.damage_dealt;
+        this.data[1].value = gameActor.stats.damage_healed;
+        this.data[2].value = gameActor.stats.damage_healed + gameActor.stats.damage_dealt;
+        this.data[3].value = gameActor.stats.hate_generated;
+        this.data[4].value = gameActor.stats.enemies_killed;
+        this.data[5].value = gameActor.stats.party_members_resurrected;
+        this.data[6].value = gameActor.stats.guards_performed;
+        this.data[7].value = gameActor.stats.attacks_performed;
+        this.data[8].value = gameActor.stats.items_used;
+        this.data[9].value = gameActor.stats.skills_used;
+        this.data[10].value = gameActor.stats.total_actions_performed;
+        this.data[11].value = gameActor.stats.ko_turns;
+        this.data[12].value = gameActor.stats.damage_taken;
+        this.data[13].value = gameActor.stats.deaths;
+        this.data[14].value = gameActor.stats.statuses_inflicted;
+        this.data[15].value = gameActor.stats.statuses_gotten;
+        this.data[16].value = gameActor.stats.max_statuses_gotten;
+        this.data[17].value = gameActor.stats.statuses_removed;
+        this.data[18].value = gameActor.stats.mp_damage;
+        this.data[19].value = gameActor.stats.mp_damage_taken;
+        this.data[20].value = gameActor.stats.mp_healed;
+        this.data[21].value = gameActor.stats.mp_spent;
       }
       else
       {
@@ -71,42 +71,42 @@ namespace ProjectOne
         this.data = new List<Stat>();
         foreach (string statNamesTeam in Vocab.stat_names_team)
           this.data.Add(new Stat(statNamesTeam, 0.0f));
-        this.data[0].value = (float) gamePartyAux.stats.damage_dealt;
-        this.data[1].value = (float) gamePartyAux.stats.damage_healed;
-        this.data[2].value = (float) (gamePartyAux.stats.damage_healed + gamePartyAux.stats.damage_dealt);
-        this.data[3].value = (float) gamePartyAux.stats.hate_generated;
-        this.data[4].value = (float) gamePartyAux.stats.enemies_killed;
-        this.data[5].value = (float) gamePartyAux.stats.party_members_resurrected;
-        this.data[6].value = (float) gamePartyAux.stats.guards_performed;
-        this.data[7].value = (float) gamePartyAux.stats.attacks_performed;
-        this.data[8].value = (float) gamePartyAux.stats.items_used;
-        this.data[9].value = (float) gamePartyAux.stats.skills_used;
-        this.data[10].value = (float) gamePartyAux.stats.total_actions_performed;
-        this.data[11].value = (float) gamePartyAux.stats.ko_turns;
-        this.data[12].value = (float) gamePartyAux.stats.damage_taken;
-        this.data[13].value = (float) gamePartyAux.stats.deaths;
-        this.data[14].value = (float) gamePartyAux.stats.statuses_inflicted;
-        this.data[15].value = (float) gamePartyAux.stats.statuses_gotten;
-        this.data[16].value = (float) gamePartyAux.stats.max_statuses_gotten;
-        this.data[17].value = (float) gamePartyAux.stats.statuses_removed;
-        this.data[18].value = (float) gamePartyAux.stats.mp_damage;
-        this.data[19].value = (float) gamePartyAux.stats.mp_damage_taken;
-        this.data[20].value = (float) gamePartyAux.stats.mp_healed;
-        this.data[21].value = (float) gamePartyAux.stats.mp_spent;
-        this.data[22].value = (float) gamePartyAux.stats.gold_earned;
-        this.data[23].value = (float) gamePartyAux.stats.gold_spent;
-        this.data[24].value = (float) gamePartyAux.stats.items_obtained;
-        this.data[25].value = (float) gamePartyAux.stats.items_used_map;
-        this.data[26].value = (float) gamePartyAux.stats.skills_obtained;
-        this.data[27].value = (float) gamePartyAux.stats.skills_used_map;
-        this.data[28].value = (float) gamePartyAux.stats.steps;
-        this.data[29].value = (float) gamePartyAux.stats.battles_fought;
-        this.data[30].value = (float) gamePartyAux.stats.battles_won;
-        this.data[31].value = (float) gamePartyAux.stats.battles_fled;
-        this.data[32].value = (float) gamePartyAux.stats.time_spent_in_map;
-        this.data[33].value = (float) gamePartyAux.stats.time_spent_in_battle;
-        this.data[34].value = (float) gamePartyAux.stats.time_spent_in_shops;
-        this.data[35].value = (float) gamePartyAux.stats.time_spent_in_menus;
+        this.data[0].value = gamePartyAux.stats.damage_dealt;
+        this.data[1].value = gamePartyAux.stats.damage_healed;
+        this.data[2].value = gamePartyAux.stats.damage_healed + gamePartyAux.stats.damage_dealt;
+        this.data[3].value = gamePartyAux.stats.hate_generated;
+        this.data[4].value = gamePartyAux.stats.enemies_killed;
+        this.data[5].value = gamePartyAux.stats.party_members_resurrected;
+        this.data[6].value = gamePartyAux.stats.guards_performed;
+        this.data[7].value = gamePartyAux.stats.attacks_performed;
+        this.data[8].value = gamePartyAux.stats.items_used;
+        this.data[9].value = gamePartyAux.stats.skills_used;
+        this.data[10].value = gamePartyAux.stats.total_actions_performed;
+        this.data[11].value = gamePartyAux.stats.ko_turns;
+        this.data[12].value = gamePartyAux.stats.damage_taken;
+        this.data[13].value = gamePartyAux.stats.deaths;
+        this.data[14].value = gamePartyAux.stats.statuses_inflicted;
+        this.data[15].value = gamePartyAux.stats.statuses_gotten;
+        this.data[16].value = gamePartyAux.stats.max_statuses_gotten;
+        this.data[17].value = gamePartyAux.stats.statuses_removed;
+        this.data[18].value = gamePartyAux.stats.mp_damage;
+        this.data[19].value = gamePartyAux.stats.mp_damage_taken;
+        this.data[20].value = gamePartyAux.stats.mp_healed;
+        this.data[21].value = gamePartyAux.stats.mp_spent;
+        this.data[22].value = gamePartyAux.stats.gold_earned;
+        this.data[23].value = gamePartyAux.stats.gold_spent;
+        this.data[24].value = gamePartyAux.stats.items_obtained;
+        this.data[25].value = gamePartyAux.stats.items_used_map;
+        this.data[26].value = gamePartyAux.stats.skills_obtained;
+        this.data[27].value = gamePartyAux.stats.skills_used_map;
+        this.data[28].value = gamePartyAux.stats.steps;
+        this.data[29].value = gamePartyAux.stats.battles_fought;
+        this.data[30].value = gamePartyAux.stats.battles_won;
+        this.data[31].value = gamePartyAux.stats.battles_fled;
+        this.data[32].value = gamePartyAux.stats.time_spent_in_map;
+        this.data[33].value = gamePartyAux.stats.time_spent_in_battle;
+        this.data[34].value = gamePartyAux.stats.time_spent_in_shops;
+        this.data[35].value = gamePartyAux.stats.time_spent_in_menus;
         this.data[32].format = NumberFormat.milliseconds;
         this.data[33].format = NumberFormat.milliseconds;
         this.data[34].format = NumberFormat.milliseconds;
@@ -138,27 +138,27 @@ namespace ProjectOne
       {
         case NumberFormat.milliseconds:
           rectangle.Width -= 4;
-          int num1 = (int) (data.value / 3600000f);
-          int num2 = (int) (data.value / 60000f % 60f);
-          int num3 = (int) (data.value / 1000f % 60f);
+          int hours = (int) (data.value / 3600000f);
+          int minutes = (int) (data.value / 60000f % 60f);
+          int seconds = (int) (data.value / 1000f % 60f);
           this.draw_text_now(rectangle.X, rectangle.Y, 196, rectangle.Height, data.description, 0);
-          if (num1 > 0)
+          if (hours > 0)
           {
-            this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, num1.ToString() + ":" + (num2 < 10 ? "0" : "") + num2.ToString() + ":" + (num3 < 10 ? "0" : "") + num3.ToString(), 2);
+            this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, hours.ToString() + ":" + (minutes < 10 ? "0" : "") + minutes.ToString() + ":" + (seconds < 10 ? "0" : "") + seconds.ToString(), 2);
             break;
           }
-          if (num2 > 0)
+          if (minutes > 0)
           {
-            this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, num2.ToString() + ":" + (num3 < 10 ? "0" : "") + num3.ToString(), 2);
+            this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, minutes.ToString() + ":" + (seconds < 10 ? "0" : "") + seconds.ToString(), 2);
             break;
           }
-          this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, num3.ToString(), 2);
+          this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, seconds.ToString(), 2);
           break;
         default:
-          long num4 = (long) data.value;
+          long value = (long) data.value;
           rectangle.Width -= 4;
           this.draw_text_now(rectangle.X, rectangle.Y, 196, rectangle.Height, data.description, 0);
-          this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, num4.ToString(), 2);
+          this.draw_text_now(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, value.ToString(), 2);
           break;
       }
     }
@@ -175,23 +175,23 @@ namespace ProjectOne
     {
       if (Globals.Input.click(Command.ADD))
       {
-        int num = 0;
+        int level = 0;
         if (this.actor_index < this.actors.Count)
-          num = this.actors[this.actor_index].level;
+          level = this.actors[this.actor_index].level;
         else
-          this.actors.ForEach((Action<Game_Actor>) (actor => num = Math.Max(num, actor.level)));
-        for (this.stats_index = (this.stats_index + 1 + num + 11) % (num + 11); this.stats_index < 11 && this.stats_index > Globals.game_temp.episode; this.stats_index = (this.stats_index + 1 + num + 11) % (num + 11))
+          this.actors.ForEach(actor => level = Math.Max(level, actor.level));
+        for (this.stats_index = (this.stats_index + 1 + level + 11) % (level + 11); this.stats_index < 11 && this.stats_index > Globals.game_temp.episode; this.stats_index = (this.stats_index + 1 + level + 11) % (level + 11))
           ;
         this.refresh();
       }
       else if (Globals.Input.click(Command.SUBTRACT))
       {
-        int num = 0;
+        int level = 0;
         if (this.actor_index < this.actors.Count)
-          num = this.actors[this.actor_index].level;
+          level = this.actors[this.actor_index].level;
         else
-          this.actors.ForEach((Action<Game_Actor>) (actor => num = Math.Max(num, actor.level)));
-        for (this.stats_index = (this.stats_index - 1 + num + 11) % (num + 11); this.stats_index < 11 && this.stats_index > Globals.game_temp.episode; this.stats_index = (this.stats_index - 1 + num + 11) % (num + 11))
+          this.actors.ForEach(actor => level = Math.Max(level, actor.level));
+        for (this.stats_index = (this.stats_index - 1 + level + 11) % (level + 11); this.stats_index < 11 && this.stats_index > Globals.game_temp.episode; this.stats_index = (this.stats_index - 1 + level + 11) % (level + 11))
           ;
         this.refresh();
       }
@@ -203,87 +203,87 @@ namespace ProjectOne
         return;
       if (this.actor_index < Globals.game_party.actors.Count)
       {
-        this.istol = (long[]) null;
-        this.isto = (int[]) null;
-        Game_Actor actors = this.actors[this.actor_index];
+        this.istol = null;
+        this.isto = null;
+        Game_Actor actor = this.actors[this.actor_index];
         switch (this.index)
         {
           case 0:
-            this.isto = actors.stats._damage_dealt;
+            this.isto = actor.stats._damage_dealt;
             break;
           case 1:
-            this.isto = actors.stats._damage_healed;
+            this.isto = actor.stats._damage_healed;
             break;
           case 2:
-            this.isto = new int[actors.stats._damage_healed.Length];
+            this.isto = new int[actor.stats._damage_healed.Length];
             for (int index = 0; index < this.isto.Length; ++index)
-              this.isto[index] = actors.stats._damage_healed[index] + actors.stats._damage_dealt[index];
+              this.isto[index] = actor.stats._damage_healed[index] + actor.stats._damage_dealt[index];
             break;
           case 3:
-            this.isto = actors.stats._hate_generated;
+            this.isto = actor.stats._hate_generated;
             break;
           case 4:
-            this.isto = actors.stats._enemies_killed;
+            this.isto = actor.stats._enemies_killed;
             break;
           case 5:
-            this.isto = actors.stats._party_members_resurrected;
+            this.isto = actor.stats._party_members_resurrected;
             break;
           case 6:
-            this.isto = actors.stats._guards_performed;
+            this.isto = actor.stats._guards_performed;
             break;
           case 7:
-            this.isto = actors.stats._attacks_performed;
+            this.isto = actor.stats._attacks_performed;
             break;
           case 8:
-            this.isto = actors.stats._items_used;
+            this.isto = actor.stats._items_used;
             break;
           case 9:
-            this.isto = actors.stats._skills_used;
+            this.isto = actor.stats._skills_used;
             break;
           case 10:
-            this.isto = new int[actors.stats._guards_performed.Length];
+            this.isto = new int[actor.stats._guards_performed.Length];
             for (int index = 0; index < this.isto.Length; ++index)
-              this.isto[index] = actors.stats._guards_performed[index] + actors.stats._attacks_performed[index] + actors.stats._items_used[index] + actors.stats._skills_used[index];
+              this.isto[index] = actor.stats._guards_performed[index] + actor.stats._attacks_performed[index] + actor.stats._items_used[index] + actor.stats._skills_used[index];
             break;
           case 11:
-            this.isto = actors.stats._ko_turns;
+            this.isto = actor.stats._ko_turns;
             break;
           case 12:
-            this.isto = actors.stats._damage_taken;
+            this.isto = actor.stats._damage_taken;
             break;
           case 13:
-            this.isto = actors.stats._deaths;
+            this.isto = actor.stats._deaths;
             break;
           case 14:
-            this.isto = actors.stats._statuses_inflicted;
+            this.isto = actor.stats._statuses_inflicted;
             break;
           case 15:
-            this.isto = actors.stats._statuses_gotten;
+            this.isto = actor.stats._statuses_gotten;
             break;
           case 16:
-            this.isto = actors.stats._max_statuses_gotten;
+            this.isto = actor.stats._max_statuses_gotten;
             break;
           case 17:
-            this.isto = actors.stats._statuses_removed;
+            this.isto = actor.stats._statuses_removed;
             break;
           case 18:
-            this.isto = actors.stats._mp_damage;
+            this.isto = actor.stats._mp_damage;
             break;
           case 19:
-            this.isto = actors.stats._mp_damage_taken;
+            this.isto = actor.stats._mp_damage_taken;
             break;
           case 20:
-            this.isto = actors.stats._mp_healed;
+            this.isto = actor.stats._mp_healed;
             break;
           case 21:
-            this.isto = actors.stats._mp_spent;
+            this.isto = actor.stats._mp_spent;
             break;
         }
       }
       else
       {
-        this.istol = (long[]) null;
-        this.isto = (int[]) null;
+        this.istol = null;
+        this.isto = null;
         Game_Party gameParty = Globals.game_party;
         switch (this.index)
         {
@@ -405,9 +405,9 @@ namespace ProjectOne
 
     public void draw_basic_info(int x, int y)
     {
-      this.draw_actor_hp((Game_Battler) this.actors[this.actor_index], x, y + WLH);
-      this.draw_actor_mp((Game_Battler) this.actors[this.actor_index], x, y + WLH * 2);
-      this.draw_actor_state((Game_Battler) this.actors[this.actor_index], x, y + WLH * 3);
+      this.draw_actor_hp(this.actors[this.actor_index], x, y + WLH);
+      this.draw_actor_mp(this.actors[this.actor_index], x, y + WLH * 2);
+      this.draw_actor_state(this.actors[this.actor_index], x, y + WLH * 3);
     }
   }
 }

@@ -13,8 +13,8 @@ namespace ProjectOne
 
     public override void Dispose()
     {
-      this.tacticsBack = this.leaderBack = (Texture2D) null;
-      this.help_window = (Window_Help) null;
+      this.tacticsBack = this.leaderBack = null;
+      this.help_window = null;
       base.Dispose();
     }
 
@@ -166,12 +166,12 @@ namespace ProjectOne
       {
         Game_Actor playerCharacter = (Game_Actor)gameBattlerList[index];
         int x = 8 + WLH / 2;
-        int num1 = playerCharacter.index * 84 + WLH / 2;
+        int row_y = playerCharacter.index * 84 + WLH / 2;
         this.contents_x = 0;
-        this.draw_actor_name(playerCharacter, x, num1);
-        this.draw_actor_level(playerCharacter, x, num1 + WLH);
-        this.draw_actor_class(playerCharacter, x, num1 + 2 * WLH);
-        this.draw_actor_face_to_rect((RPG.Actor)playerCharacter.actor, new Rectangle(x + rectangle.X + 108, num1 + rectangle.Y, 80, 80));
+        this.draw_actor_name(playerCharacter, x, row_y);
+        this.draw_actor_level(playerCharacter, x, row_y + WLH);
+        this.draw_actor_class(playerCharacter, x, row_y + 2 * WLH);
+        this.draw_actor_face_to_rect(playerCharacter.actor, new Rectangle(x + rectangle.X + 108, row_y + rectangle.Y, 80, 80));
       }
 
       if (this.tacticsBack == null)
@@ -183,14 +183,14 @@ namespace ProjectOne
       {
         Game_Actor playerCharacter = (Game_Actor)gameBattlerList[index];
         int x = 8 + WLH / 2;
-        int num1 = playerCharacter.index * 84 + WLH / 2;
+        int row_y = playerCharacter.index * 84 + WLH / 2;
         this.contents_x = 0;
-        this.draw_actor_name(playerCharacter, x, num1);
-        this.draw_actor_level(playerCharacter, x, num1 + WLH);
-        this.draw_actor_class(playerCharacter, x, num1 + 2 * WLH);
-        this.draw_actor_face_to_rect((RPG.Actor)playerCharacter.actor, new Rectangle(x + rectangle.X + 108, num1 + rectangle.Y, 80, 80));
+        this.draw_actor_name(playerCharacter, x, row_y);
+        this.draw_actor_level(playerCharacter, x, row_y + WLH);
+        this.draw_actor_class(playerCharacter, x, row_y + 2 * WLH);
+        this.draw_actor_face_to_rect(playerCharacter.actor, new Rectangle(x + rectangle.X + 108, row_y + rectangle.Y, 80, 80));
         this.contents_x = 224;
-        Globals.SpriteBatch.Draw(index == 0 ? this.leaderBack : this.tacticsBack, new Vector2((float) (this.rectangle.X + this.contents_x + 38), (float) (this.rectangle.Y + num1 + 30)), new Rectangle?(), Color.White, 0.0f, Vector2.Zero, 1f, SpriteEffects.None, this.layer_content);
+        Globals.SpriteBatch.Draw(index == 0 ? this.leaderBack : this.tacticsBack, new Vector2(this.rectangle.X + this.contents_x + 38, this.rectangle.Y + row_y + 30), null, Color.White, 0.0f, Vector2.Zero, 1f, SpriteEffects.None, this.layer_content);
         if (index == 0)
         {
           int y = playerCharacter.index * 84 + WLH / 2;
@@ -216,53 +216,53 @@ namespace ProjectOne
             this.draw_icon(897, 130, y1 + 42 - 12);
           }
         }
-        this.draw_actor_character(playerCharacter, x + (playerCharacter.position + 1) * 32 + 112, num1 + 11, 2);
+        this.draw_actor_character(playerCharacter, x + (playerCharacter.position + 1) * 32 + 112, row_y + 11, 2);
         int x2 = x + WLH * 2;
-        foreach (int[] leaderBonuse in Globals.game_actors[Globals.game_party.actors[0]].leader_bonuses(playerCharacter.position))
+        foreach (int[] bonus in Globals.game_actors[Globals.game_party.actors[0]].leader_bonuses(playerCharacter.position))
         {
-          num1 += 20;
-          string str = leaderBonuse[1] >= 0 ? "+" : "";
-          this.fontColor = leaderBonuse[1] > 0 ? this.power_up_color : (leaderBonuse[1] == 0 ? this.normal_color() : this.power_down_color());
-          switch (leaderBonuse[0])
+          row_y += 20;
+          string sign = bonus[1] >= 0 ? "+" : "";
+          this.fontColor = bonus[1] > 0 ? this.power_up_color : (bonus[1] == 0 ? this.normal_color() : this.power_down_color());
+          switch (bonus[0])
           {
             case 1:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.hp + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.hp + sign + bonus[1].ToString(), 1);
               break;
             case 2:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.mp + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.mp + sign + bonus[1].ToString(), 1);
               break;
             case 3:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.spi + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.spi + sign + bonus[1].ToString(), 1);
               break;
             case 4:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.eva + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.eva + sign + bonus[1].ToString(), 1);
               break;
             case 5:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.atk + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.atk + sign + bonus[1].ToString(), 1);
               break;
             case 6:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.def + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.def + sign + bonus[1].ToString(), 1);
               break;
             case 7:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.agi + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.agi + sign + bonus[1].ToString(), 1);
               break;
             case 8:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.dmg + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.dmg + sign + bonus[1].ToString(), 1);
               break;
             case 9:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.cri + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.cri + sign + bonus[1].ToString(), 1);
               break;
             case 10:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.mdmg + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.mdmg + sign + bonus[1].ToString(), 1);
               break;
             case 11:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.ini + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.ini + sign + bonus[1].ToString(), 1);
               break;
             case 12:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.bon + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.bon + sign + bonus[1].ToString(), 1);
               break;
             case 13:
-              this.draw_text_now(x2, num1, 128, WLH, Vocab.res + str + leaderBonuse[1].ToString(), 1);
+              this.draw_text_now(x2, row_y, 128, WLH, Vocab.res + sign + bonus[1].ToString(), 1);
               break;
           }
         }

@@ -293,26 +293,26 @@ namespace ProjectOne
 
                     if (Globals.Input.click(Command.ACCEPT) || Globals.Input.delayedAccept || ApplicationUtilities.isBenchmarkRunning)
                     {
-                        int buf=0;
+                        int stat_value=0;
                         switch (this.index)
                         {
                             case 0:
-                                buf = actor.atk;
+                                stat_value = actor.atk;
                                 break;
 
                             case 1:
-                                buf = actor.spi;
+                                stat_value = actor.spi;
                                 break;
 
                             case 2:
-                                buf = actor.def;
+                                stat_value = actor.def;
                                 break;
 
                             case 3:
-                                buf = actor.agi;
+                                stat_value = actor.agi;
                                 break;
                         }
-                        if (buf >= 78 && !actor.all_78)
+                        if (stat_value >= 78 && !actor.all_78)
                         {
                             Globals.Sound.play_buzzer();
                         }
@@ -606,7 +606,7 @@ namespace ProjectOne
                 int i = member.index;
                 x = i % 2 * (416 + WLH / 2) + WLH / 2;
                 y = i / 2 * (96 + WLH) + WLH / 2;
-                this.draw_actor_face(member.actor, x, y, 92, (i % 2 == 1) ? true : false);
+                this.draw_actor_face(member.actor, x, y, 92, i % 2 == 1);
 
                 int f = i % 2 > 0 ? 2 : 0;
                 this.expBarSource[i].Width = (member.exp - member.exp_list[member.level]) * this.expBarFullTex.Width / (member.exp_list[member.level + 1] - member.exp_list[member.level]);
@@ -757,56 +757,56 @@ namespace ProjectOne
             this.draw_actor_parameter(this.actor, this.rectangle.Width - 188, y, 12, (int)this.actor.CP_CALC_DELTA_PLUS1(this.index), Window.normalFontColor);
             this.cursor_Width = this.active ? 96 + WLH : 0;
             this.cursor_Height = WLH;
-            int flag = 0;
+            int selected = 0;
             y += delta - 8;
             if (this.index == 0 && this.active)
             {
                 this.cursor_X = x - 4;
                 this.cursor_Y = y - h1d;
-                flag = 1;
+                selected = 1;
             }
-            this.draw_actor_parameter(this.actor, x, y - h1d, 0, flag, Window_Base.statColor[0]);
-            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 4, flag, Window_Base.statColor[0]);
-            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 5, flag, Window_Base.statColor[0]);
+            this.draw_actor_parameter(this.actor, x, y - h1d, 0, selected, Window_Base.statColor[0]);
+            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 4, selected, Window_Base.statColor[0]);
+            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 5, selected, Window_Base.statColor[0]);
             Globals.SpriteBatch.Draw(this.levelBarTex, new Vector2(x + this.rectangle.X, y + this.rectangle.Y + 12), this.backRects[0], this.coverBarColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0.8f);
             Globals.SpriteBatch.Draw(this.levelBarFullTex, new Vector2(x + this.rectangle.X + 1, y + this.rectangle.Y + 13), this.frontRects[0], Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
             y += delta;
-            flag = 0;
+            selected = 0;
             if (this.index == 1 && this.active)
             {
                 this.cursor_X = x - 4;
                 this.cursor_Y = y - h1d;
-                flag = 1;
+                selected = 1;
             }
-            this.draw_actor_parameter(this.actor, x, y - h1d, 1, flag, Window_Base.statColor[1]);
-            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 6, flag, Window_Base.statColor[1]);
-            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 7, flag, Window_Base.statColor[1]);
+            this.draw_actor_parameter(this.actor, x, y - h1d, 1, selected, Window_Base.statColor[1]);
+            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 6, selected, Window_Base.statColor[1]);
+            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 7, selected, Window_Base.statColor[1]);
             Globals.SpriteBatch.Draw(this.levelBarTex, new Vector2(x + this.rectangle.X, y + this.rectangle.Y + 12), this.backRects[1], this.coverBarColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0.8f);
             Globals.SpriteBatch.Draw(this.levelBarFullTex, new Vector2(x + this.rectangle.X + 1, y + this.rectangle.Y + 13), this.frontRects[1], Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
             y += delta;
-            flag = 0;
+            selected = 0;
             if (this.index == 2 && this.active)
             {
                 this.cursor_X = x - 4;
                 this.cursor_Y = y - h1d;
-                flag = 1;
+                selected = 1;
             }
-            this.draw_actor_parameter(this.actor, x, y - h1d, 2, flag, Window_Base.statColor[2]);
-            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 8, flag, Window_Base.statColor[2]);
-            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 9, flag, Window_Base.statColor[2]);
+            this.draw_actor_parameter(this.actor, x, y - h1d, 2, selected, Window_Base.statColor[2]);
+            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 8, selected, Window_Base.statColor[2]);
+            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 9, selected, Window_Base.statColor[2]);
             Globals.SpriteBatch.Draw(this.levelBarTex, new Vector2(x + this.rectangle.X, y + this.rectangle.Y + 12), this.backRects[2], this.coverBarColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0.8f);
             Globals.SpriteBatch.Draw(this.levelBarFullTex, new Vector2(x + this.rectangle.X + 1, y + this.rectangle.Y + 13), this.frontRects[2], Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
             y += delta;
-            flag = 0;
+            selected = 0;
             if (this.index == 3 && this.active)
             {
                 this.cursor_X = x - 4;
                 this.cursor_Y = y - h1d;
-                flag = 1;
+                selected = 1;
             }
-            this.draw_actor_parameter(this.actor, x, y - h1d, 3, flag, Window_Base.statColor[3]);
-            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 10, flag, Window_Base.statColor[3]);
-            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 11, flag, Window_Base.statColor[3]);
+            this.draw_actor_parameter(this.actor, x, y - h1d, 3, selected, Window_Base.statColor[3]);
+            this.draw_actor_parameter(this.actor, x + h2 - 128, y - h1d, 10, selected, Window_Base.statColor[3]);
+            this.draw_actor_parameter(this.actor, x + h2 + 64, y - h1d, 11, selected, Window_Base.statColor[3]);
             Globals.SpriteBatch.Draw(this.levelBarTex, new Vector2(x + this.rectangle.X, y + this.rectangle.Y + 12), this.backRects[3], this.coverBarColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0.8f);
             Globals.SpriteBatch.Draw(this.levelBarFullTex, new Vector2(x + this.rectangle.X + 1, y + this.rectangle.Y + 13), this.frontRects[3], Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.85f);
         }
@@ -844,18 +844,18 @@ namespace ProjectOne
         {
             x += WLH / 2;
             y += WLH / 2;
-            string s1 = this.actor.exp_s;
-            string s2 = this.actor.next_rest_exp_s;
-            string s3 = this.actor.level.ToString();
-            string s4 = string.Format(Vocab.ExpNext, Vocab.level);
+            string exp_s = this.actor.exp_s;
+            string exp_rest_s = this.actor.next_rest_exp_s;
+            string actor_level = this.actor.level.ToString();
+            string exp_next = string.Format(Vocab.ExpNext, Vocab.level);
             this.fontColor = this.system_color();
             this.draw_text_now(x, y, 180, WLH, Vocab.level, 0);
             this.draw_text_now(x, y + WLH, 180, WLH, Vocab.ExpTotal, 0);
-            this.draw_text_now(x, y + WLH * 2, 180, WLH, s4, 0);
+            this.draw_text_now(x, y + WLH * 2, 180, WLH, exp_next, 0);
             this.fontColor = this.normal_color();
-            this.draw_text_now(x, y, 180, WLH, s3, 2);
-            this.draw_text_now(x, y + WLH, 180, WLH, s1, 2);
-            this.draw_text_now(x, y + WLH * 2, 180, WLH, s2, 2);
+            this.draw_text_now(x, y, 180, WLH, actor_level, 2);
+            this.draw_text_now(x, y + WLH, 180, WLH, exp_s, 2);
+            this.draw_text_now(x, y + WLH * 2, 180, WLH, exp_rest_s, 2);
         }
     }
 }

@@ -32,8 +32,7 @@ namespace SkydriveSupport
                 {
                     foreach (string filename in FileTools.GetFiles(folder_name, "*.*"))
                     {
-                        prefix = filename;
-                        prefix = ZipEntry.CleanName(folder_name + "\\" + prefix);
+                        prefix = ZipEntry.CleanName(folder_name + "\\" + filename);
                         entry = new ZipEntry(prefix);
                         entry.DateTime = FileTools.GetLastWriteTime(prefix).LocalDateTime;
 
@@ -74,13 +73,12 @@ namespace SkydriveSupport
 
                     Stream zipStream = zf.GetInputStream(zipEntry);
 
-                    String fullZipToPath = entryFileName;
-                    string outputDirectory = Path.GetDirectoryName(fullZipToPath);
+                    string outputDirectory = Path.GetDirectoryName(entryFileName);
                     if (outputDirectory.Length > 0 && !FileTools.DirectoryExists(outputDirectory))
                     {
                         FileTools.CreateDirectory(outputDirectory);
                     }
-                    using (Stream fileStream = FileTools.CreateFile(fullZipToPath))
+                    using (Stream fileStream = FileTools.CreateFile(entryFileName))
                     {
                         zipStream.CopyTo(fileStream);
                     }
