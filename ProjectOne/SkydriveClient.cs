@@ -68,7 +68,7 @@ namespace ProjectOne
             this.on_timed_out = on_timed_out;
 
             SkydriveConstants.uniq = Globals.rangen.Next();
-            SkydriveConstants.redirect = string.Format("http%3A%2F%2Fwww.game-site.example%2Fapps%2Ftest.php?uniq={0}", SkydriveConstants.uniq);
+            SkydriveConstants.redirect = string.Format("https%3A%2F%2Fwww.game-site.example%2Fapps%2Ftest.php?uniq={0}", SkydriveConstants.uniq);
             if (Steamworks.SteamUtils.IsOverlayEnabled())
             {
                 overlay_func = Steamworks.Callback<Steamworks.GameOverlayActivated_t>.Create(on_overlay_activated);
@@ -101,7 +101,7 @@ namespace ProjectOne
             login_timeout_timer = new Timer(on_timed_out, null, 20000, Timeout.Infinite);
             GetCompleted -= onCodeReceived;
             GetCompleted += onCodeReceived;
-            GetLogin(string.Format(AuthURI("http://www.game-site.example/apps/") + "get_request_code.php?uniq={0}", SkydriveConstants.uniq));
+            GetLogin(string.Format(AuthURI("https://www.game-site.example/apps/") + "get_request_code.php?uniq={0}", SkydriveConstants.uniq));
         }
 
         void onCodeReceived(object o, GetCompletedResult result)
