@@ -147,8 +147,8 @@ namespace ProjectOne
 			if (weather_duration == 0)
 			{
 				weather_type = weather_type_target;
+				weather_max = weather_max_target;
 			}
-			weather_max = weather_max_target;
 		}
 
 		public void update()

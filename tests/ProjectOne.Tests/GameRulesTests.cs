@@ -114,6 +114,18 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void WeatherSetByAnEventComesInOverItsDuration()
+        {
+            Game_Interpreter interpreter = new Game_Interpreter();
+            interpreter.setup(new[] { Command(236, 0, 1, 5, 10, false), Command(0, 0) });
+            interpreter.update();
+            Game_Screen screen = Globals.game_map.screen;
+            screen.update();
+
+            Assert.True(screen.weather_max > 0 && screen.weather_max < 24);
+        }
+
+        [Fact]
         public void EventTakesTheLastPageWhoseConditionsAreMet()
         {
             RPG.Event npc = new RPG.Event() { id = 4, x = 2, y = 3 };
