@@ -85,7 +85,7 @@ public static class Ext_Enumerable
 
     public static void unshift<T>(this List<T> a, T data)
     {
-        if (a.Capacity == a.Count)
+        if (a.Count > 0 && a.Capacity == a.Count)
             a.RemoveAt(a.Count - 1);
         a.Insert(0, data);
     }
