@@ -274,13 +274,13 @@ namespace ProjectOne
         {
             if (actor_index >= 0)
             {
-                int offsetX = (rectangle.Width - (int)Globals.Fonts[0].MeasureString(users[0].loc_name).X) / 2;
+                int offsetX = (rectangle.Width - (int)Globals.Fonts[0].MeasureString(Globals.game_party.actor(actor_index).loc_name).X) / 2;
                 draw_actor_character(Globals.game_party.actor(actor_index), offsetX - 48, y);
                 draw_actor_character(Globals.game_party.actor(actor_index), rectangle.Width - offsetX + 14, y);
                 draw_actor_name(Globals.game_party.actor(actor_index), offsetX, y);
                 y += 3 * WLH / 2;
 
-                draw_actor_cp(users[0], WLH * 3, y);
+                draw_actor_cp(Globals.game_party.actor(actor_index), WLH * 3, y);
                 y += 3 * WLH / 2;
 
                 draw_text_now(0, y, rectangle.Width, WLH, Vocab.skills_equipped, 1);
