@@ -452,6 +452,8 @@ namespace ProjectOne
 
         public static void save(string dirname)
         {
+          string slot = dirname;
+          dirname = dirname.TrimEnd('/') + ".new";
           if(FileTools.DirectoryExists(dirname))
             {FileTools.DeleteDirectory(dirname);}
             FileTools.CreateDirectory(dirname);
@@ -477,6 +479,9 @@ namespace ProjectOne
                 FileTools.SavePng(Path.Combine(dirname , "pic"), pic);
                 pic.Dispose();
             }
+            if(FileTools.DirectoryExists(slot))
+            {FileTools.DeleteDirectory(slot);}
+            FileTools.MoveDirectory(dirname, slot);
         }
 
         static SaveDataBase prepareDataBase()

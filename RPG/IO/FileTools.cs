@@ -50,6 +50,11 @@ public static class FileTools
         Directory.Delete(full(path), true);
     }
 
+    public static void MoveDirectory(string path, string destination)
+    {
+        Directory.Move(full(path), full(destination));
+    }
+
     public static void DeleteFile(string path)
     {
         if (FileExists(path))

@@ -106,6 +106,29 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void ASaveThatFailsPartWayKeepsTheSaveItWasToReplace()
+        {
+            NewGame(true);
+            Scene_File.save(Scene_File.make_filename(0));
+            Game_SelfSwitches self_switches = Globals.game_self_switches;
+            Globals.game_self_switches = null;                   // its file cannot be written
+            try
+            {
+                Globals.scene.paused = true;
+                Scene_Base.window_pausemenu.index = 1;
+                GameHost.Accept();
+                GameHost.Accept();
+                Assert.IsType<Scene_File>(Globals.scene);
+            }
+            finally
+            {
+                Globals.game_self_switches = self_switches;
+            }
+
+            Assert.True(FileTools.FileExists("Save01/map.bin"));
+        }
+
+        [Fact]
         public void NewGameUnpaidIsATrialGameSavedByTheEventToATrialSlotAndPaidToASaveSlot()
         {
             foreach (bool paid in new[] { false, true })
