@@ -862,7 +862,7 @@ namespace ProjectOne
                     break;
                 case 13:
                     str = Vocab.xp_plus;
-                    param = actor.def;
+                    param = actor.xpbon;
                     bns = bonus;
                     w1 = 84;
                     break;
