@@ -730,6 +730,9 @@ namespace ProjectOne {
 			if (br.ReadBoolean())
 				this.move_route = new MoveRoute(br);
 			this.move_route_index=br.ReadInt32();
+			if (br.ReadBoolean())
+				this.original_move_route = new MoveRoute(br);
+			this.original_move_route_index=br.ReadInt32();
 			this.walk_anime=br.ReadBoolean();
 			this.step_anime=br.ReadBoolean();
 			this.direction_fix=br.ReadBoolean();
@@ -775,6 +778,13 @@ namespace ProjectOne {
 				this.move_route.binary_write(bw);
 			}
 			bw.Write(this.move_route_index);
+			if (this.original_move_route == null)
+				bw.Write(false);
+			else {
+				bw.Write(true);
+				this.original_move_route.binary_write(bw);
+			}
+			bw.Write(this.original_move_route_index);
 			bw.Write(this.walk_anime);
 			bw.Write(this.step_anime);
 			bw.Write(this.direction_fix);

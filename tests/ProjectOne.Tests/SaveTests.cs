@@ -129,6 +129,28 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void AMoveRouteForcedOverAnotherAndSavedGoesBackToTheOtherAfterContinue()
+        {
+            NewGame(true);
+            MoveCommand wait = new MoveCommand() { code = 15, parameters = new object[] { 10 } };
+            MoveCommand end = new MoveCommand();
+            wait.ReverseDigest();
+            end.ReverseDigest();
+            MoveRoute route = new MoveRoute() { repeat = false, list = new[] { wait, end } };
+            Globals.game_player.force_move_route(route);
+            Globals.game_player.force_move_route(route);
+            Scene_File.save(Scene_File.make_filename(0));
+
+            Globals.scene.command_to_title();
+            GameHost.Accept();
+            GameHost.Accept();
+            host.RunUntil(() => Globals.scene is Scene_Map && !Globals.game_player.move_route_forcing);
+
+            Assert.IsType<Scene_Map>(Globals.scene);
+            Assert.NotNull(Globals.game_player.move_route);
+        }
+
+        [Fact]
         public void NewGameUnpaidIsATrialGameSavedByTheEventToATrialSlotAndPaidToASaveSlot()
         {
             foreach (bool paid in new[] { false, true })
