@@ -106,6 +106,51 @@ namespace ProjectOne.Tests
         }
 
         [Fact]
+        public void ASaveThatFailsPartWayKeepsTheSaveItWasToReplace()
+        {
+            NewGame(true);
+            Scene_File.save(Scene_File.make_filename(0));
+            Game_SelfSwitches self_switches = Globals.game_self_switches;
+            Globals.game_self_switches = null;                   // its file cannot be written
+            try
+            {
+                Globals.scene.paused = true;
+                Scene_Base.window_pausemenu.index = 1;
+                GameHost.Accept();
+                GameHost.Accept();
+                Assert.IsType<Scene_File>(Globals.scene);
+            }
+            finally
+            {
+                Globals.game_self_switches = self_switches;
+            }
+
+            Assert.True(FileTools.FileExists("Save01/map.bin"));
+        }
+
+        [Fact]
+        public void AMoveRouteForcedOverAnotherAndSavedGoesBackToTheOtherAfterContinue()
+        {
+            NewGame(true);
+            MoveCommand wait = new MoveCommand() { code = 15, parameters = new object[] { 10 } };
+            MoveCommand end = new MoveCommand();
+            wait.ReverseDigest();
+            end.ReverseDigest();
+            MoveRoute route = new MoveRoute() { repeat = false, list = new[] { wait, end } };
+            Globals.game_player.force_move_route(route);
+            Globals.game_player.force_move_route(route);
+            Scene_File.save(Scene_File.make_filename(0));
+
+            Globals.scene.command_to_title();
+            GameHost.Accept();
+            GameHost.Accept();
+            host.RunUntil(() => Globals.scene is Scene_Map && !Globals.game_player.move_route_forcing);
+
+            Assert.IsType<Scene_Map>(Globals.scene);
+            Assert.NotNull(Globals.game_player.move_route);
+        }
+
+        [Fact]
         public void NewGameUnpaidIsATrialGameSavedByTheEventToATrialSlotAndPaidToASaveSlot()
         {
             foreach (bool paid in new[] { false, true })
