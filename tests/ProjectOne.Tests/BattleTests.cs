@@ -116,7 +116,8 @@ namespace ProjectOne.Tests
                 for (int i = 0; i < 5000 && !commands.active; i++)
                     host.Frames(1);                                  // the hero's turn
                 commands.index = command;
-                GameHost.Accept();
+                for (int i = 0; i < 100 && commands.active; i++)
+                    GameHost.Accept();                               // once the shown state changes have had their wait
                 if (command == 3)
                 {
                     items.index = items.item_max - 1;
